@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameDefinitions {
+	public static ShipClassDefinition[] shipClassDef;
+	public static ShipRoleDefinition[] shipRoleDef;
+
+
+}

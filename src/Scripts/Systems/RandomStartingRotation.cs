@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RandomStartingRotation : MonoBehaviour
+{
+    void Awake()
+    {
+        transform.rotation = Random.rotation;
+    }
+}

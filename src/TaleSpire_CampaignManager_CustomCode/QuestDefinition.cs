@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Objects/QuestDefinition")]
+public class QuestDefinition : ScriptableObject
+{
+    public Quest quest;
+}

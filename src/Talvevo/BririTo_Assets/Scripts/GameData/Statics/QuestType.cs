@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum QuestType{
+	StoryQuest = 0,
+	LocalQuest = 1,
+	SpecialQuest = 2
+}//end of QuestType

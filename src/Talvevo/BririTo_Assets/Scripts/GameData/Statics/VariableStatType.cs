@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public enum VariableStatType
+{
+	CollectorRange=0,
+	CollectorSpeed,
+	BlueprintChance,
+	LootSoundWarning,
+	LootDetectStrong,
+	CantBuyEquipmentOrShip,
+	BasicBlueprints,//sell and manufacture
+	RepairOnScavenge
+}//end of VariableStatType

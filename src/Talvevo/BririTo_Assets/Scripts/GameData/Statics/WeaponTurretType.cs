@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum WeaponTurretType{
+	Rotating = 0,
+	limitedArch = 1
+}//end of WeaponTurretType
