@@ -91,14 +91,14 @@ public class AISentinel : AIControl
             VerifyTargetStatus();
 
             //Uncloak once the target is within the desired distance
-            if (target != null && Char.currTactic != AccuracyMod.Tactic.Fly && targetDistance <= desiredDistance)
+            if (target != null && Char.currTactic != AICharacter.FLEE && targetDistance <= desiredDistance)
             {
                 ss.RemoveCloak();
             }
 
             if (ss.shipClass < 3)
             {
-                Char.ChangeTactic(AccuracyMod.Tactic.UseSpecialSkill);
+                Char.ChangeTactic(AICharacter.FLEE_IF_CRITICAL);
             }
         }
     }

@@ -122,7 +122,7 @@ public class AIStationControl : MonoBehaviour
             {
                 ownerAI = ownerTrans.GetComponent<AIControl>();
                 if (station.factionIndex > 0 && ownerAI.Char.factionIndex == station.factionIndex && msg == "UnderAttack" && 
-                    attacker != null && ownerAI.Char.behavior.role != ShipBehavior.Role.Passive)
+                    attacker != null && ownerAI.Char.behavior.role != BehaviorDB.roleSupport)
                 {
 					if (ownerAI.aggro.Add(attacker, 100))
 					{
@@ -156,7 +156,7 @@ public class AIStationControl : MonoBehaviour
 
         //Don't target friendlies
         AIControl ownerAI = newTarget.GetComponent<AIControl>();
-        if (ownerAI != null && ownerAI.Char.factionIndex == station.factionIndex && station.factionIndex > (int)BaseCharacter.DefaultFactions.NoFaction)
+        if (ownerAI != null && ownerAI.Char.factionIndex == station.factionIndex && station.factionIndex > (int)TFaction.Independent)
         {
             return;
         }
@@ -193,7 +193,7 @@ public class AIStationControl : MonoBehaviour
         aggro.Remove(target);
 
         //Forget about player deeds
-        if (target.CompareTag("Player") && PChar.GetRepRank(station.factionIndex) >= ReputationRank.Tolerant)
+        if (target.CompareTag("Player") && PChar.GetRepRank(station.factionIndex) >= (int)TFactionRelation.Neutral)
         {
             if (ss.dmgByPlayer > 50)
             {

@@ -130,7 +130,7 @@ public class AggroSystem
                 }
             }
 
-            if (facInd > (int)BaseCharacter.DefaultFactions.NoFaction)
+            if (facInd > (int)TFaction.Independent)
             {
                 if (factionIndex == facInd)
                 {

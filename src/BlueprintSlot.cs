@@ -30,7 +30,7 @@ public class BlueprintSlot : MonoBehaviour
 
 		blueprintCrafting = newBCrafting;
 
-		if (itemType <= CargoType.Cores)
+		if (itemType <= CargoItemType.Equipment)
 		{
 			genItem = new GenericCargoItem(itemType, itemID, rarity);
 			itemName.text = genItem.name;

@@ -137,7 +137,7 @@ public class BuffCollectorBeam : BuffBase
 					numFree--;
 					
 					//Count unfree space as well
-					if (col.itemType == CargoType.CrewClass)
+					if (col.itemType == CargoItemType.Crew)
 					{
 						freeCargoCrew -= col.spaceRequired;
 					} else
@@ -165,14 +165,14 @@ public class BuffCollectorBeam : BuffBase
 						if ((fil == null || fil.FilterLoot(col) == 0) && !col.beingTowed)
 						{
 							//Check if we have enough cargo space
-							if (col.itemType == CargoType.CrewClass && crewLeft >= col.spaceRequired)
+							if (col.itemType == CargoItemType.Crew && crewLeft >= col.spaceRequired)
 							{
 								AddTowedCollectible(col);
 								crewLeft -= col.spaceRequired;
 								numFree--;
 							}
 
-							if (col.itemType != CargoType.CrewClass && cargoLeft >= col.spaceRequired)
+							if (col.itemType != CargoItemType.Crew && cargoLeft >= col.spaceRequired)
 							{
 								AddTowedCollectible(col);
 								cargoLeft -= col.spaceRequired;
@@ -198,8 +198,8 @@ public class BuffCollectorBeam : BuffBase
 				col = objects[i].collectible;
 				if (col != null)
 				{
-					if ((col.itemType == CargoType.CrewClass && freeCargoCrew < col.spaceRequired) ||
-						(col.itemType != CargoType.CrewClass && freeCargo < col.spaceRequired))
+					if ((col.itemType == CargoItemType.Crew && freeCargoCrew < col.spaceRequired) ||
+						(col.itemType != CargoItemType.Crew && freeCargo < col.spaceRequired))
 					{
 						objects[i].Stop();
 					} else

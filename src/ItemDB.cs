@@ -282,7 +282,7 @@ public class ItemDB
         return GetItemNameModified(itemRef, mode);
     }
 
-    public static string GetItemNameModified(Item item, int mode)
+    public static string GetItemNameModified(Item item, int mode = 0)
     {
         return GetItemNameModified(item, mode, true);
     }

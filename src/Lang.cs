@@ -88,6 +88,12 @@ public class Lang
     {
         return Get(sectionIndex, code).Replace("<par1>", par1).Replace("<par2>", par2).Replace("<par3>", par3);
     }
+    public static string Get(int sectionIndex, int code, params object[] pars)
+    {
+        string text = Get(sectionIndex, code);
+        for (int i = 0; i < pars.Length; i++) text = text.Replace("<par" + (i + 1) + ">", pars[i].ToString());
+        return text;
+    }
 
     public static string GetLore(int code)
     {

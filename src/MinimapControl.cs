@@ -117,7 +117,7 @@ public class MinimapControl : MonoBehaviour
 		UpdateMap(true, false);
 	}
 	
-	public void UpdateMap(bool ignoreBlockControl, bool updateOnlyIfVisible)
+	public void UpdateMap(bool ignoreBlockControl, bool updateOnlyIfVisible = false)
 	{
 		if(this.Player == null)
 			return;

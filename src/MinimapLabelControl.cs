@@ -124,7 +124,7 @@ public class MinimapLabelControl : MonoBehaviour
 		}
 	}
 	
-	public void ShowSprite(string spriteName, bool nativeSize)
+	public void ShowSprite(string spriteName, bool nativeSize = false)
 	{
 		if(!this.panel) this.Setup();
 		

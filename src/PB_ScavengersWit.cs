@@ -21,7 +21,7 @@ public class PB_ScavengersWit : PassiveBuff
         saveState = true;
     }
 
-    public override void ShowBuffIconGO(string stringToShow, float countdown)
+    public override void ShowBuffIconGO(string stringToShow = "", float countdown = 0)
     {
         base.ShowBuffIconGO(ss.shipData.gearChargeCount.ToString("0"), 0);
     }

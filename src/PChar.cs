@@ -73,7 +73,7 @@ public static class PChar
 		return Char.explorer + ((!withBonus) ? 0 : ss.stats.explorerBonus);
 	}
 
-	public static float LootScannerRange(bool strongSignal)
+	public static float LootScannerRange(bool strongSignal = false)
 	{
 		float strongMultiplier = 1.5f * (1f + ss.stats.GetVarStatValue(VariableStatType.LootDetectStrong));
 		return ss.stats.lootDetectionRange * ((!strongSignal) ? 1f : strongMultiplier);

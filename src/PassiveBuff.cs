@@ -47,7 +47,7 @@ public class PassiveBuff: AE_BuffBased
         return base.AfterInstantiateBuffGO();
     }
 
-    public override void ShowBuffIconGO(string stringToShow, float countdown)
+    public override void ShowBuffIconGO(string stringToShow, float countdown = 0)
     {
         string name_description = NameAndDescription;
         if (showBuffIcon)

@@ -162,7 +162,7 @@ public class PerkControl : MonoBehaviour {
 	{
 		tooltip.sprite = shipModel.image;
 		tooltip.showImageText = true;
-        ShipControl ship = ObjManager.GetShip("Ship Models/ShipModel" + shipModel.id.ToString("D2"));
+        GameObject ship = ObjManager.GetShip("Ship Models/ShipModel" + shipModel.id.ToString("D2"));
         tooltip.SetAltSpaceShip(ship);
         string s = ShipDB.GetModelString(shipModel.id, null, false, false, null);
         tooltip.ShowItem(s, true, true);

@@ -316,7 +316,7 @@ public class PerkDB
 		return perks;
 	}
 
-	public static bool Open(PerkType[] requestType, AddPerkControl apc, bool justUnlocked)
+	public static bool Open(PerkType[] requestType = null, AddPerkControl apc = null, bool justUnlocked = false)
 	{
 		if (!Validate())
 		{

@@ -571,7 +571,7 @@ public class SpaceShip : Entity
     }
 
 
-    public sbyte GetLeastUsedWeaponSlot(float spaceNeeded, ShipModelData rawModelData, int pdTurretMode)
+    public sbyte GetLeastUsedWeaponSlot(float spaceNeeded, ShipModelData rawModelData, int pdTurretMode = 0)
     {
         Transform weaponSlotsGO = weaponSlots;
         if (rawModelData != null && rawModelData.weaponSlotsGO != null)
@@ -628,7 +628,7 @@ public class SpaceShip : Entity
     }
 
 
-    public void LoadAllWeapons(bool playerControlled)
+    public void LoadAllWeapons(bool playerControlled = true)
     {
         if (playerControlled == true)
         {
@@ -1346,7 +1346,7 @@ public class SpaceShip : Entity
         tf.rotation = Quaternion.RotateTowards(tf.rotation, targetRotation, angleStep);
     }
 
-    public void Roll(int side)
+    public void Roll(int side = 1)
     {
         if (stats.canRoll == false)
             return;
@@ -1803,7 +1803,7 @@ public class SpaceShip : Entity
 
     public void ShowShip(bool ignoreStationCollision)
     {
-        if (GameData.data.gameMode != (int)GameMode.Timed)
+        if (GameData.data.gameMode != (int)GameMode.Tournament)
         {
             if (pc && pc.dockingUI != null && pc.dockingUI.station != null)
             {
@@ -2312,7 +2312,7 @@ public class SpaceShip : Entity
         {
             EquipedWeapon iEq = shipData.weapons[i];
 
-            cs.StoreItem((int)CargoType.Weapon, iEq.weaponIndex, iEq.rarity, 1);
+            cs.StoreItem((int)CargoItemType.Weapon, iEq.weaponIndex, iEq.rarity, 1);
             shipData.weapons.RemoveAt(i);
 
             checkList = true;
@@ -2330,7 +2330,7 @@ public class SpaceShip : Entity
 
             if (shipClass < (int)equip.minShipClass)
             {
-                cs.StoreItem((int)CargoType.Equipment, iEq.equipmentID, iEq.rarity, iEq.qnt);
+                cs.StoreItem((int)CargoItemType.Equipment, iEq.equipmentID, iEq.rarity, iEq.qnt);
                 shipData.equipments.RemoveAt(i);
                 checkList = true;
                 i--;
@@ -2349,7 +2349,7 @@ public class SpaceShip : Entity
                 index--;
                 continue;
             }
-            cs.StoreItem((int)CargoType.Equipment, iEq.equipmentID, iEq.rarity, 1);
+            cs.StoreItem((int)CargoItemType.Equipment, iEq.equipmentID, iEq.rarity, 1);
 
             if (iEq.qnt > 1)
             {
@@ -2580,7 +2580,7 @@ public class SpaceShip : Entity
             shipClass = (int)shipModel.data.shipClass;
         }
 
-        if (shipClass > (int)ShipClass.MidFreighter)
+        if (shipClass > (int)ShipClassLevel.Frigate)
         {
             leanCorretion = 500;
         }
@@ -2733,7 +2733,7 @@ public class SpaceShip : Entity
 
                 if (shieldMatType < 0 && effectType == (int)EquipType.Shield)
                 {
-                    if (ieq.repReq.factionIndex == (int)FactionIndex.Venghi)
+                    if (ieq.repReq.factionIndex == (int)TFaction.Venghi)
                     {
                         shieldMatType = 1;
                         shieldObjType = ObjectType.VenghiShieldHitFX;
@@ -2859,7 +2859,7 @@ public class SpaceShip : Entity
         //Strafe Speed
         stats.strafeSpeed = 1 + (ag * EquipmentDB.GetEffect(auxList, (int)EquipType.Strafe));      //Apply modifier
         stats.strafeSpeed = ClampValue(stats.strafeSpeed, 4);
-        if (EquipmentDB.GetQuantity(auxList, (int)EquipType.Strafe) > 0 && shipClass < (int)ShipClass.LightFreighter)
+        if (EquipmentDB.GetQuantity(auxList, (int)EquipType.Strafe) > 0 && shipClass < (int)ShipClassLevel.Corvette)
             stats.canRoll = true;
 
         //Turn Speed
@@ -2937,7 +2937,7 @@ public class SpaceShip : Entity
         stats.sensorPower = 1f + EquipmentDB.GetDiminishingEffect(auxList, (int)EquipType.SensorPower, 0.2f);
 
         //Verify Spotlights
-        InstalledEquipment iEq = GetInstalledEquipment((int)EquipID.Spotlights);
+        InstalledEquipment iEq = GetInstalledEquipment((int)EquipmentID.Spotlights);
         if (iEq != null)
         {
             InstantiateSpotlight(iEq.rarity);
@@ -3013,7 +3013,7 @@ public class SpaceShip : Entity
                     shipData.weaponSpace += shipClass;
                 }
 
-                if(shipClass <= (int) ShipClass.LightFreighter && PChar.HasPerk(309))
+                if(shipClass <= (int) ShipClassLevel.Corvette && PChar.HasPerk(309))
                 {
                     shipData.weaponSpace += 1f;
                 }
@@ -3035,21 +3035,21 @@ public class SpaceShip : Entity
             if (stats.baseShield <= 0)
             {
                 stats.currShield = 0;
-                energyMmt.level[(int)EnergyConstant.BalancingShields] = -3;
+                energyMmt.level[(int)SSEnergy.Shield] = -3;
             }
 
             if (stats.baseEnergy < 1)
             {
                 stats.currShield = 0;
-                energyMmt.level[(int)EnergyConstant.BalancingShields] = -3;
-                energyMmt.level[(int)EnergyConstant.LifeSupport] = -3;
+                energyMmt.level[(int)SSEnergy.Shield] = -3;
+                energyMmt.level[(int)SSEnergy.LifeSupport] = -3;
             }
 
             if (stats.energyGenerated <= 0)
             {
                 stats.currShield = 0;
-                energyMmt.level[(int)EnergyConstant.BalancingShields] = -3;
-                energyMmt.level[(int)EnergyConstant.LifeSupport] = -3;
+                energyMmt.level[(int)SSEnergy.Shield] = -3;
+                energyMmt.level[(int)SSEnergy.LifeSupport] = -3;
             }
 
 
@@ -3057,7 +3057,7 @@ public class SpaceShip : Entity
             AdjustSounds();
             SetThrusters(0);
 
-            if(GameData.data.gameMode != (int)GameMode.Timed)
+            if(GameData.data.gameMode != (int)GameMode.Tournament)
             {
                 GenData.UnlockShip(stats.modelData.id);
 
@@ -3240,7 +3240,7 @@ public class SpaceShip : Entity
         maxLeanValue = GameDefinitions.shipClassDef[shipClass - 1].maxLeanValue;
 
         //Alert: Forcing Zero for Class 5+
-        if (shipClass > (int)ShipClass.MidFreighter && maxLeanValue > 0)
+        if (shipClass > (int)ShipClassLevel.Frigate && maxLeanValue > 0)
         {
             maxLeanValue = 0;
         }
@@ -3511,7 +3511,7 @@ public class SpaceShip : Entity
             perks = PChar.Char.perks;
 
             //Alert: Character Stat Debuff for newGames
-            if (GameData.data.gameMode == (int)GameMode.StoryMode)
+            if (GameData.data.gameMode == (int)GameMode.Story)
                 multiplier = 0.6f;
         }
 

@@ -291,7 +291,7 @@ public class TSector{
 			}
 
 			//LEVEL
-			int newLevel = Random.Range (level-5, level+1);
+			newLevel = Random.Range (level-5, level+1);
 			if (newLevel < 1) {
 				newLevel = 1;
 			}

@@ -403,7 +403,7 @@ public class AIMercenary : AIControl {
         ForgetTarget(false);
     }
 
-    public void SetTargetDocking(DockingControl targetDockingControl, DockAction targetAction) {
+    public void SetTargetDocking(DockingControl targetDockingControl, DockAction targetAction = DockAction.Dock) {
         if (targetDockingControl != null) {
             targetDocking = targetDockingControl;
             dockAction = targetAction;
@@ -769,11 +769,11 @@ public class AIMercenary : AIControl {
             playerDmgPerc = 0f;
             ss.dmgByPlayer = 0f;
             if (aiMercChar is PlayerFleetMember) {
-                string coloredGone = "<b>" + Lang.Get(23, 141, aiMercChar.CommanderName(true)) + "</b>";
+                string coloredGone = "<b>" + Lang.Get(23, 141, aiMercChar.CommanderName(-1, true)) + "</b>";
                 SideInfo.AddMsg(ColorSys.infoNeg + "<size=13>" + coloredGone + "</size></color>");
                 InfoPanelControl.inst.ShowWarning(coloredGone);
                 CrewMember mercMember = CrewDB.GetCrewMember((aiMercChar as PlayerFleetMember).crewMemberID);
-                GameManager.instance.GetComponent<LootSystem>().InstantiateDrop(LootType.CrewMember, mercMember.id, mercMember.rarity, transform.position, 1);
+                GameManager.instance.GetComponent<LootSystem>().InstantiateDrop(CargoItemType.Crew, mercMember.id, mercMember.rarity, transform.position, 1);
                 GameManager.timeToSaveGame = GameManager.timeBetweenAutoSave;
             }
             PChar.Char.mercenaries.Remove(aiMercChar);

@@ -60,7 +60,7 @@ public class CargoSystem : MonoBehaviour
 		}
 	}
 
-	public float FreeSpace( bool passengers ) //use passengers = true for passenger area
+	public float FreeSpace( bool passengers = false ) //use passengers = true for passenger area
 	{
 		return FreeSpace( passengers, -1, -1 );
 	}
@@ -242,7 +242,7 @@ public class CargoSystem : MonoBehaviour
 		return newSelectedItemSlot;
 	}
 
-	public int CheckCargoItemQuantity( int itemType, int itemID, int stationID, bool inStation )
+	public int CheckCargoItemQuantity( int itemType, int itemID, int stationID, bool inStation = false )
 	{
 		int stockQnt = 0;
 		foreach (CargoItem item in cargo)
@@ -442,7 +442,7 @@ public class CargoSystem : MonoBehaviour
 		lootSystem.InstantiateDrop( itemType, itemID, rarity, transform.position, qnt, pricePaid, force, shipLoadoutID, extraData );
 	}
 
-	public int StoreItem (int itemType, int itemID, int rarity, int qnt, float pricePaid, int stationID, int shipLoadoutID )
+	public int StoreItem (int itemType, int itemID, int rarity, int qnt, float pricePaid = 0, int stationID = -1, int shipLoadoutID = -1 )
 	{
 		return StoreItem(itemType, itemID, rarity, qnt, pricePaid, stationID, shipLoadoutID, null );
 	}
@@ -893,7 +893,7 @@ public class CargoSystem : MonoBehaviour
 		return 0;
 	}
 
-	public bool ConsumeItemVerified( int itemType, int itemID, int qnt, int stationID )
+	public bool ConsumeItemVerified( int itemType, int itemID, int qnt, int stationID = -1 )
 	{
 		refreshSectorItemCount = 0.1f;
 		int itemQnt = CheckCargoItemQuantity( itemType, itemID, stationID, (stationID>=0) );
@@ -1252,7 +1252,7 @@ public class CargoItem
 	}
 
 	public CargoItem() {}
-	public CargoItem( int itemType, int itemID, int rarity, int qnt, int stockStationID )
+	public CargoItem( int itemType, int itemID, int rarity, int qnt, int stockStationID = -1 )
 	{
 		this.itemType = itemType;
 		this.itemID = itemID;

@@ -98,7 +98,7 @@ public class Inventory : MonoBehaviour {
 		currStation = null;
 	}
 	
-	public void RefreshIfOpen (CargoItem ci, bool resetScreen, bool alsoUpdateShipInfo) {
+	public void RefreshIfOpen (CargoItem ci, bool resetScreen = false, bool alsoUpdateShipInfo = false) {
 		if (isOpen) {
 			if (resetScreen)
 				ResetScreen ();
@@ -473,7 +473,7 @@ public class Inventory : MonoBehaviour {
 		if (cs.FreeSpace (ci.itemType == 5, ci.itemType, ci.itemID) < loadGI.space * qnt) {
 			ipc.ShowWarning (Lang.Get (6, 35), 1, true); //cannot transport any more cargo
 			return;
-		} else if (ci.itemType == 4 && ShipDB.GetModel (ci.itemID).shipClass >= ss.shipClass) {
+		} else if (ci.itemType == 4 && (int)ShipDB.GetModel (ci.itemID).shipClass >= ss.shipClass) {
 			ipc.ShowWarning (Lang.Get (6, 37), 1, true); //cannot handle this weight
 			return;
 		}
@@ -692,14 +692,14 @@ public class Inventory : MonoBehaviour {
 						if (updateShipInfo)
 							shipInfo.LoadData (false);
 
-						if (eq.effects [0].type == (int)StatID.EnergyMax && ss.energyMmt.level [2] <= -3)
+						if (eq.effects [0].type == (int)EquipType.Charger && ss.energyMmt.level [2] <= -3)
 							ss.energyMmt.level [2] = 0;
-						if (eq.effects [0].type == (int)StatID.EnergyRegen && ss.energyMmt.level [1] <= -3)
+						if (eq.effects [0].type == (int)EquipType.EnergyGenerator && ss.energyMmt.level [1] <= -3)
 							ss.energyMmt.level [1] = 0;
 						puc.UpdateEnergyPanel ();
 						pc.CalculateShip (true);
 						ss.VerifyShipCargoAndEquipment ();
-						if (currStation != null && eq.effects [0].type == (int)StatID.RadarRange)
+						if (currStation != null && eq.effects [0].type == (int)EquipType.TradeCodex)
 							PChar.Char.codex.AddMarketPrices (currStation);
 						SoundSys.PlaySound (11);
 					}
@@ -1382,7 +1382,7 @@ public class Inventory : MonoBehaviour {
 			itemLevel = eq.itemLevel + rarity - 1;
 			blueprintLevel = eq.itemLevel;
 			techLevel = eq.TechLevel (rarity);
-			if (eq.effects [0].type == (int)StatID.TechLevel)
+			if (eq.effects [0].type == (int)EquipType.TechLevel)
 				techBonus = (int)eq.effects [0].value;
 			int space = 1 + (int)eq.space;
 			cs.StoreItem (3, 1, 1, space, 0, -1, -1);
@@ -1587,7 +1587,7 @@ public class Inventory : MonoBehaviour {
 		btnStashMaterials.SetActive (inStation);
 	}
 
-	public void Open (int mode, bool updateShipInfo) {
+	public void Open (int mode, bool updateShipInfo = true) {
 		if (mode == 1) {
 			currStation = null;
 			PChar.ShowTutorial (3);
@@ -1606,7 +1606,7 @@ public class Inventory : MonoBehaviour {
 		SideInfo.SetDiscreet ();
 	}
 	
-	public void Close (bool blockRelease) {
+	public void Close (bool blockRelease = true) {
 		DeactivateTooltip ();
 		invGO.SetActive (false);
 		confirmPanel.SetActive (false);

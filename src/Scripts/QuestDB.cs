@@ -73,7 +73,7 @@ static void Validate() {
 }
 
 
-public static void StartQuest( int questID, int status, bool calledByPlayer ) {
+public static void StartQuest( int questID, int status = 0, bool calledByPlayer = false ) {
 	Validate ();
 	questControl.OpenQuestDialog( GetQuestRef(questID), status, calledByPlayer ); 
 }
@@ -123,7 +123,7 @@ public static void TriggerByReputation( int factionIndex, int rank ) {
 }
 
 
-public static string Name( Quest quest, bool includeRank ) {
+public static string Name( Quest quest, bool includeRank = false ) {
 	string questTitle = Lang.Get ( GetMainTextCode( quest ), quest.textIndex ).Split('\n')[0];
 	
 	if ( includeRank ) {

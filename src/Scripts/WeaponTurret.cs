@@ -45,6 +45,7 @@ public class WeaponTurret : MonoBehaviour
     [Tooltip("1 == Player ship, 2 == AI ship")]
     [HideInInspector]
     public int turretMode = 1;
+    public static class TurretMode { public const int PointDefence = 2; }   // AI turrets aim and fire by themselves
     public string spriteName = "";
     public float degreesLimit = 10f;
     public float turnSpeed = 20f;

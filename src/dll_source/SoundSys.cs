@@ -4,6 +4,12 @@ using UnityEngine.UI;
 
 public static class SoundSys
 {
+    // sound ids for PlaySound (SetAudioClip's cases)
+    public static class Sound
+    {
+        public const int NewSkill = 5, Click = 7, Morph = 13, EnemySpecialAbility1 = 22;
+    }
+
     public static float SFXvolume { get; private set; }
 
     private static void Validate()
@@ -136,7 +142,7 @@ public static class SoundSys
         }
     }
 
-    public static void PlaySound(int id, bool keepPlaying)
+    public static void PlaySound(int id, bool keepPlaying = false, bool playerOnly = false)
     {
         global::SoundSys.Validate();
         global::SoundSys.SetAudioClip(id);

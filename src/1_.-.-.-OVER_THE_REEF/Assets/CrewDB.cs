@@ -658,7 +658,7 @@ public class AssignedCrewMember
     {
     }
 
-    public AssignedCrewMember (int crewMemberID, CrewPosition position, int slot, int control)
+    public AssignedCrewMember (int crewMemberID, CrewPosition position, int slot, int control = 0)
     {
         this.crewMemberID = crewMemberID;
         this.position = position;
@@ -1010,7 +1010,7 @@ public class CrewDB
     /// Creates a new crew member based on the given level and rarity.
     /// May return an unused special crew member instead.
     /// </summary>
-    public static CrewMember CreateCrewMember (int level, int minRarity, int maxRarity, int factionIndex, bool allowSpecial)
+    public static CrewMember CreateCrewMember (int level, int minRarity, int maxRarity, int factionIndex = -1, bool allowSpecial = false)
 	{
         return CreateCrewMember(level, minRarity, maxRarity, factionIndex, allowSpecial, Rand);
     }

@@ -784,7 +784,7 @@ public class Station
 						bp = Blueprint.GetRandomBlueprint(4, this.level, DropLevel.Normal, difficulty, 20, genRand);
 						ShipModelData model = ShipDB.GetModel(bp.itemID);
 						randomRarity = model.rarity;
-						if (model.manufacturer != ManufacturerType.Generic)
+						if (model.manufacturer != TFaction.Independent)
 						{
 							randomRarity += 2;
 						}
@@ -821,7 +821,7 @@ public class Station
 		for (int i = 0; i < quests.Count; i++)
 		{
 			quest = quests[i].quest;
-			if (quest.type == QuestType.Main || quest.refCode >= 1600)
+			if (quest.type == QuestType.StoryQuest || quest.refCode >= 1600)
 			{
 				quests.RemoveAt(i);
 				i--;
@@ -838,7 +838,7 @@ public class Station
 		{
 			for (int j = (i+1); j < quests.Count; j++)
 			{
-				if (quests[j].quest.type == QuestType.SpecialQuest || quests[j].quest.type == QuestType.Main)
+				if (quests[j].quest.type == QuestType.SpecialQuest || quests[j].quest.type == QuestType.StoryQuest)
 				{
 					temp = quests[i];
 					quests[i] = quests[j];

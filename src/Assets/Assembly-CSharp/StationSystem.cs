@@ -29,7 +29,7 @@ public class StationSystem {
 		return name;
 	}
 
-	public static Station GetStation(int id, bool allowDestroyed)
+	public static Station GetStation(int id, bool allowDestroyed = false)
 	{
 		for (int i = 0; i < stationList.Count; i++)
 		{

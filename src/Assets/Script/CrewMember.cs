@@ -281,7 +281,7 @@ public class CrewMember{
 		
 		if (result) {
 			
-			SoundSys.PlaySound((int)SoundEvents.NewSkill, true);
+			SoundSys.PlaySound(SoundSys.Sound.NewSkill, true);
 		}
 		
 		return result; //true->skillUp
@@ -416,7 +416,7 @@ public class CrewMember{
 	}
 		
 	//new GetSkillLevel-> takes predefined randomness and generates an int (in 3 digits)
-	public int GetSkillLevel(CrewPosition position, SpaceShip ss){
+	public int GetSkillLevel(CrewPosition position, SpaceShip ss = null){
 
 	  float extra= 0;
 	  if (ss!=null && ss.crew.isPlayer) {
@@ -441,7 +441,7 @@ public class CrewMember{
 	}
 
 	
-	public string GetNameModified(int fontSize, bool fullNameAndNickname){
+	public string GetNameModified(int fontSize = -1, bool fullNameAndNickname = false){
 		return GetNameModified(fontSize, fullNameAndNickname, true);
 	}
 	
@@ -509,7 +509,7 @@ public class CrewMember{
 
 	
 	
-	public string GetString(CrewPosition currPosition, SpaceShip ss, bool shortMode, CrewPosition onlyShowPosition){
+	public string GetString(CrewPosition currPosition, SpaceShip ss, bool shortMode = false, CrewPosition onlyShowPosition = CrewPosition.None){
 		bool showHiddenStuff= PChar.HasPerk(314);
 		string result= "<b>"+ GetNameModified(14, !shortMode) + "</b>";
 		if (shortMode) {

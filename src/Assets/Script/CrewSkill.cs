@@ -187,7 +187,7 @@ public class CrewSkill{
 	  strBonus+=" "+"("+ Lang.Get(23, 71, existingBonus.level) +")"; //level number
      
       SideInfo.AddMsg(Lang.Get(23, 70, owner.GetNameModified(14, false), strBonus) );
-      SoundSys.PlaySound((int)SoundEvents.NewSkill, true);
+      SoundSys.PlaySound(SoundSys.Sound.NewSkill, true);
 	}
      
      

@@ -70,15 +70,15 @@ public class Drone : Entity
 
     public bool isMiningDrone
     {
-        get { return droneType == (int)DroneType.attack && (droneVar == (int)DroneTypeAttack.mineIron || droneVar == (int)DroneTypeAttack.mineCopper); }
+        get { return droneType == (int)DroneType.Attack && (droneVar == (int)DroneTypeAttack.mineIron || droneVar == (int)DroneTypeAttack.mineCopper); }
     }
     public bool isRepairDrone
     {
-        get { return droneType == (int)DroneType.repair; }
+        get { return droneType == (int)DroneType.Repair; }
     }
     public bool isAttackDrone
     {
-        get { return droneType == (int)DroneType.attack; }
+        get { return droneType == (int)DroneType.Attack; }
     }
 
     void Awake()
@@ -148,7 +148,7 @@ public class Drone : Entity
 
         int droneVar = (int)equipment.effects[0].value;
         int type = equipment.effects[0].type;
-        type = type == (int)ItemEffectType.droneMarkMod ? 1 : 2; // if mark effect then 1 (type 1) else 2 (type 2)
+        type = type == (int)EquipType.AttackDrone ? 1 : 2; // if mark effect then 1 (type 1) else 2 (type 2)
         TWeapon weaponRef = GetDroneWeapon(type, droneVar);
 
         float dmgMod = 1f;
@@ -228,7 +228,7 @@ public class Drone : Entity
         return str;
     }
 
-    public bool Launch(Transform newTarget, bool allowFailSound)
+    public bool Launch(Transform newTarget, bool allowFailSound = true)
     {
         if (inHangar)
         {
@@ -564,7 +564,7 @@ public class Drone : Entity
     {
         TWeapon weaponRef = new TWeapon();
 
-        if (droneType == (int)DroneType.repair)
+        if (droneType == (int)DroneType.Repair)
         {
             if (droneVar == (int)DroneTypeRepair.repair)
                 weaponRef = GameData.data.weaponList[(int)Weapons.wrepair1];
@@ -572,7 +572,7 @@ public class Drone : Entity
                 weaponRef = GameData.data.weaponList[(int)Weapons.wecmdrone];
         }
 
-        if (droneType == (int)DroneType.attack)
+        if (droneType == (int)DroneType.Attack)
         {
             if (droneVar == (int)DroneTypeAttack.attack)
                 weaponRef = GameData.data.weaponList[(int)Weapons.wdrone1];

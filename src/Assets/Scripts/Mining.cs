@@ -272,7 +272,7 @@ public class Mining
 
     public static int GetMetalItemID(int asteroidType, int index)
     {
-        int itemID = ItemType.CopperBar;
+        int itemID = 1;
 
         if (asteroidType == TAsteroid.typeRegular)
         {

@@ -154,7 +154,7 @@ public class PlayerUIControl : MonoBehaviour
 
         if (!showedEnergyTutorial && PChar.Char.level > 3 && balance < 2)
         {
-            PChar.ShowTutorial((int)TutorialEntryID.UI_EnergyControls);
+            PChar.ShowTutorial(Tutorial.energyControls);
             showedEnergyTutorial = true;
         }
 
@@ -413,7 +413,7 @@ public class PlayerUIControl : MonoBehaviour
     public void VerifyTutorial()
     {
         if (!tutControl.panelStatus)
-            PChar.ShowTutorial((int)TutorialEntryID.UI_GalaxyMapQuestLog);
+            PChar.ShowTutorial(Tutorial.galaxyMapQuestLog);
     }
 
     public void MouseEnter()

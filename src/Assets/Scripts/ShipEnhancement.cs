@@ -266,7 +266,7 @@ public class ShipEnhancement : MonoBehaviour
             bool hasEverything = true;
             foreach (CraftMaterial mat in mats)
             {
-                if (cs.CheckCargoItemQuantity(ItemType.CraftMaterial, mat.itemID, station != null ? station.id : -1, inStation) < mat.quantity)
+                if (cs.CheckCargoItemQuantity(CargoItemType.Item, mat.itemID, station != null ? station.id : -1, inStation) < mat.quantity)
                     hasEverything = false;
             }
 
@@ -278,7 +278,7 @@ public class ShipEnhancement : MonoBehaviour
 
             // Consume from player inventory
             foreach (CraftMaterial mat in mats)
-                cs.ConsumeItem(ItemType.CraftMaterial, mat.itemID, mat.quantity, station != null ? station.id : -1);
+                cs.ConsumeItem(CargoItemType.Item, mat.itemID, mat.quantity, station != null ? station.id : -1);
         }
         else // Craft using gear chips
         {

@@ -87,7 +87,7 @@ public class ShipModelData
     public int fleetSpaceOcupied => GameManager.predefinitions.shipClassDefinitions[(int)shipClass - 1].fleetSpaceUsed;
 
     // Allow for equipment modifications only?
-    public bool IsNonCombatRole => shipRole >= ShipRole.Colonist;
+    public bool IsNonCombatRole => shipRole >= ShipRole.Mining;
 
     public CrewSeat[] CrewSpace()
     {
@@ -190,7 +190,7 @@ public class ShipModelData
     }
 
     // Returns model name with colors (for views that displays only Model Data)
-    public string GetModelNameModified(int mode)
+    public string GetModelNameModified(int mode = 0)
     {
         string color = "<size=14>";
         switch (rarity)

@@ -7,6 +7,8 @@ using Rewired;
 public static class Tutorial
 {
     public const int tutorialSize = 100;
+    // tutorial ids for PChar.ShowTutorial
+    public const int combat = 1, energyControls = 12, targetDrone = 13, autoSave = 26, galaxyMapQuestLog = 27;
 
     static string[] text;
     static string[] tittle;

@@ -141,7 +141,7 @@ public class WeaponPlaceSlot : MonoBehaviour
         {
             wt.alternateFire = !wt.alternateFire;
             shipInfo.ChangeAlternateExtraFireOnSlot(weaponPlaceSlotIndex);
-            SoundSys.PlaySound(SoundId.sfx_morph2, false);
+            SoundSys.PlaySound(SoundSys.Sound.Morph, false);
         }
     }
     public void SlotClick()

@@ -154,7 +154,7 @@ public class HPBarControl : MonoBehaviour {
         img.gameObject.SetActive(true);
     }
 
-    public void UpdateBar (float hpValue , float spValue) {
+    public void UpdateBar (float hpValue , float spValue = 0) {
 
         if (HPBar == null) {
             Setup();
@@ -264,7 +264,7 @@ public class HPBarControl : MonoBehaviour {
         buffer.count = 1.6f;
     }
 
-    public void ShowFloatingText(string info, int colorType, float displayTime) {
+    public void ShowFloatingText(string info, int colorType, float displayTime = 0) {
         ShowFloatingText(info, colorType, displayTime, false);
     }
 

@@ -20,7 +20,7 @@ public class HelpControl : MonoBehaviour {
         }
     }
 
-    public void Close(bool affectMenuPanel) {
+    public void Close(bool affectMenuPanel = true) {
         gameObject.SetActive(false);
         if (affectMenuPanel) {
             menuPanel.SetActive(true);

@@ -146,7 +146,7 @@ public class InputDialog : MonoBehaviour {
         }
     }
 
-    public void Open(int newMode, int newVar1) {
+    public void Open(int newMode, int newVar1 = 0) {
         active = true;
         mode = newMode;
         var1 = newVar1;

@@ -253,12 +253,12 @@ public class AIControl : MonoBehaviour
         {
             shipModelData = ShipDB.GetModel(Char.shipData.shipModelID);
             Char.shipData.shipModelID = shipModelData.id;
-            if ((int)shipModelData.shipClass >= (int)ShipClassLevel.Destroyer) { Char.ignoreAsteroidObstacles = true; }
+            if ((int)shipModelData.shipClass >= (int)ShipClassLevel.Cruiser) { Char.ignoreAsteroidObstacles = true; }
         }
         ss.shipData.shipModelID = shipModelData.id;
         ShipClassLevel shipClass = shipModelData.shipClass;
         int minDamage = 1, maxDamage = 2;
-        if (!isPlayerFleet && (int)shipModelData.shipClass > (int)ShipClassLevel.Destroyer && Char.shipData.weapons.Count == 0)
+        if (!isPlayerFleet && (int)shipModelData.shipClass > (int)ShipClassLevel.Cruiser && Char.shipData.weapons.Count == 0)
         {
             Faction faction = FactionDB.GetFaction(Char.factionIndex);
             if(shipModelData.shipClass == ShipClassLevel.Dreadnought && faction.dreadnoughtBuilds.Length > 0)
@@ -451,20 +451,20 @@ public class AIControl : MonoBehaviour
                 }
                 equipPoints -= 3;
             }
-            if ((int)shipClass >= (int)ShipClassLevel.Corvette && (int)shipClass < (int)ShipClassLevel.Destroyer)
+            if ((int)shipClass >= (int)ShipClassLevel.Corvette && (int)shipClass < (int)ShipClassLevel.Cruiser)
             {
                 InstallEquipment((int)EquipmentID.MinorOptimizer, 1 + Char.rank, 1, ss.shipData.equipments, KeyCode.None); // Minor Optimizer
                 InstallEquipment((int)EquipmentID.AdvancedPrimaryGeneratorEnhanced, Char.rank); // Advanced Weapon Generator
                 equipPoints -= 10f;
             }
-            if ((int)shipClass >= (int)ShipClassLevel.Destroyer)
+            if ((int)shipClass >= (int)ShipClassLevel.Cruiser)
             {
                 InstallEquipment((int)EquipmentID.MajorOptimizer, 1 + Char.rank, 1, ss.shipData.equipments, KeyCode.None); // Major Optimizer
                 InstallEquipment((int)EquipmentID.AdvancedPrimaryGeneratorEnhanced, Char.rank); // Advanced Weapon Generator
                 InstallEquipment((int)EquipmentID.AdvancedPrimaryGeneratorEnhanced, Char.rank); // Advanced Weapon Generator                     
                 equipPoints -= 14f;
             }
-            Equipment impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.ImpulseEngine, shipClass, Char);
+            Equipment impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.Impulse, shipClass, Char);
             if (impulseEngine == null) { Debug.Log("ERROR: No Impulse drive for shipClass " + shipClass); }
             InstallEquipment(impulseEngine.id, Char.rank + rchance);
             equipPoints -= impulseEngine.space;
@@ -477,7 +477,7 @@ public class AIControl : MonoBehaviour
             }
             if (Char.level > 5) // Installs reactors
             {
-                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.Shield, shipClass, Char);
+                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.Shield, shipClass, Char);
                 InstallEquipment(impulseEngine.id, Char.rank + rchance + 1);
                 equipPoints -= impulseEngine.space;
                 if (shipClass == ShipClassLevel.Frigate || shipClass == ShipClassLevel.Dreadnought) // Give a second reactor to Frigates and Dreadnoughts
@@ -486,7 +486,7 @@ public class AIControl : MonoBehaviour
                     equipPoints -= impulseEngine.space;
                 }
             }
-            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.Armor, shipClass, Char);
+            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.Armor, shipClass, Char);
             InstallEquipment(impulseEngine.id, Char.rank);
             equipPoints -= impulseEngine.space;
             InstallEquipment((int)EquipmentID.CargoBayUpgrade, 0);
@@ -525,11 +525,11 @@ public class AIControl : MonoBehaviour
             }
             if (Char.rank > 0) // DC only in good ships
             {
-                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.DamageControl, shipClass, Char);
+                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.DamageControl, shipClass, Char);
                 InstallEquipment(impulseEngine.id, GetOverpoint());
             }
             // Misc Installing
-            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.MiscEquip, shipClass, Char); // Find Misc Equip
+            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.MiscEquip, shipClass, Char); // Find Misc Equip
             while (equipPoints >= 1) // Install Misc Equip
             {
                 int eqChance = Random.Range(1, 15);
@@ -537,7 +537,7 @@ public class AIControl : MonoBehaviour
                 switch (eqChance)
                 {
                     case 1:
-                        impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.Armor, shipClass, Char);
+                        impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.Armor, shipClass, Char);
                         break;
                     case 2: // Shields
                     case 3:
@@ -546,7 +546,7 @@ public class AIControl : MonoBehaviour
                         {
                             if (equipPoints >= 2 && Char.level >= 4)
                             {
-                                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.MissileDefence, shipClass, Char);
+                                impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.MissileDefence, shipClass, Char);
                                 hasMissiles = true;
                             }
                         }
@@ -559,7 +559,7 @@ public class AIControl : MonoBehaviour
                     case 6:
                         if (hasMissiles)
                         {
-                            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.MissileTractor, shipClass, Char);
+                            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.MissileTractor, shipClass, Char);
                         }
                         else if (Char.level >= 15)
                         {
@@ -573,7 +573,7 @@ public class AIControl : MonoBehaviour
                     case 7: // Missile Scrambler
                         if (hasMissiles && equipPoints >= 4 && Char.level >= 15)
                         {
-                            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipmentType.MissileScrambler, shipClass, Char);
+                            impulseEngine = EquipmentDB.GetEquipmentByType((int)EquipType.MissileScrambler, shipClass, Char);
                         }
                         break;
                     case 8:
@@ -623,7 +623,7 @@ public class AIControl : MonoBehaviour
                 }
             }
             float energyRegenPoints = (int)shipClass * 6 + Char.level * 2;
-            float energyFromReactors = EquipmentDB.GetEffect(ss.shipData.equipments, (int)ModifierID.EnergyRegen);
+            float energyFromReactors = EquipmentDB.GetEffect(ss.shipData.equipments, (int)EquipType.EnergyGenerator);
             while (energyFromReactors < (energyCost + energyRegenPoints))
             {
                 if ((int)shipClass <= (int)ShipClassLevel.Corvette)
@@ -634,7 +634,7 @@ public class AIControl : MonoBehaviour
                 {
                     InstallEquipment((int)EquipmentID.MinorOptimizer, 1, 1, ss.shipData.equipments, KeyCode.None);
                 }
-                energyFromReactors = EquipmentDB.GetEffect(ss.shipData.equipments, (int)ModifierID.EnergyRegen);
+                energyFromReactors = EquipmentDB.GetEffect(ss.shipData.equipments, (int)EquipType.EnergyGenerator);
             }
         }
         // Loot        
@@ -680,7 +680,7 @@ public class AIControl : MonoBehaviour
         }
         if (isBoss)
         {
-            ls = new LootStruct() { itemType = ItemType.Ammo, itemID = 24, lootWeight = 100 };
+            ls = new LootStruct() { itemType = (int)ItemType.Ammunition, itemID = 24, lootWeight = 100 };
             ss.loots.Add(ls);
         }
         if (Char.credits > 0) { ss.loots[0].lootWeight = (int)(Char.credits / 4); } else { Char.credits = ss.loots[0].lootWeight * 4; }
@@ -962,23 +962,23 @@ public class AIControl : MonoBehaviour
             if (pc != null)
             {
                 float dist = Vector3.Distance(pc.transform.position, tf.position);
-                if (Char.AIType != (int)NPCType.Boss && pc.GetSpaceShip.stats.scannerPower * 1f < dist) { ShowHideMinimapIcon(false); }
+                if (Char.AIType != (int)AIType.Boss && pc.GetSpaceShip.stats.scannerPower * 1f < dist) { ShowHideMinimapIcon(false); }
                 else { ShowHideMinimapIcon(true); }
             }
             if (ss.repairDrones.Count > 0 && repairDronesAE.Count > 0)
             {
                 if ((!repairingTarget && ss.currHP < ss.baseHP) || (repairingTarget && targetEntity != null && targetEntity.currHP < targetEntity.baseHP))
                 {
-                    if (!ss.GetDroneStatus(DroneType.Healing, repairDronesAE[0]))
+                    if (!ss.GetDroneStatus(DroneType.Repair, repairDronesAE[0]))
                     {
-                        for (int i = 0; i < repairDronesAE.Count; i++) { ss.DeployRecallDrones((int)DroneType.Healing, !repairingTarget, repairDronesAE[i]); }
+                        for (int i = 0; i < repairDronesAE.Count; i++) { ss.DeployRecallDrones((int)DroneType.Repair, !repairingTarget, repairDronesAE[i]); }
                     }
                 }
                 else if (!repairingTarget || (targetEntity != null && targetEntity.currHP >= targetEntity.baseHP))
                 {
-                    if (ss.GetDroneStatus(DroneType.Healing, repairDronesAE[0]))
+                    if (ss.GetDroneStatus(DroneType.Repair, repairDronesAE[0]))
                     {
-                        for (int i = 0; i < repairDronesAE.Count; i++) { ss.DeployRecallDrones((int)DroneType.Healing, false, repairDronesAE[i]); }
+                        for (int i = 0; i < repairDronesAE.Count; i++) { ss.DeployRecallDrones((int)DroneType.Repair, false, repairDronesAE[i]); }
                     }
                 }
             }
@@ -1540,7 +1540,7 @@ public class AIControl : MonoBehaviour
         if (Player != null)
         {
             float PlDist = Vector3.Distance(tf.position, Player.transform.position);
-            if (Char.AIType == (int)NPCType.Neutral)
+            if (Char.AIType == (int)AIType.Neutral)
             {
                 if (PlDist > 1500) { WarpDisappear(false); return; }
                 if (GameData.data.GetCurrentSector().PosChange(tf.position, 400) != Vector2.zero)
@@ -1579,7 +1579,7 @@ public class AIControl : MonoBehaviour
         repairingTarget = true;
     }
 
-    public virtual void SetNewTarget(Transform newTarget, bool startedFight)
+    public virtual void SetNewTarget(Transform newTarget, bool startedFight = false)
     {
         if (newTarget == null || newTarget == tf) { return; }
         if (newTarget == target) { return; }
@@ -1633,7 +1633,7 @@ public class AIControl : MonoBehaviour
             ss.ffSys.FlagHostileToPlayer(true);
             aiStartedFight = startedFight;
             ss.AdjustMinimapIcon(1);
-            if (Char.level >= PChar.Char.level || Char.AIType == (int)NPCType.Boss) { Music.PlayBattleMusic(); }
+            if (Char.level >= PChar.Char.level || Char.AIType == (int)AIType.Boss) { Music.PlayBattleMusic(); }
         }
     }
 
@@ -1711,10 +1711,10 @@ public class AIControl : MonoBehaviour
                 if (itemPrice > -1 && CheckCredits() >= itemPrice)
                 {
                     int boughtQnt = goodQnt - cs.ammoBuffers[i].qnt;
-                    if (boughtQnt * wItem.weight > cs.FreeSpace(false, ItemType.Ammo, id))
+                    if (boughtQnt * wItem.weight > cs.FreeSpace(false, (int)ItemType.Ammunition, id))
                     {
                         soldAmmo = true;
-                        boughtQnt = (int)(cs.FreeSpace(false, ItemType.Ammo, id) / wItem.weight);
+                        boughtQnt = (int)(cs.FreeSpace(false, (int)ItemType.Ammunition, id) / wItem.weight);
                     }
                     if (boughtQnt > 0)
                     {
@@ -1740,10 +1740,10 @@ public class AIControl : MonoBehaviour
                 if (itemPrice > -1 && CheckCredits() >= itemPrice)
                 {
                     int boughtQnt = goodQnt - currQnt;
-                    if (boughtQnt * wItem.weight > cs.FreeSpace(false, ItemType.Ammo, 23))
+                    if (boughtQnt * wItem.weight > cs.FreeSpace(false, (int)ItemType.Ammunition, 23))
                     {
                         soldAmmo = true;
-                        boughtQnt = (int)(cs.FreeSpace(false, ItemType.Ammo, 23) / wItem.weight);
+                        boughtQnt = (int)(cs.FreeSpace(false, (int)ItemType.Ammunition, 23) / wItem.weight);
                     }
                     if (boughtQnt > 0)
                     {
@@ -1845,7 +1845,7 @@ public class AIControl : MonoBehaviour
                 {
                     SetNewTarget(potentialTarget, true);
                     if (PChar.Char.level < 20) { gameManager.ExtendSpawnEnemyTime(); }
-                    PChar.ShowTutorial((int)TutorialElement.CombatTutorial);
+                    PChar.ShowTutorial(Tutorial.combat);
                     break;
                 }
             }
@@ -2016,7 +2016,7 @@ public class AIControl : MonoBehaviour
                 if (shakeBase < 0.8f) { shakeBase = 0.8f; }
                 pc.ScreenShakeBig(0.2f + shakeBase * ((120 - PlDist) / 100), false);
             }
-            if (Char.AIType >= (int)NPCType.MainCampaignScripted)
+            if (Char.AIType >= (int)AIType.MainCampaignScripted)
             {
                 Char.alive = false;
                 if (PChar.Char.AddKillCountToDefeatNPCGroupQuest(Char))
@@ -2038,7 +2038,7 @@ public class AIControl : MonoBehaviour
             {
                 SpaceShip plShip = pc.GetSpaceShip;
                 ShipClassLevel plShipClass = plShip.stats.modelData.shipClass;
-                if (Char.AIType == (int)NPCType.Boss)
+                if (Char.AIType == (int)AIType.Boss)
                 {
                     if (PChar.Char.level < 10) { PerkDB.AcquirePerk((int)PerkID.TheBull); }
                     if (Char.level > PChar.Char.level) { GameData.data.AddDeed("DefeatedHigherLevelBoss"); }

@@ -27,7 +27,7 @@ public class SectorItemsControl : MonoBehaviour {
 			stockedItems="";
 			for(int j=0;j<cs.cargo.Count;j++){
 				if(cs.cargo[j].stockStationID == sector.stationIDs[i]){
-					tempItem = new GenericCargoItem(cs.cargo[j].itemType, cs.cargo[j].itemID, cs.cargo[j].rarity, shipModelData:smd, extraData:cs.cargo[j].extraData);
+					tempItem = new GenericCargoItem(cs.cargo[j].itemType, cs.cargo[j].itemID, cs.cargo[j].rarity, currModel:smd, extraData:cs.cargo[j].extraData);
 					stockedItems+=tempItem.nameWithQnt( cs.cargo[j].qnt ) + "\n";
 				}
 			}

@@ -283,7 +283,7 @@ public class QuestControl : MonoBehaviour {
         timeToCompleteText.text = Lang.Get(5, 409, color + timeStr + "</color>");
     }
 
-    public bool OpenQuestDialog(Quest newQuest, int status, bool calledByPlayer) {
+    public bool OpenQuestDialog(Quest newQuest, int status = 0, bool calledByPlayer = false) {
         return OpenQuestDialog(newQuest, status, calledByPlayer, -1);
     }
 
@@ -936,7 +936,7 @@ public class QuestControl : MonoBehaviour {
         UpdateMinimapIcons();
     }
 
-    public void Close(bool verifyQuests) { //called when MainPanel closes
+    public void Close(bool verifyQuests = true) { //called when MainPanel closes
         SoundSys.PlaySound(14, false);
         mainPanel.SetActive(false);
         listPanel.SetActive(false);
@@ -987,7 +987,7 @@ public class QuestControl : MonoBehaviour {
                 }
                 if (prev) {
 
-                    if (qObj.type == QuestObjectiveType.GoToLocation) {
+                    if (qObj.type == QuestObjectiveType.GoToCoordenates) {
                         if (GameData.data.currentSectorIndex == qObj.par1) {
                             minimapPos = new Vector3((float)qObj.par3, 0, (float)qObj.par4);
                             minimap = true;
@@ -1214,7 +1214,7 @@ public class QuestControl : MonoBehaviour {
         for (int q = 0; q < activeQuests.Count; q++) {
             for (int i = 0; i < activeQuests[q].objectives.Length; i++) {
                 QuestObjective qObj = activeQuests[q].objectives[i];
-                if (qObj.type == QuestObjectiveType.GoToLocation || qObj.type == QuestObjectiveType.GoToSector) {
+                if (qObj.type == QuestObjectiveType.GoToCoordenates || qObj.type == QuestObjectiveType.GoToSector) {
                     if (QuestDB.IsQuestCompleted(activeQuests[q], playerTrans) && quest.status < 2) {
                         if (!OpenQuestDialog(activeQuests[q], 2, false)) {
                             Quest qr = activeQuests[q];

@@ -147,21 +147,21 @@ public class PlayerControl : MonoBehaviour
 		mainWeaponSpeed = speed;
 	}
 
-    public void BlockControls(bool allowSteering)
+    public void BlockControls(bool allowSteering = false)
     {
 		if( rb == null )
 		{
 			return;
 		}
         blockControls = true;
-        rb.velocity = Vector3.ClampMagnitude( rb.velocity, ss.stats.maxSpeed * ss.energyMmt.valueMod( 2f ) );
+        rb.velocity = Vector3.ClampMagnitude( rb.velocity, ss.stats.maxSpeed * ss.energyMmt.valueMod( 2 ) );
         ss.SetThrusters( 0 );
         SetCursor( 0 );
 		aimControl.Set( false );
 		allowSteeringWhenControlsBlocked = allowSteering && !MenuControl.IsAnyPanelOpen();
     }
 
-    public void ReleaseControls(bool releaseTime)
+    public void ReleaseControls(bool releaseTime = true)
     {
 		if( MenuControl.IsAnyPanelOpen() )
 		{
@@ -1251,7 +1251,7 @@ public class PlayerControl : MonoBehaviour
         cameraControl.Shake( intensity, shield );
     }
 
-    public void ScreenShakeBig( float intensity, bool isContinuous )
+    public void ScreenShakeBig( float intensity, bool isContinuous = false )
     {
 	    if( intensity < 0.1f && !isContinuous ) intensity = 0.1f;
 	    cameraControl.ShakeBig( intensity );
@@ -1272,7 +1272,7 @@ public class PlayerControl : MonoBehaviour
         FleetControl.instance.Close( true );
     }
 
-    public void CalculateShip( bool changeWeapon )
+    public void CalculateShip( bool changeWeapon = false )
     {
 	    // Update player ship data for save
 	    if( dockingUI.playerDocked ) ss.ForceRecallDrones();

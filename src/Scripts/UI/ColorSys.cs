@@ -182,7 +182,7 @@ public class TColor
     [Tooltip("0.2 to 1")]
     public float sunSize = 1f;
 
-    public void NewColor(float minBrightness, float maxBrightness, bool minBrightForAll)
+    public void NewColor(float minBrightness, float maxBrightness, bool minBrightForAll = false)
     {
         bool flag = false;
         while (!flag)

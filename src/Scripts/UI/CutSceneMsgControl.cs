@@ -9,11 +9,11 @@ public class CutSceneMsgControl : MonoBehaviour
     {
         if (this.msgLoneWolf != null)
         {
-            this.msgLoneWolf.SetActive(PChar.HasPerk(PlayerPerks.Code.toughLoneWolf));
+            this.msgLoneWolf.SetActive(PChar.HasPerk(PerkID.toughLoneWolf));
         }
         if (this.msgScoundrel != null)
         {
-            this.msgScoundrel.SetActive(PChar.HasPerk(PlayerPerks.Code.cleverScoundrel));
+            this.msgScoundrel.SetActive(PChar.HasPerk(PerkID.cleverScoundrel));
         }
     }
 }

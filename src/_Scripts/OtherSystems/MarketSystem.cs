@@ -51,7 +51,7 @@ public class MarketSystem
 					if (tWeapon.itemLevel <= 5 || rand.Next(1, 11) <= 4)
 					{
 						MarketItem marketItem = new MarketItem(1, i, 1, rand.Next(3, 12), null);
-						if (tWeapon.repReq.factionIndex > 0 || tWeapon.dropLevel >= DropLevel.Low)
+						if (tWeapon.repReq.factionIndex > 0 || tWeapon.dropLevel >= DropLevel.Elite)
 						{
 							marketItem.stock = 1;
 						}
@@ -85,7 +85,7 @@ public class MarketSystem
 			{
 				if (rand.Next(1, 101) <= equipment.sellChance && (equipment.itemLevel <= 5 || rand.Next(1, 11) <= 7))
 				{
-					MarketItem marketItem = new MarketItem(2, equipment.id, 1, rand.Next(5, 16), null);if (equipment.repReq.factionIndex > 0 || equipment.dropLevel >= DropLevel.Low)
+					MarketItem marketItem = new MarketItem(2, equipment.id, 1, rand.Next(5, 16), null);if (equipment.repReq.factionIndex > 0 || equipment.dropLevel >= DropLevel.Elite)
 					{
 						marketItem.stock = 1;
 					}
@@ -127,25 +127,25 @@ public class MarketSystem
 			item = ItemDB.GetItem(num);
 		}
 		bool flag2 = false;
-		ShipModelData[] entireList = ShipDB.GetEntireList();
+		ShipModelData[] entireList = ShipDB.GetEntireList().ToArray();
 		foreach (ShipModelData shipModelData in entireList)
 		{
 			flag2 = false;
 			int num2 = (shipModelData.rarity - 1) * 6;
 			if (factionIndex == 0)
 			{
-				if (shipModelData.manufacturer == FactionID.Unassigned && rand.Next(1, 101) <= 25 - num2)
+				if (shipModelData.manufacturer == TFaction.Independent && rand.Next(1, 101) <= 25 - num2)
 				{
 					flag2 = true;
 				}
 			}
 			else
 			{
-				if (shipModelData.manufacturer == (FactionID)factionIndex)
+				if (shipModelData.manufacturer == (TFaction)factionIndex)
 				{
 					flag2 = true;
 				}
-				if (shipModelData.manufacturer == FactionID.Unassigned && rand.Next(1, 101) <= 10 - num2)
+				if (shipModelData.manufacturer == TFaction.Independent && rand.Next(1, 101) <= 10 - num2)
 				{
 					flag2 = true;
 				}
@@ -317,7 +317,7 @@ public class MarketSystem
 			list.Add(marketItem);
 		}
 		bool flag = false;
-		ShipModelData[] entireList = ShipDB.GetEntireList();
+		ShipModelData[] entireList = ShipDB.GetEntireList().ToArray();
 		foreach (ShipModelData shipModelData in entireList)
 		{
 			if (shipModelData.level <= level || shipModelData.level <= 10)
@@ -439,7 +439,7 @@ public class MarketSystem
 		return arg + "ͼ " + value.ToString("00") + " " + Lang.Get(5, 169) + "</color>";
 	}
 
-	public static string GetSimplePriceString(float value, bool integer)
+	public static string GetSimplePriceString(float value, bool integer = false)
 	{
 		if (integer)
 		{
@@ -450,7 +450,7 @@ public class MarketSystem
 		return arg2 + "ͼ " + value.ToString("N1") + "</color>";
 	}
 
-	public static string GetSimplePriceString2(float value, int itemID)
+	public static string GetSimplePriceString2(float value, int itemID = -1)
 	{
 		if (itemID < 0)
 		{

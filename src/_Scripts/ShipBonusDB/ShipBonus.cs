@@ -16,7 +16,7 @@ public class ShipBonus : ScriptableObject
 	public virtual void ApplyBonus(SpaceShip ss, int level, float mod){}
 	public virtual void ApplyBonus(BaseCharacter character, int level, float mod) {}
 	public virtual void ApplyBonus(WeaponStatsModifier weaponMods, int level, float mod) { }
-	public virtual void ApplyFleetShipBonus(SpaceShip ss, int level, float mod) { }
+	public virtual void ApplyFleetShipBonus(SpaceShip ss, int level, float mod = 1f) { }
 	public virtual string GetStr( int level, float mod, string colorStr )
 	{
 		return "";

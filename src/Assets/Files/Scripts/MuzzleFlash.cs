@@ -134,7 +134,7 @@ public class MuzzleFlash : MonoBehaviour
         if (shotParticleGO) shotParticleGO.SetActive(false);
     }
 
-    public virtual void ContinuousFire(Color color, float flashScale, bool playSound)
+    public virtual void ContinuousFire(Color color, float flashScale, bool playSound = true)
     {
         if (!continuous)
         {

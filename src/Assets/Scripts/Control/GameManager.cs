@@ -336,7 +336,7 @@ public class GameManager: MonoBehaviour {
 
 			if (currSector.size == 0) { currSector.SetSectorSize(4); }
 
-			if (currSector.type == SectorType.Safezone) { PChar.ShowTutorial(0, true); }
+			if (currSector.type == SectorType.Normal) { PChar.ShowTutorial(0, true); }
 
 			if (currSector.type == SectorType.Nebula) {
 				nebulaObj.SetActive(false);
@@ -503,7 +503,7 @@ public class GameManager: MonoBehaviour {
 			}
 
 			// Setup sector music
-			if (currSector.type == SectorType.Safezone || currSector.type == SectorType.Nebula) {
+			if (currSector.type == SectorType.Normal || currSector.type == SectorType.Nebula) {
 				Music.SetSectorTypeMusic(2, true);
 			}
 			if (currSector.type == SectorType.PitchBlack || currSector.type == SectorType.ShipGraveyard) {
@@ -727,7 +727,7 @@ public class GameManager: MonoBehaviour {
 		}
 	}
 
-	public Transform SpawnFX(ObjectType type, Vector3 point, bool soundEnabled) {
+	public Transform SpawnFX(ObjectType type, Vector3 point, bool soundEnabled = true) {
 		ValidateFXPool();
 		return objPool[(int)type].GetPooledObject(point, soundEnabled).transform;
 	}
@@ -1495,7 +1495,7 @@ public class GameManager: MonoBehaviour {
 					int aucIndex = currSector.CreateAICharacter(q.level + 1 + q.rank, q.par1, q.rank, -1, 0.6f);
 					q.objectives[0].par3 = aucIndex;
 
-					if (baseQuest.faction == FactionType.Player && q.par1 == 0) {
+					if (baseQuest.faction == TFaction.Independent && q.par1 == 0) {
 						currSector.aiChars[aucIndex].AIType = 7;
 						currSector.aiChars[aucIndex].name = Lang.Get(5, 162);
 					}

@@ -78,6 +78,7 @@ public class GameData : MonoBehaviour
     public static float timePlayed = 0f;
 
     public static string saveType = string.Empty;
+    public static class SaveType { public const int Manual = 0, Automatic = 1; }
 
     public static void SetSaveType(int mode)
     {
@@ -225,7 +226,7 @@ public class GameData : MonoBehaviour
         for (int i = 0; i < startingPerks.Count; i++)
         {
             perk = startingPerks[i];
-            if (perk.type == PerkType.PlayerRace)
+            if (perk.type == PerkType.Background)
             {
                 charPerk = new CharPerk(perk.id); 
                 PChar.Char.perks.Add(charPerk);

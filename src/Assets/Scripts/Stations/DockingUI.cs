@@ -99,7 +99,7 @@ public class DockingUI : MonoBehaviour
         if (station.genRand == null)
             station.genRand = new System.Random();
 
-        if (GameData.data.gameMode != (int)GameMode.Story)
+        if (GameData.data.gameMode != (int)GameMode.Tournament)
         {
             if (station.market == null)
                 station.GenerateMarket();

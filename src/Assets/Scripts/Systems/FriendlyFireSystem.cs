@@ -26,12 +26,12 @@ public class FriendlyFireSystem
 
     public int ownFaction;
 
-    public FriendlyFireSystem(AIControl aic, PlayerControl pc, AIStationControl aisc)
+    public FriendlyFireSystem(AIControl aic = null, PlayerControl pc = null, AIStationControl aisc = null)
     {
         Setup(aic, pc, aisc, true);
     }
 
-    public void Setup(AIControl aic, PlayerControl pc, AIStationControl aisc, bool resetHostileToPlayer)
+    public void Setup(AIControl aic, PlayerControl pc, AIStationControl aisc = null, bool resetHostileToPlayer = false)
     {
         factionRelations = new int[7];
 
@@ -50,7 +50,7 @@ public class FriendlyFireSystem
             // Setup Player array
             for (int i = 1; i < factionRelations.Length; i++)
             {
-                if (GameData.data.gameMode != GameMode.Story_Mode)
+                if (GameData.data.gameMode != (int)GameMode.Tournament)
                     factionRelations[i] = PChar.GetRepRank(i);
                 else
                     factionRelations[i] = -1;

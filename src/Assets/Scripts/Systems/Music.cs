@@ -103,7 +103,7 @@ public static class Music
         }
     }
 
-    public static void Play(int type, bool keepPlaying)
+    public static void Play(int type, bool keepPlaying = false)
     {
         Validate();
 

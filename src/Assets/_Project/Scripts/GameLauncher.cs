@@ -39,7 +39,7 @@ public class GameLauncher : MonoBehaviour
             // fresh start
             ss.currHP = ss.stats.baseHP;
             ss.stats.currEnergy = ss.stats.baseEnergy;
-            ss.stats.currShield = ss.stats.baseShield * ss.energyMmt.valueMod((int)SpaceShip.EnergyLevel.normal);
+            ss.stats.currShield = ss.stats.baseShield * ss.energyMmt.valueMod((int)SSEnergy.Shield);
         }
         else // continue previous damage
         {
@@ -54,8 +54,8 @@ public class GameLauncher : MonoBehaviour
             ss.currHP = ss.baseHP;
         if (ss.stats.currEnergy > ss.stats.baseEnergy)
             ss.stats.currEnergy = ss.stats.baseEnergy;
-        if (ss.stats.currShield > ss.stats.baseShield * ss.energyMmt.valueMod((int)SpaceShip.EnergyLevel.normal))
-            ss.stats.currShield = ss.stats.baseShield * ss.energyMmt.valueMod((int)SpaceShip.EnergyLevel.normal);
+        if (ss.stats.currShield > ss.stats.baseShield * ss.energyMmt.valueMod((int)SSEnergy.Shield))
+            ss.stats.currShield = ss.stats.baseShield * ss.energyMmt.valueMod((int)SSEnergy.Shield);
 
         GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>().RevealConnectedSectors();
 

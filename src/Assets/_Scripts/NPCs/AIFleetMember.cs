@@ -80,9 +80,9 @@ public class AIFleetMember : AIControl{
 				nextEvade = nextEvade * -1;
 			}
 
-			if (behaviorRole == AICharacter.FIGHTER && canDealDmg) {
+			if (behaviorRole == BehaviorDB.roleAttacker && canDealDmg) {
 				SearchForEnemies ();
-			} else if (behaviorRole == AICharacter.MEDIC && canRepair){
+			} else if (behaviorRole == BehaviorDB.roleSupport && canRepair){
 				SearchForRepairTargets();
 				// Leave the sector when nothing is left to repair and no fleet ship is active
 				if (target == null && attData.fleet.GetActiveShips(0) == 0) {

@@ -10,7 +10,7 @@ public class DriftingObject
     public bool detected = false;
     public bool hidden = false;
 
-    public DriftingObject(int x, int y, int itemType, int itemID, int rarity, int qnt, CI_Data extraData)
+    public DriftingObject(int x, int y, int itemType, int itemID, int rarity, int qnt = 1, CI_Data extraData = null)
     {
         this.x = x;
         this.y = y;

@@ -125,7 +125,7 @@ public class TWeapon
 		}
 	}
 
-	public string GetNameModified(int rarity, int mode)
+	public string GetNameModified(int rarity, int mode = 0)
 	{
 		return GetNameModified(rarity, mode, true);
 	}
@@ -165,7 +165,7 @@ public class TWeapon
 		}
 	}
 
-	public float Dmg(int rarity, bool raw)
+	public float Dmg(int rarity, bool raw = false)
 	{
 		float num = damage;
 		float num2 = 1f;
@@ -207,7 +207,7 @@ public class TWeapon
 		return num;
 	}
 
-	public float DPS(int rarity, bool raw, SpaceShip ss, float modCritChance, float modCritDmgBonus)
+	public float DPS(int rarity, bool raw = false, SpaceShip ss = null, float modCritChance = 0f, float modCritDmgBonus = 0f)
 	{
 		float num = Crit(raw, ss) * 0.01f;
 		if (!raw)
@@ -288,7 +288,7 @@ public class TWeapon
 		return colorStr + "<size=12><b>" + Lang.Get(9, 65 + (int)type) + "</b></size></color>";
 	}
 
-	public static string GetWeaponString(TWeapon weap, int rarity, bool includeName, bool isPurchase, SpaceShip ss, WeaponStatsModifier mods, bool raw)
+	public static string GetWeaponString(TWeapon weap, int rarity, bool includeName, bool isPurchase, SpaceShip ss, WeaponStatsModifier mods = null, bool raw = false)
 	{
 		float num = 1f;
 		float num2 = 1f;

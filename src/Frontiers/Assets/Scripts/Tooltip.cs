@@ -244,7 +244,7 @@ public class Tooltip : MonoBehaviour
         }
     }
 
-    public void ShowItem(string text, bool bigImage, bool screenCenter)
+    public void ShowItem(string text, bool bigImage = false, bool screenCenter = false)
     {
         if (imageTrans == null)
         {

@@ -42,7 +42,7 @@ public class WaypointArrowControl : MonoBehaviour
         ss = player.GetComponent<SpaceShip>();
     }
 
-    public void Setup(Transform newWaypoint, Color newColor, int type)
+    public void Setup(Transform newWaypoint, Color newColor, int type = 0)
     {
         if (player == null)
         {

@@ -796,8 +796,8 @@ public class Weapon : MonoBehaviour
 			aic = null;
 
 			damage = wRef.Dmg(rarity);
-			tDmg = new TDamage(wRef.Crit(false, ss) + PChar.SKMod(SkillType.CriticalHit) * 100,
-				2 + critDmgBonus + PChar.SKMod(SkillType.CriticalDamage),
+			tDmg = new TDamage(wRef.Crit(false, ss) + PChar.SKMod(SK.CriticalHit) * 100,
+				2 + critDmgBonus + PChar.SKMod(SK.CriticalDamage),
 				wRef.armorPen + armorPenBonus,
 				wRef.massKiller,
                 wRef.canHitProjectiles

@@ -92,7 +92,7 @@ public class BaseCharacter
 		return lowLvlLimit;
 	}
 	
-	public int GetRelevantLevelRank(int statLevel, int compareLevel, int flatBonus, float finalMod)
+	public int GetRelevantLevelRank(int statLevel, int compareLevel, int flatBonus, float finalMod, bool clamped = false)
 	{
 		int levelRank = 0;
 
@@ -125,7 +125,8 @@ public class BaseCharacter
 			else if (1.2f < compLevelPercent && compLevelPercent <= 1.4f) levelRank = 7;
 			else if (1.4f < compLevelPercent) levelRank = 8;
 		}
-		return Mathf.RoundToInt((levelRank + flatBonus) * (1 + finalMod));
+		int relLevel = Mathf.RoundToInt((levelRank + flatBonus) * (1 + finalMod));
+		return clamped ? GetRelevantLevelRankClamped(relLevel) : relLevel;
 	}
 
 	public int GetRelevantLevelRankClamped(int relLevel)
@@ -428,7 +429,7 @@ public class PlayerCharacter : BaseCharacter
 		return bp.level;
 	}
 	
-	public Blueprint GetBlueprint(int itemType, int itemID, bool knownOnly)
+	public Blueprint GetBlueprint(int itemType, int itemID, bool knownOnly = false)
 	{
 		if (blueprints == null)
 			return null;
@@ -818,7 +819,7 @@ public class PlayerCharacter : BaseCharacter
 		return rank;
 	}
 	
-	public string GetDifficultyColor (int lvlToCompare, int myLevel, bool difficultIsOrange)
+	public string GetDifficultyColor (int lvlToCompare, int myLevel, bool difficultIsOrange = false)
 	{
 		string colorDifficult = ColorSys.infoNeg;
 		if (difficultIsOrange)
@@ -898,7 +899,7 @@ public class PlayerCharacter : BaseCharacter
 	}
 
 	// Passing -1 in a parameter ignores it
-	public int GetFirstActiveQuestWithUnfinishedObjectiveAndParameters (QuestObjectiveType objectiveType, int par1, int par2, int par3, int par4)
+	public int GetFirstActiveQuestWithUnfinishedObjectiveAndParameters (QuestObjectiveType objectiveType, int par1, int par2, int par3, int par4 = -1)
 	{
 		Transform playerShip = PlayerControl.inst.transform;
 		

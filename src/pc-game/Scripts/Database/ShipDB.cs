@@ -107,7 +107,7 @@ public class ShipDB {
 		ValidateDatabase();
 		List<ShipModelData> list = new List<ShipModelData>();
 		foreach (ShipModelData shipModel in shipModels) {
-			if (shipModel.sortPower > maxPower || shipModel.shipClass < minShipClass || shipModel.shipClass > maxShipClass || (!allowUnarmed && shipModel.weaponSpace <= 0) || (!allowSpinalMount && shipModel.shipRole == ShipRole.Battleship) || (!allowNonCombatRole && shipModel.IsNonCombatRole)) {
+			if (shipModel.sortPower > maxPower || (int)shipModel.shipClass < minShipClass || (int)shipModel.shipClass > maxShipClass || (!allowUnarmed && shipModel.weaponSpace <= 0) || (!allowSpinalMount && shipModel.shipRole == ShipRole.Battleship) || (!allowNonCombatRole && shipModel.IsNonCombatRole)) {
 				continue;
 			}
 			if (faction >= 0) {
@@ -255,7 +255,7 @@ public class ShipDB {
 		text6 = text6 + "\n" + GetShipBonusString(model, shipData);
 		text6 = text6 + "\n<b>" + Lang.Get(5, 100) + " " + (int)model.shipClass + " - " + Lang.Get(5, 100 + (int)model.shipClass) + "</b>";
 		text6 += GameDefinitions.shipClassDef[(int)(model.shipClass - 1)].GetString(model.shipRole == ShipRole.Carrier);
-		if (model.shipRole > ShipRole.NonCombat) {
+		if (model.shipRole > ShipRole.None) {
 			ShipBonus.hideFleetShipGainText = false;
 			text6 = text6 + "<b>" + Lang.Get(0, 330 + (int)model.shipRole) + "</b>";
 			string text7 = "";

@@ -11,7 +11,7 @@ public class Skill : ScriptableObject
 	public Sprite sprite;
 	public SkillTree skillTree;
 	public List<SkillPreReq> preReq;
-	public AND_OR preReqMode;
+	public PreReqMode preReqMode;
 	public float mod = 1f;
 	public int maxPoints = 1;
 	public int exclusiveGroup = -1;
@@ -61,7 +61,7 @@ public class Skill : ScriptableObject
 			text = text + "\n\n" + Lang.Get(5, 117) + ":\n";
 			string text3 = "";
 			for (int i = 0; i < preReq.Count; i++) {
-				if (preReq[i].type == eSkillReqType.Skill) {
+				if (preReq[i].type == PreReqType.Skill) {
 					text3 = SkillDB.GetSkill(preReq[i].skillID).skillName;
 				} else {
 					text3 = Lang.Get(0, 78 + preReq[i].skillID);

@@ -30,7 +30,7 @@ public class ScanSystem
     private bool isStation = false;
 
 
-    public ScanSystem(Transform newOwner, AIControl aic, int factionIndex)
+    public ScanSystem(Transform newOwner, AIControl aic = null, int factionIndex = 0)
     {
         owner = newOwner;
         this.factionIndex = factionIndex;
@@ -45,7 +45,7 @@ public class ScanSystem
             scanDistance = 150f + aic.desiredDistance + GameManager.predefinitions.shipClassDefinitions[ss.shipClass - 1].weaponRangeBonus;
 
             //'Sentry' scan increment
-            if (aic.Char.behavior.role == (byte)AIRole.Sentry)
+            if (aic.Char.behavior.role == (byte)BehaviorDB.roleSentry)
             {
                 scanDistance += 150 + aic.Char.rank * 400;
             }
@@ -91,7 +91,7 @@ public class ScanSystem
     }
 
 
-    public void UpdateNearbyObjects(AggroSystem aggroSys)
+    public void UpdateNearbyObjects(AggroSystem aggroSys = null)
     {
         //Update debris and projectiles
         ScanSmallObjects();
@@ -381,7 +381,7 @@ public class ScanSystem
                     }
 
                     //MODE 2: ACTIVATE ALL SENTRIES
-                    if (aic.Char.behavior.role == (byte)AIRole.Sentry && this.ss.ffSys.TargetIsEnemy(ss.ffSys))
+                    if (aic.Char.behavior.role == (byte)BehaviorDB.roleSentry && this.ss.ffSys.TargetIsEnemy(ss.ffSys))
                     {
                         addObjHostile = true;
                     }
@@ -565,7 +565,7 @@ public class ScanSystem
 
                     if (isPlayer)
                     {
-                        isSentry = PChar.HasPerk((int)Perk.Protector);
+                        isSentry = PChar.HasPerk(PerkID.Protector);
 
                         //Check if it's friendly with my faction
                         if (this.ss.ffSys.TargetIsFriendly(ss.ffSys) && ss.currHP < ss.baseHP)

@@ -24,6 +24,8 @@ public class AICharacter : BaseCharacter
     public int factionIndex;
     public int currTactic = 1;
     public int maxTactic = 1;
+    public const int FLEE = 0, FLEE_IF_CRITICAL = 20;   // currTactic 0 = flee (1 strafe fire, 2 hit and run); FLEE_IF_CRITICAL = % chance for ChangeTactic
+    public static class Tactic { public const int Separate = 2; }
     public bool alive = true;
     public float posX = -1;
     public float posZ = -1;
@@ -66,7 +68,7 @@ public class AICharacter : BaseCharacter
         }
     }
 
-    public void SetBehaviour(int role, bool forced)
+    public void SetBehaviour(int role, bool forced = false)
     {
         if (behavior.initiated == false || forced)
         {
@@ -104,7 +106,7 @@ public class AICharacter : BaseCharacter
             return;
         }
 
-        if (shipSize <= ShipClassLevel.Small && ss.stats.acceleration > 20 && ss.stats.maxSpeed > 20 && ss.stats.stabilization > .15f && ss.stats.turnSpeed > 20)
+        if (shipSize <= ShipClassLevel.Yacht && ss.stats.acceleration > 20 && ss.stats.maxSpeed > 20 && ss.stats.stabilization > .15f && ss.stats.turnSpeed > 20)
         {
             if (level >= 10 || (rank > 0 && level >= 5))
             {
@@ -112,7 +114,7 @@ public class AICharacter : BaseCharacter
             }
         }
 
-        if (factionIndex == 3 && shipSize <= ShipClassLevel.Medium)
+        if (factionIndex == 3 && shipSize <= ShipClassLevel.Corvette)
         {
             if (level >= 10 || (rank > 0 && level >= 5))
             {
@@ -286,7 +288,7 @@ public class AICharacter : BaseCharacter
         }
         shipData.shipModelID = shipModel.id;
 
-        if (shipModel.shipClass >= ShipClassLevel.ExtraLarge)
+        if (shipModel.shipClass >= ShipClassLevel.Cruiser)
         {
             shipType.combatPower = 1f;  // Target larges first
             ignoreAsteroidObstacles = true;
@@ -472,7 +474,7 @@ public class AIMercenaryCharacter : AICharacter
         shipData.shipModelID = shipModel.id;
     }
 
-    public virtual string CommanderName(int fontSize)
+    public virtual string CommanderName(int fontSize = -1)
     {
         return CommanderName(fontSize, true);
     }
@@ -495,7 +497,7 @@ public class AIMercenaryCharacter : AICharacter
         s += ColorSys.gray + Lang.Get(23, 93) + ": </color><b>" + shipColored + ship.modelName + "</color></b>\n\n";
 
         string s0 = Lang.Get(23, 48);
-        if (ship.shipClass <= ShipClassLevel.Medium)
+        if (ship.shipClass <= ShipClassLevel.Corvette)
         {
             s0 = Lang.Get(23, 12);
         }
@@ -602,7 +604,7 @@ public class PlayerFleetMember : AIMercenaryCharacter
         {
             currTactic = behavior.favTactic;
         }
-        else if (shipSize <= ShipClassLevel.Small && ss.stats.acceleration > 20 && ss.stats.maxSpeed > 20 && ss.stats.stabilization > .15f && ss.stats.turnSpeed > 20)
+        else if (shipSize <= ShipClassLevel.Yacht && ss.stats.acceleration > 20 && ss.stats.maxSpeed > 20 && ss.stats.stabilization > .15f && ss.stats.turnSpeed > 20)
         {
             currTactic = 2;
         }

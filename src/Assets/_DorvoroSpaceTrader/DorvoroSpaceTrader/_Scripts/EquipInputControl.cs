@@ -14,6 +14,7 @@ public class EquipInputControl : MonoBehaviour
     private Player player;
 
     private int mode;   // 1: inventory key, 2: launch key, 3: dock key
+    public enum InputType { Launch = 2, Dock = 3 }
 
     void Awake()
     {

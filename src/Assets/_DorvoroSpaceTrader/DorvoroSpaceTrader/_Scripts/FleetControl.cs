@@ -387,7 +387,7 @@ public class FleetControl : MonoBehaviour
         for (int i = 0; i < pc.mercenaries.Count; i++)
         {
             AIMercenary aiMerc = pc.mercenaries[i].GetComponent<AIMercenary>();
-            if (aiMerc.aiMercChar.behavior.role != AIMercenaryCharacter.Role.MARGIN)
+            if (aiMerc.aiMercChar.behavior.role != BehaviorDB.roleAttacker)
                 continue;
 
             aiMerc.holdingFire = false;
@@ -423,7 +423,7 @@ public class FleetControl : MonoBehaviour
         for (int i = 0; i < pc.mercenaries.Count; i++)
         {
             AIMercenary aiMerc = pc.mercenaries[i].GetComponent<AIMercenary>();
-            if (aiMerc.aiMercChar.behavior.role != AIMercenaryCharacter.Role.MARGIN || aiMerc.target != null)
+            if (aiMerc.aiMercChar.behavior.role != BehaviorDB.roleAttacker || aiMerc.target != null)
                 continue;
 
             aiMerc.NotAttackingTime = 0;

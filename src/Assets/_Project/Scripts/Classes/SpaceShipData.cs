@@ -360,7 +360,7 @@ public class SpaceShipData
 		return false;
 	}
 
-	public string GetInstalledWeaponsString(SpaceShip ss)
+	public string GetInstalledWeaponsString(SpaceShip ss = null)
 	{
 		string ans = "";
 
@@ -534,7 +534,7 @@ public class InstalledEquipment
 
 	public Equipment AsEquipment { get { return EquipmentDB.GetEquipment(equipmentID); } }
 
-	public InstalledEquipment(int ID, int rar, int qnt, KeyCode key)
+	public InstalledEquipment(int ID, int rar, int qnt, KeyCode key = KeyCode.None)
 	{
 		equipmentID = ID;
 		rarity = rar;

@@ -422,7 +422,7 @@ public class WeaponCrafting : MonoBehaviour
 		loadedStaticObjects = true;
 	}
 
-	public static void AddWeaponToShip(TWeapon weap, SByte slot, Int32 rarity, KeyCode key, Transform transDest, Int32 ewdIndex, Boolean isPlayer, Single delayTime, SpaceShip ss)
+	public static void AddWeaponToShip(TWeapon weap, SByte slot, Int32 rarity, KeyCode key, Transform transDest, Int32 ewdIndex = -1, Boolean isPlayer = false, Single delayTime = 0f, SpaceShip ss = null)
 	{
 		if (transDest == null)
 		{

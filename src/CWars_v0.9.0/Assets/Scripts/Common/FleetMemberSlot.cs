@@ -98,7 +98,7 @@ public class FleetMemberSlot : MonoBehaviour
                 cargoIndicator.enabled = true;
                 cargoIndicatorBG.enabled = true;
             }
-            float freeSpace = aiCS.FreeSpace(onlyCheckLiquid: false);
+            float freeSpace = aiCS.FreeSpace(false);
             cargoIndicator.color = ((freeSpace <= 0) ? Color.red : (freeSpace > 1 ? Color.white : ColorSys.colInfoNeg2));
 
             if (aiSS.stats.baseShield > 0)
@@ -351,7 +351,7 @@ public class FleetMemberSlot : MonoBehaviour
         {
             string text = "<b>" + aiMercChar.CommanderName(14, true) + "</b>\n\n";
 
-            float freeSpace = aiCS.FreeSpace(onlyCheckLiquid: false);
+            float freeSpace = aiCS.FreeSpace(false);
             float usedSpace = aiCS.GetUsedCargoSpace();
 
             text += "<b>" + Lang.Get(5, 323) + "</b>:";

@@ -331,7 +331,7 @@ public class GenericCargoItem
 
                 if (itemID == -2)
                 {
-                    member = CrewDB.CreateCrewMember(sectorLevel, characterClassID: 2, characterLevel: 4);
+                    member = CrewDB.CreateCrewMember(sectorLevel, 2, 4);
                     this.itemID = member.id;
                 } else
                 {

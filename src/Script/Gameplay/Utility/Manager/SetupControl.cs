@@ -450,7 +450,7 @@ public class SetupControl : MonoBehaviour {
       SoundSys.SetSFXVolume(sfxVolume);
     }
   }
-  public void Close(bool affectMenuPanel) {
+  public void Close(bool affectMenuPanel = true) {
     SaveConfig();
     gameObject.SetActive(false);
 

@@ -109,7 +109,7 @@ public class MenuControl : MonoBehaviour
             deathPanel = transform.Find("DeathPanel").gameObject;
             quitConfirmPanel = transform.Find("QuitConfirmation").gameObject;
             quitConfirmPanel.SetActive(false);
-            pc.SetCursor(CursorMode.Pixel);
+            pc.SetCursor((int)CursorMode.Pixel);
 
             if (GameData.data.permadeath || !File.Exists(GameData.fullSaveGamePath))
             {
@@ -594,7 +594,7 @@ public class MenuControl : MonoBehaviour
             pc.GetComponent<SpaceShip>().currHP >= (int)(pc.GetComponent<SpaceShip>().baseHP / 4))
         {
             PrepareSaveGame(false);
-            PChar.ShowTutorial((int)PlayerTutorial.Auto_Save);
+            PChar.ShowTutorial(Tutorial.autoSave);
         }
     }
 

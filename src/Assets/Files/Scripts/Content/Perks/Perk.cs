@@ -88,7 +88,7 @@ public class Perk : ScriptableObject
     /// <summary>
     /// Return whole info descriptive text
     /// </summary>
-    public string GetString(bool justUnlocked, CharPerk charPerk)
+    public string GetString(bool justUnlocked, CharPerk charPerk = null)
     {
         string s = GetName();
 

@@ -530,7 +530,7 @@ public class LootSystem : MonoBehaviour
         return loot;
     }
 
-    public void InstantiateDrop(int itemType, int itemID, int rarity, Vector3 pos, int qnt, float pricePaid, float force, int shipLoadoutID)
+    public void InstantiateDrop(int itemType, int itemID, int rarity, Vector3 pos, int qnt = 1, float pricePaid = 0f, float force = 40f, int shipLoadoutID = -1)
     {
         InstantiateDrop(itemType, itemID, rarity, pos, qnt, pricePaid, force, shipLoadoutID, null);
     }

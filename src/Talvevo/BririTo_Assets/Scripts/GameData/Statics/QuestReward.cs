@@ -186,6 +186,7 @@ public enum QuestRewardType
 	Credits = 0,
 	Weapon = 1,
 	Equipment = 2,
+	ItemRarity = 2, //types up to here take the item rarity in par2
 	Item = 3,
 	Spaceship = 4,
 	Generate = 5,

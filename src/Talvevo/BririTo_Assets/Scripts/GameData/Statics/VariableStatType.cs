@@ -9,5 +9,6 @@ public enum VariableStatType
 	LootDetectStrong,
 	CantBuyEquipmentOrShip,
 	BasicBlueprints,//sell and manufacture
-	RepairOnScavenge
+	RepairOnScavenge,
+	BlueprintQuality
 }//end of VariableStatType

@@ -2,5 +2,6 @@ using UnityEngine;
 
 public enum WeaponTurretType{
 	Rotating = 0,
-	limitedArch = 1
+	limitedArch = 1,
+	dorsalVentral = 2
 }//end of WeaponTurretType

@@ -13,5 +13,6 @@ public enum WeaponType{
     Torpedo = 9,
     Pulse = 10,
     Railgun = 11,
-	Repair = 12
+	Repair = 12,
+	Kinetic = 13
 }//end of enum WeaponType

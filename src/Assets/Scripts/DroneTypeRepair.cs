@@ -1,0 +1,5 @@
+//Drone.droneVar of repair drones
+public enum DroneTypeRepair
+{
+    repair = 1, shield
+}

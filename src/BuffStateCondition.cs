@@ -1,0 +1,6 @@
+//When a BuffAutoActivator keeps its PassiveBuff active
+public enum BuffStateCondition
+{
+	Always,
+	NearDebrisOrAsteroidField
+}

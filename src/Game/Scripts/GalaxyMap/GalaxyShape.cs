@@ -1,0 +1,4 @@
+public enum GalaxyShape
+{
+    Sphere = 0
+}

@@ -1,0 +1,6 @@
+// What AIMercenary does on reaching its target DockingControl
+public enum DockAction
+{
+    Dock,
+    Repair
+}

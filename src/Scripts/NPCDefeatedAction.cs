@@ -1,0 +1,5 @@
+public enum NPCDefeatedAction
+{
+    None,
+    WarpAway
+}

@@ -1,0 +1,5 @@
+public enum PreReqMode
+{
+	And = 0,
+	Or = 1
+}//end of PreReqMode

@@ -1,0 +1,5 @@
+public enum PreReqType
+{
+	Skill = 0,
+	SkillTree = 1
+}//end of PreReqType

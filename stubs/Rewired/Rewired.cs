@@ -1,0 +1,78 @@
+// Stand-in for the Rewired input plug-in: no device is connected, no button is ever pressed, axes are 0,
+// and no controller map is loaded, so no action has a bound key.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Rewired
+{
+    public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
+
+    public static partial class ReInput
+    {
+        public static PlayerHelper players { get; } = new PlayerHelper();
+
+        public partial class PlayerHelper
+        {
+            readonly List<Player> all = new List<Player>();
+            public Player GetPlayer(int playerId) { while (all.Count <= playerId) all.Add(new Player(all.Count)); return all[playerId]; }
+        }
+    }
+
+    public partial class ActionElementMap
+    {
+        public int actionId { get; set; }
+        public KeyCode keyCode { get; set; }
+    }
+
+    public partial class ControllerMap
+    {
+        public ControllerType controllerType { get; set; }
+        public int categoryId { get; set; }
+        public List<ActionElementMap> buttonMaps { get; } = new List<ActionElementMap>();
+        public ActionElementMap GetFirstButtonMapWithAction(int actionId) { foreach (ActionElementMap m in buttonMaps) if (m.actionId == actionId) return m; return null; }
+    }
+
+    public partial class Player
+    {
+        public int id { get; }
+        public ControllerHelper controllers { get; } = new ControllerHelper();
+        public Player(int id) { this.id = id; }
+        public bool GetButton(string action) => false;
+        public bool GetButtonDown(string action) => false;
+        public bool GetButtonUp(string action) => false;
+        public bool GetButtonDoublePressDown(string action) => false;
+        public bool GetNegativeButtonUp(string action) => false;
+        public bool GetNegativeButtonDoublePressDown(string action) => false;
+        public float GetAxis(string action) => 0f;
+        public float GetAxisRaw(string action) => 0f;
+
+        public partial class ControllerHelper
+        {
+            public MapHelper maps { get; } = new MapHelper();
+        }
+
+        public partial class MapHelper
+        {
+            readonly List<ControllerMap> all = new List<ControllerMap>();
+            public ControllerMap GetFirstMapInCategory(ControllerType controllerType, int controllerId, int categoryId)
+            {
+                foreach (ControllerMap m in all) if (m.controllerType == controllerType && m.categoryId == categoryId) return m;
+                return null;
+            }
+        }
+    }
+
+    public interface IControllerTemplate { }
+    public interface IControllerTemplateAxis { }
+}
+
+namespace Rewired.UI.ControlMapper
+{
+    // the key-binding window; with no device it only opens and closes
+    public partial class ControlMapper : MonoBehaviour
+    {
+        public bool isOpen { get; private set; }
+        public void Open() { isOpen = true; }
+        public void Close(bool save) { isOpen = false; }
+    }
+}

@@ -1,0 +1,215 @@
+// Stand-in for Unity's UI (UnityEngine.UI, RectTransform, Canvas, CanvasGroup): nothing is drawn; components keep their
+// state (Text.text, Toggle.isOn, Slider.value, Dropdown.options/value, InputField.text) and their events call listeners for real.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public partial class RectTransform : Transform
+    {
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
+        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+        // with no parent layout to stretch over, the size is sizeDelta
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        // upper-right corner relative to the anchor: moving it grows the size and shifts the position by the pivot's share
+        public Vector2 offsetMax
+        {
+            get { Vector2 p = anchoredPosition; return new Vector2(p.x + sizeDelta.x * (1 - pivot.x), p.y + sizeDelta.y * (1 - pivot.y)); }
+            set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += new Vector2(d.x * pivot.x, d.y * pivot.y); }
+        }
+    }
+
+    public partial class Canvas : Behaviour
+    {
+        public float scaleFactor { get; set; } = 1f;
+    }
+
+    public partial class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract partial class UIBehaviour : MonoBehaviour { }
+
+    public abstract partial class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public virtual Material material { get; set; }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => GetComponent<RectTransform>();
+        public void SetNativeSize() { }
+    }
+
+    public abstract partial class MaskableGraphic : Graphic { }
+
+    public partial class Text : MaskableGraphic
+    {
+        string t = "";
+        public virtual string text { get { return t; } set { t = value ?? ""; } }
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+        public TextAnchor alignment { get; set; }
+    }
+
+    public partial class Image : MaskableGraphic
+    {
+        float fill = 1f;
+        public Sprite sprite { get; set; }
+        public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
+    }
+
+    public partial class RawImage : MaskableGraphic
+    {
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+    }
+
+    public partial class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public Image image { get; set; }
+        public virtual void Select() { EventSystems.EventSystem.current.SetSelectedGameObject(gameObject); }
+    }
+
+    public partial class Button : Selectable
+    {
+        [Serializable] public partial class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+
+    public partial class Toggle : Selectable
+    {
+        [Serializable] public partial class ToggleEvent : UnityEvent<bool> { }
+        bool on;
+        ToggleGroup grp;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get { return grp; } set { if (grp != null) grp.toggles.Remove(this); grp = value; if (grp != null) { grp.toggles.Add(this); if (on) grp.TurnOthersOff(this); } } }
+        // a change calls the listeners; turning one on turns the others of its group off
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value || (!value && grp != null && !grp.allowSwitchOff && !grp.AnyOtherOn(this))) return;
+                on = value;
+                if (on && grp != null) grp.TurnOthersOff(this);
+                onValueChanged.Invoke(on);
+            }
+        }
+    }
+
+    public partial class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        internal bool AnyOtherOn(Toggle t) { foreach (Toggle o in toggles) if (o != t && o.isOn) return true; return false; }
+        internal void TurnOthersOff(Toggle t) { bool s = allowSwitchOff; allowSwitchOff = true; foreach (Toggle o in toggles.ToArray()) if (o != t) o.isOn = false; allowSwitchOff = s; }
+    }
+
+    public partial class Slider : Selectable
+    {
+        [Serializable] public partial class SliderEvent : UnityEvent<float> { }
+        float v, min = 0f, max = 1f;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get { return min; } set { min = value; this.value = v; } }
+        public float maxValue { get { return max; } set { max = value; this.value = v; } }
+        // clamped to min..max; a change calls the listeners
+        public float value
+        {
+            get { return v; }
+            set
+            {
+                float n = Mathf.Clamp(value, min, max);
+                if (n == v) return;
+                v = n;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public partial class Dropdown : Selectable
+    {
+        [Serializable] public partial class DropdownEvent : UnityEvent<int> { }
+        [Serializable]
+        public partial class OptionData
+        {
+            public string text { get; set; }
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+        }
+        int v;
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public Text captionText { get; set; }
+        // clamped to the options (ignored while there are none); a change calls the listeners
+        public int value
+        {
+            get { return v; }
+            set
+            {
+                int n = Mathf.Clamp(value, 0, options.Count - 1);
+                if (options.Count == 0 || n == v) return;
+                v = n;
+                RefreshShownValue();
+                onValueChanged.Invoke(v);
+            }
+        }
+        public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
+        public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
+        public void AddOptions(List<string> o) { foreach (string s in o) options.Add(new OptionData(s)); RefreshShownValue(); }
+        public void RefreshShownValue() { if (captionText != null) captionText.text = v < options.Count ? options[v].text : ""; }
+    }
+
+    public partial class InputField : Selectable
+    {
+        [Serializable] public partial class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public partial class SubmitEvent : UnityEvent<string> { }
+        string t = "";
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public int characterLimit { get; set; }
+        public int selectionFocusPosition { get; set; }
+        // cut to characterLimit; a change calls the listeners
+        public string text
+        {
+            get { return t; }
+            set
+            {
+                string n = value ?? "";
+                if (characterLimit > 0 && n.Length > characterLimit) n = n.Substring(0, characterLimit);
+                if (n == t) return;
+                t = n;
+                onValueChanged.Invoke(t);
+            }
+        }
+    }
+
+    public partial class Scrollbar : Selectable
+    {
+        float v;
+        public float size { get; set; } = 0.2f;
+        public float value { get { return v; } set { v = Mathf.Clamp01(value); } }
+    }
+
+    public partial class ScrollRect : UIBehaviour
+    {
+        public Scrollbar verticalScrollbar { get; set; }
+    }
+
+    public partial class LayoutElement : UIBehaviour
+    {
+        public float minHeight { get; set; } = -1f;
+    }
+
+    public partial class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+    }
+}
