@@ -15,7 +15,10 @@ namespace UnityEngine
 
     public partial class Material : Object
     {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        Dictionary<string, object> props = new Dictionary<string, object>();
+        internal Renderer owner;
+        public Material() { }
+        public Material(Material source) { name = source.name; renderQueue = source.renderQueue; props = new Dictionary<string, object>(source.props); }
         public int renderQueue { get; set; } = 2000;
         T Get<T>(string n, T d) { object v; return props.TryGetValue(n, out v) && v is T ? (T)v : d; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -61,13 +64,23 @@ namespace UnityEngine
     {
         Material[] mats = new Material[0];
         public bool enabled { get; set; } = true;
-        public Material material
+        // as in Unity, material/materials give this renderer its own copies of shared materials; sharedMaterial doesn't copy
+        public Material material { get { return materials[0]; } set { sharedMaterial = value; if (value != null) value.owner = this; } }
+        public Material sharedMaterial
         {
             get { if (mats.Length == 0) mats = new[] { new Material() }; return mats[0]; }
             set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; }
         }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return mats; } set { mats = value ?? new Material[0]; } }
+        public Material[] materials
+        {
+            get
+            {
+                if (mats.Length == 0) mats = new[] { new Material() };
+                for (int i = 0; i < mats.Length; i++) if (mats[i] != null && mats[i].owner != this) mats[i] = new Material(mats[i]) { owner = this };
+                return mats;
+            }
+            set { mats = value ?? new Material[0]; foreach (Material m in mats) if (m != null) m.owner = this; }
+        }
     }
 
     public partial class MeshRenderer : Renderer { }

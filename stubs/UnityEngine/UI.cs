@@ -88,29 +88,9 @@ namespace UnityEngine.UI
     {
         [Serializable] public partial class ToggleEvent : UnityEvent<bool> { }
         bool on;
-        ToggleGroup grp;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group { get { return grp; } set { if (grp != null) grp.toggles.Remove(this); grp = value; if (grp != null) { grp.toggles.Add(this); if (on) grp.TurnOthersOff(this); } } }
-        // a change calls the listeners; turning one on turns the others of its group off
-        public bool isOn
-        {
-            get { return on; }
-            set
-            {
-                if (on == value || (!value && grp != null && !grp.allowSwitchOff && !grp.AnyOtherOn(this))) return;
-                on = value;
-                if (on && grp != null) grp.TurnOthersOff(this);
-                onValueChanged.Invoke(on);
-            }
-        }
-    }
-
-    public partial class ToggleGroup : UIBehaviour
-    {
-        internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
-        internal bool AnyOtherOn(Toggle t) { foreach (Toggle o in toggles) if (o != t && o.isOn) return true; return false; }
-        internal void TurnOthersOff(Toggle t) { bool s = allowSwitchOff; allowSwitchOff = true; foreach (Toggle o in toggles.ToArray()) if (o != t) o.isOn = false; allowSwitchOff = s; }
+        // a change calls the listeners
+        public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(on); } }
     }
 
     public partial class Slider : Selectable

@@ -148,7 +148,7 @@ public class Drone : Entity
 
         int droneVar = (int)equipment.effects[0].value;
         int type = equipment.effects[0].type;
-        type = type == (int)EquipType.AttackDrone ? 1 : 2; // if mark effect then 1 (type 1) else 2 (type 2)
+        type = type == (int)EquipType.RepairDrone ? 1 : 2; // if mark effect then 1 (type 1) else 2 (type 2)
         TWeapon weaponRef = GetDroneWeapon(type, droneVar);
 
         float dmgMod = 1f;

@@ -15,7 +15,7 @@ public class NewGameSetup
 	public int galaxySize = 15;
 	public float startingCredits;
 	public List<Perk> startingPerks = new List<Perk>();
-	public int shipID = 53;
+	public int shipID;
 	public int crewMemberID = -1;
 	public int aimMode;
 	public int steerMode;
