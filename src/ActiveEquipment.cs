@@ -4,7 +4,6 @@ using UnityEngine;
 
 //An activated equipment installed on a ship (SpaceShip.activeEquips). This base class runs drone equipment:
 //its drones are made when installed and launched or recalled through the ship. AE_BuffBased runs the buffs.
-[Serializable]
 public class ActiveEquipment
 {
     public int id;                          // Equipment id (PassiveBuff: buff id)

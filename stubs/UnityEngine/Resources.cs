@@ -199,6 +199,13 @@ namespace UnityEngine
                             .Where(p => p.CanWrite && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0));
                 return list.GroupBy(m => m.Name).Select(g => g.First()).ToList();
             }
+            // as Unity's serializer: a class is made without running a constructor that takes parameters
+            protected override JsonObjectContract CreateObjectContract(Type t)
+            {
+                JsonObjectContract c = base.CreateObjectContract(t);
+                if (!t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) c.DefaultCreator = () => Object.New(t);
+                return c;
+            }
             protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms)
             {
                 JsonProperty p = base.CreateProperty(m, ms);

@@ -1,0 +1,61 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The galaxy a new game creates (GameData.CreateGalaxy / CreateInitialSector -> GameDataInfo.CreateFullQuadrant -> TSector, Station).
+// GoToSector / MovePlayerToStation start with GetGameData, which reads the in-game player ship (scene Scene_1): not headless.
+public class GalaxyTests : GameTest
+{
+    static GameDataInfo NewGalaxy(int size)
+    {
+        NewGameTests.NoSaves();
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = size });
+        return GameData.data;
+    }
+
+    [Fact]
+    public void ANewGameGalaxyHasTheStartingSectorFactionsAndStationsInTheirSectors()
+    {
+        GameDataInfo d = NewGalaxy(10);
+        TSector start = d.GetCurrentSector();
+        Assert.Same(d.sectors[0], start);
+        Assert.True(start.isStarterSector && start.discovered && start.spotted && start.generated);
+        Assert.Equal(1, start.level);
+        Assert.Equal(0, start.factionControl);                                   // independent
+        Assert.Equal(2, start.stationIDs.Count);                                 // the station and the trader
+        Assert.True(StationSystem.GetStation(start.stationIDs[0]).discovered);
+        Assert.True(d.fixedSize);
+        Assert.Equal(11, d.galaxy.size);
+        Assert.True(d.sectors.Count > 100);
+        foreach (Station st in d.stationList)                                    // every station stands in the sector that lists it
+            Assert.Contains(st.id, d.sectors[st.sectorIndex].stationIDs);
+        for (int i = 0; i < d.sectors.Count; i++)                                // sectors keep a free square around them
+            for (int j = i + 1; j < d.sectors.Count; j++)
+                Assert.False(Mathf.Abs(d.sectors[i].x - d.sectors[j].x) <= 1 && Mathf.Abs(d.sectors[i].y - d.sectors[j].y) <= 1);
+        for (int f = 1; f < FactionDB.count; f++)                                // each faction got its main sector
+            Assert.NotNull(d.GetExistingSector(d.factionsData[f].mainSector.x, d.factionsData[f].mainSector.y));
+        d.FindNearestSector();
+        float nearest = d.sectors.Where(s => s != start).Min(s => Vector2.Distance(s.posV2, start.posV2));
+        Assert.Equal(nearest, Vector2.Distance(d.sectors[d.nearestSectorIndex].posV2, start.posV2));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void SectorsHostNoEnemiesOfTheirFactionAndAHugeGalaxyIsNotFixed()
+    {
+        GameDataInfo d = NewGalaxy(10);
+        int checkedStations = 0;
+        foreach (TSector s in d.sectors.Where(s => s.factionControl > 0))
+            foreach (Station st in s.stationIDs.Select(id => StationSystem.GetStation(id)).Where(st => !(st is Workshop)))
+            {
+                Assert.True(FactionDB.GetRel(st.factionIndex, s.factionControl) >= 0, "station of faction " + st.factionIndex + " in a sector of " + s.factionControl);
+                checkedStations++;
+            }
+        Assert.True(checkedStations > 20);
+
+        d = NewGalaxy(32);                                                       // 32+: the galaxy grows as the player travels
+        Assert.False(d.fixedSize);
+        Assert.Equal(6, d.galaxy.size);
+        Assert.NotNull(d.GetExistingQuadrant(0, 7));                             // a quadrant added on the border
+    }
+}

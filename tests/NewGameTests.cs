@@ -1,0 +1,99 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// New game: the menu's NewGame (what the new-game panel's CreateGame hands its NewGameSetup to) ->
+// GameData.NewGame / GetPredefinedData / CreateDefaultChar / CreateGalaxy, then the first scene.
+public class NewGameTests : GameTest
+{
+    // The scene's GameManager object (kept across scenes) with GameData beside it, its music and the station and planet art it names.
+    public static GameData Manager()
+    {
+        var gm = new GameObject("GameManager") { tag = "GameManager" };
+        MenuTests.Make(gm.transform, "Music:UnityEngine.AudioSource AudioSource2:UnityEngine.AudioSource").AddComponent<AudioSource>();
+        var manager = gm.AddComponent<GameManager>();
+        manager.musicData = new MusicData { mainMenu = new[] { new AudioClipData() } };
+        var station = MenuTests.Make(new GameObject("Station").transform, "WeaponSlots/Turret");
+        Object.DontDestroyOnLoad(station);                              // an asset, as the prefab is
+        manager.stationModel = new StationGOArray[7];
+        for (int f = 0; f < 7; f++) manager.stationModel[f] = new StationGOArray { model = new[] { station, station } };
+        manager.planets = new PlanetSystemData { surfaces = new PlanetTexture[1], oceans = new PlanetTexture[1], clouds = new PlanetTexture[1], lights = new PlanetTexture[5], oceanColors = new Color[1] };
+        return gm.AddComponent<GameData>();
+    }
+
+    internal static void NoSaves() { string dir = Application.dataPath + GameData.saveFolderName; if (Directory.Exists(dir)) Directory.Delete(dir, true); }
+
+    [Fact]
+    public void TheMenuStartsANewGameWithTheChosenCharacterShipAndGalaxy()
+    {
+        NoSaves();
+        var menu = MenuTests.Menu();
+        menu.NewGame(new NewGameSetup { charName = "Ann", shipID = 3, difficulty = -1, startingCredits = 300, galaxySize = 10 });
+
+        GameDataInfo d = GameData.data;
+        Assert.Equal(1, GameData.gameFileIndex);                        // the first free save slot
+        Assert.Same(d.character, PChar.Char);
+        Assert.Equal("Ann", PChar.Char.name);
+        Assert.Equal(300f, d.credits);
+        Assert.Equal(-1, d.difficulty);
+        Assert.Equal(60, d.weaponList.Count);                           // the predefined weapons
+        Assert.Equal(3, d.spaceShipData.shipModelID);                   // the corvette
+        Assert.Equal(new[] { 0, 7 }, d.spaceShipData.weapons.Select(w => w.weaponIndex));
+        Assert.Equal(new[] { (int)KeyCode.Mouse0, (int)KeyCode.Mouse1 }, d.spaceShipData.weapons.Select(w => (int)w.key));
+        Assert.Equal(new[] { 0, 39, 16, 23 }, d.spaceShipData.equipments.Take(4).Select(e => e.equipmentID));   // a corvette's basic gear
+        Assert.Equal(2, d.spaceShipData.equipments[0].qnt);
+        Assert.Equal(CrewPosition.Pilot, d.spaceShipData.members.Single().position);   // the one seat that must be filled
+        Assert.Same(d.stationList, StationSystem.stationList);
+        Assert.True(d.sectors.Count > 100);                             // the galaxy (GalaxyTests)
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);    // the tutorial start quest plays the intro
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void StoryAndArenaModesStartDifferentlyAndTakeTheNextFreeSlot()
+    {
+        NoSaves();
+        Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
+        File.WriteAllText(GameData.shortSaveGamePath + "01_Auto.dat", "");         // slot 1 holds an autosave
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 2, gameMode = 2, startingCredits = 100, startQuestCode = 0, galaxySize = 10 });
+        Assert.Equal(2, GameData.gameFileIndex);
+        Assert.Equal(5100f, GameData.data.credits);                                  // story mode: 5000 more
+        Assert.Equal(2, GameData.data.spaceShipData.equipments[0].qnt);             // and one more auto-repair
+        Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);                // no tutorial quest: no intro
+
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Bo", shipID = 1, gameMode = 1 });
+        Assert.False(PChar.Char.showTutorial);                                      // arena: no tutorial, no galaxy
+        Assert.Single(GameData.data.sectors);
+        Assert.NotNull(GameData.data.arenaData);
+        Assert.Equal(-85f, GameData.data.playerPosZ);
+        Assert.True(GameData.data.stationList[0].discovered);
+        Assert.NotNull(GameData.data.stationList[0].market);
+        Assert.Equal("Arena", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheNewGamePanelCannotStartAGameWhileSteamRefuses()
+    {
+        MenuControl menu = MenuTests.Menu();
+        string scene = SceneManager.GetActiveScene().name;
+        menu.OpenNewGameSetup(0);
+        Transform panel = menu.newGamePanelGO.transform;
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.False(menu.transform.Find("Panel").gameObject.activeSelf);
+        Assert.True(panel.Find("ErrorPanel").gameObject.activeSelf);                // Steam stats never arrived
+        var tutorial = panel.Find("PlayTutorial").GetComponent<Toggle>();
+        Assert.True(tutorial.isOn && !tutorial.interactable);                       // tutorial completion unknown: tutorial forced
+        Assert.False(panel.Find("Permadeath").GetComponent<Toggle>().interactable);
+
+        panel.Find("InputField/Text").GetComponent<Text>().text = "Ann";
+        var control = panel.GetComponent<NewGameSetupControl>();
+        control.SetStartingShip(2);
+        System.Exception e = Record.Exception(() => control.CallControllerSelection());
+        Assert.Contains("PerkDB.Get", e.StackTrace);                               // the default background perk: PerkDB needs Steam
+        Assert.False(panel.Find("ControlSelection").gameObject.activeSelf);         // so the game never gets created
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+    }
+}

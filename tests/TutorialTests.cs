@@ -1,0 +1,95 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The in-game HUD pieces that PChar.ShowTutorial goes through: the player's ship and controls, the main canvas with the
+// player UI, the aim control and the tutorial window (Language/english_tutorial.txt: "N: title" line, text, '|').
+public class TutorialTests : GameTest
+{
+    public static Transform Path(Transform root, string path)
+    {
+        foreach (string n in path.Split('/'))
+        {
+            Transform c = root.Find(n);
+            if (c == null) { c = new GameObject(n).transform; c.SetParent(root); }
+            root = c;
+        }
+        return root;
+    }
+
+    // "a/b:T" Text, ":I" Image, ":G" Toggle
+    public static Transform Build(Transform root, params string[] paths)
+    {
+        foreach (string p in paths)
+        {
+            string[] s = p.Split(':');
+            Transform t = Path(root, s[0]);
+            if (s.Length > 1) { if (s[1] == "T") t.gameObject.AddComponent<Text>(); if (s[1] == "I") t.gameObject.AddComponent<Image>(); if (s[1] == "G") t.gameObject.AddComponent<Toggle>(); }
+        }
+        return root;
+    }
+
+    // the scene's objects wake together, as a loaded scene's do: the canvas first, then the player's ship
+    static Transform Hud()
+    {
+        var audio = new GameObject("GameManager") { tag = "GameManager" };   // SoundSys plays on its audio sources
+        audio.AddComponent<AudioSource>();
+        Path(audio.transform, "AudioSource2").gameObject.AddComponent<AudioSource>();
+        new GameObject("Fade").AddComponent<Image>().gameObject.AddComponent<InterfaceFade>();
+        var scene = new GameObject("Scene");
+        scene.SetActive(false);
+        Transform canvas = Build(scene.transform, "MainCanvas/PlayerUI/Credits/0", "MainCanvas/PlayerUI/Credits/1:T", "Player").Find("MainCanvas");
+        Build(canvas, "PlayerUI/ButtonsPanel/ShortCutPanel",
+            "PlayerUI/HPBar/0", "PlayerUI/HPBar/1", "PlayerUI/HPBar/2:T", "PlayerUI/XPBar/0:T", "PlayerUI/XPBar/1", "PlayerUI/XPBar/2",
+            "PlayerUI/EnergyBar/0", "PlayerUI/EnergyBar/1", "PlayerUI/EnergyBar/2:T", "PlayerUI/EnergyBar/3:T",
+            "PlayerUI/ShieldBar/0", "PlayerUI/ShieldBar/1", "PlayerUI/ShieldBar/2:T", "PlayerUI/ShieldBar/3:T",
+            "PlayerUI/InfoText:T", "PlayerUI/SteerMode/0:T", "PlayerUI/HeatControl/Panel", "PlayerUI/HeatControl/ImageShip:I",
+            "PlayerUI/EnergyControl/Bar0", "PlayerUI/EnergyControl/Bar1", "PlayerUI/EnergyControl/Bar2", "Target/TargetText:T",
+            "BuffIconsBottom", "StationDocking", "Character", "AimControl/Crosshair",
+            "Tutorial/Panel/BG:I", "Tutorial/Panel/MainText:T", "Tutorial/Panel/Tittle:T", "Tutorial/Panel/ShowToggle:G", "Tutorial/Panel/PauseToggle:G");
+        canvas.tag = "MainCanvas";
+        canvas.Find("PlayerUI").tag = "PlayerUI";
+        canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>();
+        canvas.Find("StationDocking").gameObject.AddComponent<DockingUI>();
+        canvas.Find("Character").gameObject.SetActive(false);
+        canvas.Find("Character").gameObject.AddComponent<CharacterScreen>();
+        canvas.Find("AimControl").gameObject.AddComponent<AimControl>();
+        canvas.Find("Tutorial").gameObject.SetActive(false);   // the window sets itself up when first opened
+        canvas.Find("Tutorial").gameObject.AddComponent<TutorialControl>();
+        GameObject player = scene.transform.Find("Player").gameObject;
+        player.tag = "Player";
+        player.AddComponent<PlayerControl>();
+        player.AddComponent<SpaceShip>();                  // no game data yet: the ship wakes up empty
+        scene.SetActive(true);
+        return canvas;
+    }
+
+    [Fact]
+    public void ATutorialShowsUntilSeenAndNotAtAllWhenTurnedOff()
+    {
+        GameData.data = null;
+        PChar.Char = new PlayerCharacter("Ann");
+        Transform canvas = Hud();
+        var window = canvas.Find("Tutorial").GetComponent<TutorialControl>();
+        Text title = canvas.Find("Tutorial/Panel/Tittle").GetComponent<Text>();
+
+        PChar.ShowTutorial(1, true);                       // a hostile ship targets the player
+        Assert.True(window.panelStatus);
+        Assert.Equal("Combat", title.text.TrimEnd());
+        Assert.StartsWith("Hostile ships attack", canvas.Find("Tutorial/Panel/MainText").GetComponent<Text>().text);
+        Assert.Equal(0f, Time.timeScale);                  // the combat tutorial pauses the game
+        Assert.Equal(1, PChar.Char.tutorialSeen[1]);
+        PChar.ShowTutorial(0);
+        Assert.Equal("Sectors", title.text.TrimEnd());
+        PChar.ShowTutorial(1, true);                       // seen: not again
+        Assert.Equal("Sectors", title.text.TrimEnd());
+
+        var options = new GameObject("Setup");
+        options.SetActive(false);                          // the closed options panel
+        options.AddComponent<SetupControl>().SetTutorialMode(false);   // its tutorial toggle
+        PChar.ShowTutorial(2);
+        Assert.Equal("Sectors", title.text.TrimEnd());
+        Assert.Equal(0, PChar.Char.tutorialSeen[2]);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+}
