@@ -123,15 +123,7 @@ public class Equipment : ScriptableObject
 
 	public bool CheckReputationRequisite()
 	{
-		if (repReq.repNeeded == 0)
-		{
-			return true;
-		}
-		if (PChar.GetRepRank(repReq.factionIndex) >= repReq.repNeeded)
-		{
-			return true;
-		}
-		return false;
+		return repReq.repNeeded == 0 || PChar.GetRepRank(repReq.factionIndex) >= repReq.repNeeded;
 	}
 
 	public string GetEquipmentType(string colorStr)
