@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using UnityEngine;
 
+// The game and the stand-in keep static state: tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // Each test starts from an empty scene, with the stand-in pointed at the project's data folders.
 [Xunit.Collection("game")]
 public abstract class GameTest : IDisposable
