@@ -1,20 +1,14 @@
-using System;
 using UnityEngine;
 
 //Active equipment that works through a buff object (a BuffControl prefab, Buffs/<refName>) put on the ship or its target
-[Serializable]
 public class AE_BuffBased : ActiveEquipment
 {
     public bool targetIsSelf;
     public float cooldownTime;
     public float timeDeactivated = -9999f;
-    [NonSerialized]
     public BuffIconControl buffIconControl;
-    [NonSerialized]
     public BuffIconControl cooldownIconControl;
-    [NonSerialized]
     protected BuffControl buffControl;
-    [NonSerialized]
     GameObject currBuffGO;
 
     public float cooldownRemaining

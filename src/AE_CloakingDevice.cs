@@ -1,7 +1,5 @@
-using System;
 
 //The buff that cloaks the ship (SpaceShip.RemoveCloak ends it when the ship attacks)
-[Serializable]
 public class AE_CloakingDevice : AE_BuffBased
 {
     // The ship's cloakEnergyCostMod changes the energy the cloak drains

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,7 +7,6 @@ public class ActiveEquipment
 {
     public int id;                          // Equipment id (PassiveBuff: buff id)
     public Equipment equipment;
-    [NonSerialized]
     public SpaceShip ss;
     public bool isPlayer;
     public KeyCode key;
