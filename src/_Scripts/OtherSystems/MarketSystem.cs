@@ -127,7 +127,7 @@ public class MarketSystem
 			item = ItemDB.GetItem(num);
 		}
 		bool flag2 = false;
-		ShipModelData[] entireList = ShipDB.GetEntireList().ToArray();
+		List<ShipModelData> entireList = ShipDB.GetEntireList();
 		foreach (ShipModelData shipModelData in entireList)
 		{
 			flag2 = false;
@@ -317,7 +317,7 @@ public class MarketSystem
 			list.Add(marketItem);
 		}
 		bool flag = false;
-		ShipModelData[] entireList = ShipDB.GetEntireList().ToArray();
+		List<ShipModelData> entireList = ShipDB.GetEntireList();
 		foreach (ShipModelData shipModelData in entireList)
 		{
 			if (shipModelData.level <= level || shipModelData.level <= 10)
