@@ -25,14 +25,14 @@ public class ArenaTests : GameTest
         GameData.data.stationList[0].discovered = true;
         player.transform.position = new Vector3(0f, 0f, -85f);
 
-        TutorialTests.Build(new GameObject("TempObjects") { tag = "TempObjects" }.transform, "Spaceships", "Collectibles");
-        TutorialTests.Build(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "StationDocking", "InfoPanel/Text:T", "InfoPanel/Warning:T", "PlayerUI")
-            .Find("InfoPanel").gameObject.AddComponent<InfoPanelControl>().tag = "InfoPanel";
-        var esc = TutorialTests.Build(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "GeneralInfoText/Text:T", "Panel");
-        esc.gameObject.AddComponent<MenuControl>().enabled = false;   // the closed esc menu
+        MenuTests.Make(new GameObject("TempObjects") { tag = "TempObjects" }.transform, "Spaceships Collectibles");
+        MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "StationDocking InfoPanel/Text:Text InfoPanel/Warning:Text PlayerUI")
+            .transform.Find("InfoPanel").gameObject.AddComponent<InfoPanelControl>().tag = "InfoPanel";
+        var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "GeneralInfoText/Text:Text Panel");
+        esc.AddComponent<MenuControl>().enabled = false;   // the closed esc menu
 
-        Transform arena = TutorialTests.Build(new GameObject("Arena") { tag = "Arena" }.transform, "Station", "Arena/ForceField",
-            "Canvas/topText:T", "Canvas/timeText:T", "Canvas/BtnStartWave", "Mercenaries", "StationTrigger");
+        Transform arena = MenuTests.Make(new GameObject("Arena") { tag = "Arena" }.transform, "Station Arena/ForceField " +
+            "Canvas/topText:Text Canvas/timeText:Text Canvas/BtnStartWave Mercenaries StationTrigger").transform;
         arena.gameObject.SetActive(false);
         arena.Find("Station").gameObject.SetActive(false);
         arena.Find("Station").gameObject.AddComponent<DockingControl>();

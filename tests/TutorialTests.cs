@@ -6,47 +6,24 @@ using Xunit;
 // player UI, the aim control and the tutorial window (Language/english_tutorial.txt: "N: title" line, text, '|').
 public class TutorialTests : GameTest
 {
-    public static Transform Path(Transform root, string path)
-    {
-        foreach (string n in path.Split('/'))
-        {
-            Transform c = root.Find(n);
-            if (c == null) { c = new GameObject(n).transform; c.SetParent(root); }
-            root = c;
-        }
-        return root;
-    }
-
-    // "a/b:T" Text, ":I" Image, ":G" Toggle
-    public static Transform Build(Transform root, params string[] paths)
-    {
-        foreach (string p in paths)
-        {
-            string[] s = p.Split(':');
-            Transform t = Path(root, s[0]);
-            if (s.Length > 1) { if (s[1] == "T") t.gameObject.AddComponent<Text>(); if (s[1] == "I") t.gameObject.AddComponent<Image>(); if (s[1] == "G") t.gameObject.AddComponent<Toggle>(); }
-        }
-        return root;
-    }
-
     // the scene's objects wake together, as a loaded scene's do: the canvas first, then the player's ship
     static Transform Hud()
     {
         var audio = new GameObject("GameManager") { tag = "GameManager" };   // SoundSys plays on its audio sources
         audio.AddComponent<AudioSource>();
-        Path(audio.transform, "AudioSource2").gameObject.AddComponent<AudioSource>();
+        MenuTests.Make(audio.transform, "AudioSource2:UnityEngine.AudioSource");
         new GameObject("Fade").AddComponent<Image>().gameObject.AddComponent<InterfaceFade>();
         var scene = new GameObject("Scene");
         scene.SetActive(false);
-        Transform canvas = Build(scene.transform, "MainCanvas/PlayerUI/Credits/0", "MainCanvas/PlayerUI/Credits/1:T", "Player").Find("MainCanvas");
-        Build(canvas, "PlayerUI/ButtonsPanel/ShortCutPanel",
-            "PlayerUI/HPBar/0", "PlayerUI/HPBar/1", "PlayerUI/HPBar/2:T", "PlayerUI/XPBar/0:T", "PlayerUI/XPBar/1", "PlayerUI/XPBar/2",
-            "PlayerUI/EnergyBar/0", "PlayerUI/EnergyBar/1", "PlayerUI/EnergyBar/2:T", "PlayerUI/EnergyBar/3:T",
-            "PlayerUI/ShieldBar/0", "PlayerUI/ShieldBar/1", "PlayerUI/ShieldBar/2:T", "PlayerUI/ShieldBar/3:T",
-            "PlayerUI/InfoText:T", "PlayerUI/SteerMode/0:T", "PlayerUI/HeatControl/Panel", "PlayerUI/HeatControl/ImageShip:I",
-            "PlayerUI/EnergyControl/Bar0", "PlayerUI/EnergyControl/Bar1", "PlayerUI/EnergyControl/Bar2", "Target/TargetText:T",
-            "BuffIconsBottom", "StationDocking", "Character", "AimControl/Crosshair",
-            "Tutorial/Panel/BG:I", "Tutorial/Panel/MainText:T", "Tutorial/Panel/Tittle:T", "Tutorial/Panel/ShowToggle:G", "Tutorial/Panel/PauseToggle:G");
+        Transform canvas = MenuTests.Make(scene.transform, "MainCanvas/PlayerUI/Credits/0 MainCanvas/PlayerUI/Credits/1:Text Player").transform.Find("MainCanvas");
+        MenuTests.Make(canvas, "PlayerUI/ButtonsPanel/ShortCutPanel PlayerUI/HPBar/0 PlayerUI/HPBar/1 PlayerUI/HPBar/2:Text " +
+            "PlayerUI/XPBar/0:Text PlayerUI/XPBar/1 PlayerUI/XPBar/2 PlayerUI/EnergyBar/0 PlayerUI/EnergyBar/1 " +
+            "PlayerUI/EnergyBar/2:Text PlayerUI/EnergyBar/3:Text PlayerUI/ShieldBar/0 PlayerUI/ShieldBar/1 " +
+            "PlayerUI/ShieldBar/2:Text PlayerUI/ShieldBar/3:Text PlayerUI/InfoText:Text PlayerUI/SteerMode/0:Text " +
+            "PlayerUI/HeatControl/Panel PlayerUI/HeatControl/ImageShip:Image PlayerUI/EnergyControl/Bar0 " +
+            "PlayerUI/EnergyControl/Bar1 PlayerUI/EnergyControl/Bar2 Target/TargetText:Text BuffIconsBottom StationDocking " +
+            "Character AimControl/Crosshair Tutorial/Panel/BG:Image Tutorial/Panel/MainText:Text Tutorial/Panel/Tittle:Text " +
+            "Tutorial/Panel/ShowToggle:Toggle Tutorial/Panel/PauseToggle:Toggle");
         canvas.tag = "MainCanvas";
         canvas.Find("PlayerUI").tag = "PlayerUI";
         canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>();
