@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -10,8 +11,9 @@ using Xunit;
 public class SaveLoadTests : GameTest
 {
     // The game keeps System.Random fields in its save data (GameDataInfo.baseRand, Station.genRand...); Debian's Mono 6.8
-    // does not mark System.Random serializable, so BinaryFormatter refuses every save here. The game code is not rewritten
-    // for this runtime (see README); the round trip runs where Random is serializable, as on Unity's Mono.
+    // does not mark System.Random serializable and refuses any type that declares such a field, even left null, so
+    // BinaryFormatter can neither write nor read a GameDataInfo here. The game code is not rewritten for this runtime
+    // (see README); the round trip runs where Random is serializable, as on Unity's Mono.
     [Fact(Skip = "System.Random is not serializable on Debian's Mono 6.8: no save can be written here")]
     public void ASavedGameLoadsBackFromTheMenu()
     {
@@ -56,12 +58,18 @@ public class SaveLoadTests : GameTest
         GameData.SetSaveType(GameData.SaveType.Manual);
         Assert.Equal("ERROR ON INFO FILE.", gd.GetSaveGameInfo().charName);      // no info file: the slot shows an error
         Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
+        using (FileStream f = File.Create(GameData.fullSaveInfoPath))               // an info file as SaveGame writes it
+            new BinaryFormatter().Serialize(f, new SaveFileInfo { charName = "Ann", level = 3, credits = 250, shipModelID = 2 });
+        SaveFileInfo read = gd.GetSaveGameInfo();
+        Assert.Equal(("Ann", 3, 250f, 2), (read.charName, read.level, read.credits, read.shipModelID));
+        Assert.Equal(File.GetLastWriteTime(GameData.fullSaveInfoPath), read.lastSaveDateTime);   // no date in it: the file's
         File.WriteAllText(GameData.fullSaveInfoPath, "not a save");
         SaveFileInfo info = gd.GetSaveGameInfo();                                 // unreadable info file: the same
         Assert.Equal("ERROR ON INFO FILE.", info.charName);
         Assert.Equal(-1, info.level);
 
-        menu.LoadGame();                                                          // no save file: nothing loads
+        Assert.False(gd.LoadGame());                                              // no save file: nothing loads
+        menu.LoadGame();
         Assert.Null(GameData.data);
         Assert.NotEqual("Scene_1", SceneManager.GetActiveScene().name);
 
