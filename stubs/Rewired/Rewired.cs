@@ -14,29 +14,23 @@ namespace Rewired
         public partial class PlayerHelper
         {
             readonly List<Player> all = new List<Player>();
-            public Player GetPlayer(int playerId) { while (all.Count <= playerId) all.Add(new Player(all.Count)); return all[playerId]; }
+            public Player GetPlayer(int playerId) { while (all.Count <= playerId) all.Add(new Player()); return all[playerId]; }
         }
     }
 
     public partial class ActionElementMap
     {
-        public int actionId { get; set; }
         public KeyCode keyCode { get; set; }
     }
 
     public partial class ControllerMap
     {
-        public ControllerType controllerType { get; set; }
-        public int categoryId { get; set; }
-        public List<ActionElementMap> buttonMaps { get; } = new List<ActionElementMap>();
-        public ActionElementMap GetFirstButtonMapWithAction(int actionId) { foreach (ActionElementMap m in buttonMaps) if (m.actionId == actionId) return m; return null; }
+        public ActionElementMap GetFirstButtonMapWithAction(int actionId) => null;
     }
 
     public partial class Player
     {
-        public int id { get; }
         public ControllerHelper controllers { get; } = new ControllerHelper();
-        public Player(int id) { this.id = id; }
         public bool GetButton(string action) => false;
         public bool GetButtonDown(string action) => false;
         public bool GetButtonUp(string action) => false;
@@ -53,12 +47,7 @@ namespace Rewired
 
         public partial class MapHelper
         {
-            readonly List<ControllerMap> all = new List<ControllerMap>();
-            public ControllerMap GetFirstMapInCategory(ControllerType controllerType, int controllerId, int categoryId)
-            {
-                foreach (ControllerMap m in all) if (m.controllerType == controllerType && m.categoryId == categoryId) return m;
-                return null;
-            }
+            public ControllerMap GetFirstMapInCategory(ControllerType controllerType, int controllerId, int categoryId) => null;
         }
     }
 

@@ -39,7 +39,6 @@ namespace UnityEngine
     public partial class Behaviour : Component
     {
         internal bool m_enabled = true;
-        public bool isActiveAndEnabled { get { return m_enabled && m_go != null && m_go.activeInHierarchy; } }
         public bool enabled
         {
             get { return m_enabled; }

@@ -55,7 +55,6 @@ namespace UnityEngine
             return PlayerLoop.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return PlayerLoop.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
 
         // --- components ---
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

@@ -15,30 +15,24 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.invokes.Add(new PlayerLoop.Inv { target = this, method = methodName, due = Time.now + time, rate = repeatRate }); }
         public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.target == (object)this); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
-        public bool IsInvoking() { return PlayerLoop.invokes.Any(i => i.target == (object)this); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Any(i => i.target == (object)this && i.method == methodName); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Run(routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(IEnumerator routine) { return Run(routine); }
+        public Coroutine StartCoroutine(string methodName)
         {
-            var m = PlayerLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+            var m = PlayerLoop.FindMethod(GetType(), methodName);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Run((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }), methodName);
+            return Run((IEnumerator)m.Invoke(this, null));
         }
-        Coroutine Run(IEnumerator routine, string method)
+        Coroutine Run(IEnumerator routine)
         {
             if (routine == null) return null;
             if (!m_go.activeInHierarchy || m_go.template) { Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!"); return null; }
-            var c = new Coroutine { owner = this, method = method };
+            var c = new Coroutine { owner = this };
             c.stack.Push(routine);
             PlayerLoop.coroutines.Add(c);
             PlayerLoop.Step(c);
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in PlayerLoop.coroutines) if (c.owner == this && c.stack.Contains(routine)) c.done = true; }
-        public void StopCoroutine(string methodName) { foreach (Coroutine c in PlayerLoop.coroutines) if (c.owner == this && c.method == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in PlayerLoop.coroutines) if (c.owner == this) c.done = true; }
 
         public static void print(object message) { Debug.Log(message); }
@@ -49,7 +43,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal double until;
@@ -58,7 +51,4 @@ namespace UnityEngine
     }
 
     public sealed partial class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed partial class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float time) { seconds = time; } }
-    public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 }

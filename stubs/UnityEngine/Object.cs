@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object: name, Unity's null rules for destroyed objects, Instantiate (clones a GameObject
 // hierarchy with its components, or a ScriptableObject, copying the serialized fields and remapping references that
-// point inside the clone), Destroy/DestroyImmediate, DontDestroyOnLoad.
+// point inside the clone), Destroy, DontDestroyOnLoad.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace UnityEngine
 {
     public partial class Object
     {
-        static int nextId;
-        int id = ++nextId;
         internal string m_name = "";
         internal bool destroyed;
 
@@ -22,7 +20,6 @@ namespace UnityEngine
             get { Component c = this as Component; return c != null && c.m_go != null ? c.m_go.m_name : m_name; }
             set { Component c = this as Component; if (c != null && c.m_go != null) c.m_go.m_name = value; else m_name = value; }
         }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -116,7 +113,7 @@ namespace UnityEngine
             catch (MissingMethodException)
             {
                 object o = FormatterServices.GetUninitializedObject(t);
-                if (o is Object) { ((Object)o).id = ++nextId; ((Object)o).m_name = ""; }
+                if (o is Object) ((Object)o).m_name = "";
                 return o;
             }
         }
@@ -153,7 +150,6 @@ namespace UnityEngine
         // --- destroy ---
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerLoop.destroys.Add(new KeyValuePair<Object, double>(obj, Time.now + t)); }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).m_go : null);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's frame loop, driven by the host and the tests:
 //   PlayerLoop.RunFrame()        one frame: Start for new scripts, FixedUpdate (every Time.fixedDeltaTime of game time),
-//                                Update, due Invokes and coroutines, LateUpdate, end-of-frame coroutines, due Destroys,
+//                                Update, due Invokes and coroutines, LateUpdate, due Destroys,
 //                                then a requested scene load. Time advances by PlayerLoop.frameStep (scaled by Time.timeScale).
 //   PlayerLoop.Run(maxFrames)    frames until Application.Quit() was called (Application.quitRequested) or the limit.
 //   PlayerLoop.Reset()           destroys every object, clears invokes/coroutines/asset cache, resets time, scene, quit flag, Random.
@@ -30,20 +30,20 @@ namespace UnityEngine
         internal class Inv { public MonoBehaviour target; public string method; public double due; public float rate; }
 
         // --- messages ---
-        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
-        internal static MethodInfo FindMethod(Type type, string name, int args)
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name, args);
+            var key = (type, name);
             MethodInfo m;
             if (methods.TryGetValue(key, out m)) return m;
             for (Type t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType)
                 m = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args);
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 0);
             return methods[key] = m;
         }
         internal static void Send(Object target, string name)
         {
-            MethodInfo m = FindMethod(target.GetType(), name, 0);
+            MethodInfo m = FindMethod(target.GetType(), name);
             if (m == null) return;
             object r = Call(m, target);
             var mb = target as MonoBehaviour;
@@ -94,20 +94,17 @@ namespace UnityEngine
                 if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
                 c.wait = y; c.yieldFrame = Time.frameCount;
                 if (y is WaitForSeconds) c.until = Time.now + ((WaitForSeconds)y).seconds;
-                if (y is WaitForSecondsRealtime) c.until = Time.unscaledNow + ((WaitForSecondsRealtime)y).seconds;
                 return;
             }
         }
-        static void RunCoroutines(bool endOfFrame)
+        static void RunCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
                 if (c.done) continue;
                 if (c.owner.destroyed || !c.owner.m_go.activeInHierarchy) { c.done = true; continue; }
                 object w = c.wait;
-                bool ready = endOfFrame ? w is WaitForEndOfFrame
-                    : !(w is WaitForEndOfFrame) && c.yieldFrame < Time.frameCount &&
-                      (w is WaitForSeconds ? Time.now >= c.until : w is WaitForSecondsRealtime ? Time.unscaledNow >= c.until : !(w is Coroutine) || ((Coroutine)w).done);
+                bool ready = c.yieldFrame < Time.frameCount && (w is WaitForSeconds ? Time.now >= c.until : !(w is Coroutine) || ((Coroutine)w).done);
                 if (ready) Step(c);
             }
             coroutines.RemoveAll(c => c.done);
@@ -121,7 +118,7 @@ namespace UnityEngine
                 if (!invokes.Contains(i)) continue;
                 if (i.rate > 0) i.due += i.rate; else invokes.Remove(i);
                 if (i.target.destroyed) { invokes.Remove(i); continue; }
-                MethodInfo m = FindMethod(i.target.GetType(), i.method, 0);
+                MethodInfo m = FindMethod(i.target.GetType(), i.method);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
                 else Call(m, i.target);
             }
@@ -132,8 +129,6 @@ namespace UnityEngine
         {
             inFrame = true;
             Time.frameCount++;
-            Time.unscaledDeltaTime = frameStep;
-            Time.unscaledNow += frameStep;
             Time.dt = frameStep * Math.Max(0f, Time.timeScale);
             Time.now += Time.dt;
             behaviours.RemoveAll(b => b.destroyed);
@@ -148,9 +143,8 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in all) if (Live(b) && b.started) Send(b, "Update");
             RunInvokes();
-            RunCoroutines(false);
+            RunCoroutines();
             foreach (MonoBehaviour b in all) if (Live(b) && b.started) Send(b, "LateUpdate");
-            RunCoroutines(true);
             foreach (var d in destroys.Where(d => d.Value <= Time.now).ToList()) { destroys.Remove(d); if (!d.Key.destroyed) d.Key.DestroyNow(); }
             inFrame = false;
             SceneManagement.SceneManager.LoadPending();
@@ -177,7 +171,6 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Application.quitRequested = false;
-            Debug.errorCount = 0;
             Random.InitState(0);
             inFrame = false;
         }

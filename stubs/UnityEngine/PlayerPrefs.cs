@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: int/float/string values kept in <Application.persistentDataPath>/PlayerPrefs.json,
+// Stand-in for UnityEngine.PlayerPrefs: int/float values kept in <Application.persistentDataPath>/PlayerPrefs.json,
 // loaded on first use (again when persistentDataPath changes) and written on every change.
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,6 @@ namespace UnityEngine
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
             public Dictionary<string, float> floats = new Dictionary<string, float>();
-            public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
         static Data data;
         static string loadedFrom;
@@ -29,17 +28,12 @@ namespace UnityEngine
                 return data;
             }
         }
-        static void Remove(string key) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); }
+        static void Remove(string key) { D.ints.Remove(key); D.floats.Remove(key); }
 
         public static int GetInt(string key, int defaultValue = 0) { int v; return D.ints.TryGetValue(key, out v) ? v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { float v; return D.floats.TryGetValue(key, out v) ? v : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { string v; return D.strings.TryGetValue(key, out v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Remove(key); D.ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { Remove(key); D.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); D.strings[key] = value; Save(); }
-        public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key); }
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-        public static void DeleteAll() { Data d = D; d.ints.Clear(); d.floats.Clear(); d.strings.Clear(); Save(); }
         public static void Save()
         {
             Data d = D;

@@ -4,9 +4,7 @@ namespace UnityEngine
     public static partial class Random
     {
         static System.Random rng = new System.Random(0);
-        static int m_seed;
-        public static int seed { get { return m_seed; } set { InitState(value); } }
-        public static void InitState(int seed) { m_seed = seed; rng = new System.Random(seed); }
+        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         /// <summary>max exclusive (for max &lt; min: a value in (max, min]).</summary>
         public static int Range(int min, int max) { return min == max ? min : min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1); }
@@ -20,10 +18,6 @@ namespace UnityEngine
         public static Vector3 insideUnitSphere
         {
             get { while (true) { var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); if (v.sqrMagnitude <= 1f) return v; } }
-        }
-        public static Vector3 onUnitSphere
-        {
-            get { while (true) { Vector3 v = insideUnitSphere; if (v.sqrMagnitude > 1e-4f) return v.normalized; } }
         }
         public static Quaternion rotation
         {

@@ -57,7 +57,6 @@ namespace UnityEngine
             for (int i = 0; i < found.Count; i++) a.SetValue(found[i], i);
             return (Object[])a;
         }
-        public static void UnloadUnusedAssets() { }
 
         static string Norm(string path) { return path.Replace('\\', '/').Trim('/'); }
         static Object As(Object o, Type t)

@@ -8,20 +8,17 @@ namespace UnityEngine
     {
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        internal static double now, unscaledNow, fixedNow;
+        internal static double now, fixedNow;
         internal static float dt;
         internal static bool inFixed;
 
         public static float time { get { return (float)(inFixed ? fixedNow : now); } }
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
-        public static float fixedTime { get { return (float)fixedNow; } }
-        public static float unscaledTime { get { return (float)unscaledNow; } }
-        public static float unscaledDeltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            now = unscaledNow = fixedNow = 0; dt = 0; unscaledDeltaTime = 0; frameCount = 0;
+            now = fixedNow = 0; dt = 0; frameCount = 0;
             timeScale = 1f; fixedDeltaTime = 0.02f; inFixed = false;
         }
     }

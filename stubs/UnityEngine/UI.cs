@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -98,8 +97,6 @@ namespace UnityEngine.UI
         [Serializable] public partial class SliderEvent : UnityEvent<float> { }
         float v, min = 0f, max = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get { return min; } set { min = value; this.value = v; } }
-        public float maxValue { get { return max; } set { max = value; this.value = v; } }
         // clamped to min..max; a change calls the listeners
         public float value
         {
@@ -127,7 +124,6 @@ namespace UnityEngine.UI
         int v;
         public List<OptionData> options { get; set; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        public Text captionText { get; set; }
         // clamped to the options (ignored while there are none); a change calls the listeners
         public int value
         {
@@ -137,33 +133,28 @@ namespace UnityEngine.UI
                 int n = Mathf.Clamp(value, 0, options.Count - 1);
                 if (options.Count == 0 || n == v) return;
                 v = n;
-                RefreshShownValue();
                 onValueChanged.Invoke(v);
             }
         }
-        public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
-        public void AddOptions(List<OptionData> o) { options.AddRange(o); RefreshShownValue(); }
-        public void AddOptions(List<string> o) { foreach (string s in o) options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void RefreshShownValue() { if (captionText != null) captionText.text = v < options.Count ? options[v].text : ""; }
+        public void ClearOptions() { options.Clear(); v = 0; }
+        public void AddOptions(List<OptionData> o) { options.AddRange(o); }
+        public void AddOptions(List<string> o) { foreach (string s in o) options.Add(new OptionData(s)); }
+        public void RefreshShownValue() { }   // the caption is art
     }
 
     public partial class InputField : Selectable
     {
         [Serializable] public partial class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public partial class SubmitEvent : UnityEvent<string> { }
         string t = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public int characterLimit { get; set; }
         public int selectionFocusPosition { get; set; }
-        // cut to characterLimit; a change calls the listeners
+        // a change calls the listeners
         public string text
         {
             get { return t; }
             set
             {
                 string n = value ?? "";
-                if (characterLimit > 0 && n.Length > characterLimit) n = n.Substring(0, characterLimit);
                 if (n == t) return;
                 t = n;
                 onValueChanged.Invoke(t);
