@@ -23,11 +23,5 @@ public partial class SteamManager : MonoBehaviour
     {
         if (s_instance != this) return;
         s_instance = null;
-        if (m_bInitialized) SteamAPI.Shutdown();
-    }
-
-    void Update()
-    {
-        if (m_bInitialized) SteamAPI.RunCallbacks();
     }
 }

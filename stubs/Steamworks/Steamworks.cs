@@ -20,8 +20,6 @@ namespace Steamworks
     public static partial class SteamAPI
     {
         public static bool Init() { return false; }
-        public static void RunCallbacks() { }
-        public static void Shutdown() { }
     }
 
     public static partial class SteamUserStats

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { return m_persistentDataPath ?? Path.Combine(Directory.GetCurrentDirectory(), "PersistentData"); } set { m_persistentDataPath = value; } }
         public static bool quitRequested;
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static int targetFrameRate = -1;
         public static bool runInBackground;
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         public float time { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; time = 0f; }
-        public void Play(ulong delay) { Play(); }
         public void Stop() { isPlaying = false; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }

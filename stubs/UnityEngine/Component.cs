@@ -12,12 +12,8 @@ namespace UnityEngine
         public bool CompareTag(string t) { return m_go.CompareTag(t); }
 
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_go.GetComponent(type); }
-        public Component GetComponent(string type) { return m_go.GetComponent(type); }
         public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return m_go.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
 

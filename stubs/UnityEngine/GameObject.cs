@@ -84,19 +84,17 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in comps) if (c is T) return (T)(object)c; return default(T); }
         public Component GetComponent(Type type) { return comps.FirstOrDefault(type.IsInstanceOfType); }
-        public Component GetComponent(string type) { return comps.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
         public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return comps.Where(type.IsInstanceOfType).ToArray(); }
 
+        // as Unity: the object called on is always searched; a descendant is skipped where it or an object between is inactive
         IEnumerable<Component> Tree(bool inactive)
         {
-            if (!inactive && !activeInHierarchy) yield break;
             foreach (Component c in comps) yield return c;
             foreach (Transform k in m_tr.kids.ToArray())
-                foreach (Component c in k.m_go.Tree(inactive)) yield return c;
+                if (inactive || k.m_go.m_active)
+                    foreach (Component c in k.m_go.Tree(inactive)) yield return c;
         }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return Tree(includeInactive).OfType<T>().FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return Tree(includeInactive).FirstOrDefault(type.IsInstanceOfType); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Tree(includeInactive).OfType<T>().ToArray(); }
         public T GetComponentInParent<T>()
         {

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Inv { target = this, method = methodName, due = Time.now + time, rate = -1 }); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.invokes.Add(new PlayerLoop.Inv { target = this, method = methodName, due = Time.now + time, rate = repeatRate }); }
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.target == (object)this); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Run(routine); }

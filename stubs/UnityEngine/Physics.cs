@@ -96,6 +96,5 @@ namespace UnityEngine
         Vector3 Change(Vector3 f, ForceMode mode) => mode == ForceMode.Force ? f * Time.fixedDeltaTime / mass : mode == ForceMode.Acceleration ? f * Time.fixedDeltaTime : mode == ForceMode.Impulse ? f / mass : f;
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { velocity += Change(f, mode); }
         public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) { angularVelocity += transform.rotation * Change(t, mode); }
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
     }
 }

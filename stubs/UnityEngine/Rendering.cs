@@ -102,7 +102,6 @@ namespace UnityEngine
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
         public bool emitting { get; set; } = true;
-        public void Clear() { }
     }
 
     public partial class Camera : Behaviour
@@ -174,7 +173,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void Clear() { particles = new Particle[0]; }
         public void SetParticles(Particle[] ps, int size) { particles = new Particle[Math.Max(0, Math.Min(size, ps.Length))]; Array.Copy(ps, particles, particles.Length); }
     }
 

@@ -132,7 +132,8 @@ namespace UnityEngine
             using (JsonReader r = jo.CreateReader()) s.Populate(r, target);
             NoNulls(target, 0);
         }
-        // as Unity's serializer: serialized strings, arrays, lists and [Serializable] class fields are never null
+        // as Unity's serializer: serialized strings, arrays, lists and [Serializable] class fields are never null,
+// inside the elements of a list or array too
         static void NoNulls(object o, int depth)
         {
             if (depth > 10) return;
@@ -142,7 +143,8 @@ namespace UnityEngine
                 if (t.IsValueType || typeof(Object).IsAssignableFrom(t) || Object.IsStub(f.DeclaringType)) continue;
                 object v = f.GetValue(o);
                 if (v == null) f.SetValue(o, v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Object.New(t));
-                if (!(v is string) && !(v is System.Collections.IList)) NoNulls(v, depth + 1);
+                if (v is System.Collections.IList) { foreach (object e in (System.Collections.IList)v) if (e != null && !(e is string) && !(e is Object) && !e.GetType().IsValueType) NoNulls(e, depth + 1); }
+                else if (!(v is string)) NoNulls(v, depth + 1);
             }
         }
 

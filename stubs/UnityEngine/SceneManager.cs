@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement: keeps the active scene (name, build index). Scenes aren't written, so
 // LoadScene destroys every root object that isn't DontDestroyOnLoad (Single mode) and the new scene starts empty.
 // Inside a frame the load happens at the end of the frame, as in Unity; outside a frame at once.
-// SceneManager.buildScenes: build order (index = build index; unknown names are appended); settable by the host.
+// SceneManager.buildScenes: the build settings' order (index = build index; the code reads 2 and 4 as the play scenes;
+// unknown names are appended); settable by the host.
 // SceneManager.loadedScenes: every scene name that LoadScene was asked for, in order (tests check it).
 using System.Collections.Generic;
 
@@ -17,7 +18,7 @@ namespace UnityEngine.SceneManagement
 
     public static partial class SceneManager
     {
-        public static List<string> buildScenes = new List<string> { "Splash", "Menu" };
+        public static List<string> buildScenes = new List<string> { "Splash", "Menu", "Scene_1", "Intro", "Arena" };
         public static readonly List<string> loadedScenes = new List<string>();
         static Scene active = Make(buildScenes[0]);
         static string pending;
@@ -32,8 +33,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>For the host: set the scene that is running, without loading anything.</summary>
         public static void SetActiveScene(string name) { active = Make(name); }
 
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(buildScenes[sceneBuildIndex], LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(buildScenes[sceneBuildIndex], mode); }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI (UnityEngine.UI, RectTransform, Canvas, CanvasGroup): nothing is drawn; components keep their
-// state (Text.text, Toggle.isOn, Slider.value, Dropdown.options/value, InputField.text) and their events call listeners for real.
+// Stand-in for Unity's UI (UnityEngine.UI, RectTransform, CanvasGroup): nothing is drawn; components keep their
+// state (Text.text, Toggle.isOn, Slider.value, Dropdown.options/value, InputField.text); Button.onClick calls its listeners for real.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -20,11 +20,6 @@ namespace UnityEngine
             get { Vector2 p = anchoredPosition; return new Vector2(p.x + sizeDelta.x * (1 - pivot.x), p.y + sizeDelta.y * (1 - pivot.y)); }
             set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += new Vector2(d.x * pivot.x, d.y * pivot.y); }
         }
-    }
-
-    public partial class Canvas : Behaviour
-    {
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public partial class CanvasGroup : Behaviour
@@ -85,35 +80,17 @@ namespace UnityEngine.UI
 
     public partial class Toggle : Selectable
     {
-        [Serializable] public partial class ToggleEvent : UnityEvent<bool> { }
-        bool on;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        // a change calls the listeners
-        public bool isOn { get { return on; } set { if (on == value) return; on = value; onValueChanged.Invoke(on); } }
+        public bool isOn { get; set; }
     }
 
     public partial class Slider : Selectable
     {
-        [Serializable] public partial class SliderEvent : UnityEvent<float> { }
-        float v, min = 0f, max = 1f;
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        // clamped to min..max; a change calls the listeners
-        public float value
-        {
-            get { return v; }
-            set
-            {
-                float n = Mathf.Clamp(value, min, max);
-                if (n == v) return;
-                v = n;
-                onValueChanged.Invoke(v);
-            }
-        }
+        // no script sets a range: the value stays as set
+        public float value { get; set; }
     }
 
     public partial class Dropdown : Selectable
     {
-        [Serializable] public partial class DropdownEvent : UnityEvent<int> { }
         [Serializable]
         public partial class OptionData
         {
@@ -123,19 +100,8 @@ namespace UnityEngine.UI
         }
         int v;
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-        // clamped to the options (ignored while there are none); a change calls the listeners
-        public int value
-        {
-            get { return v; }
-            set
-            {
-                int n = Mathf.Clamp(value, 0, options.Count - 1);
-                if (options.Count == 0 || n == v) return;
-                v = n;
-                onValueChanged.Invoke(v);
-            }
-        }
+        // clamped to the options (ignored while there are none)
+        public int value { get { return v; } set { if (options.Count > 0) v = Mathf.Clamp(value, 0, options.Count - 1); } }
         public void ClearOptions() { options.Clear(); v = 0; }
         public void AddOptions(List<OptionData> o) { options.AddRange(o); }
         public void AddOptions(List<string> o) { foreach (string s in o) options.Add(new OptionData(s)); }
@@ -144,22 +110,9 @@ namespace UnityEngine.UI
 
     public partial class InputField : Selectable
     {
-        [Serializable] public partial class OnChangeEvent : UnityEvent<string> { }
         string t = "";
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public int selectionFocusPosition { get; set; }
-        // a change calls the listeners
-        public string text
-        {
-            get { return t; }
-            set
-            {
-                string n = value ?? "";
-                if (n == t) return;
-                t = n;
-                onValueChanged.Invoke(t);
-            }
-        }
+        public string text { get { return t; } set { t = value ?? ""; } }
     }
 
     public partial class Scrollbar : Selectable
