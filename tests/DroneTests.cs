@@ -7,7 +7,7 @@ public class DroneTests : GameTest
     static SpaceShip DroneCarrier(int droneParts)
     {
         Combat.World();
-        SpaceShipData data = Combat.Data(new int[0], 12, 14);       // repair drone bay, reactor
+        SpaceShipData data = Combat.Data(new int[0], 22, 14);       // repair drone bay, reactor
         if (droneParts > 0) data.cargo.Add(new CargoItem(3, 23, 1, droneParts));
         SpaceShip ss = Combat.NPC(1, data);
         ss.Apply_Damage(20, TDamage.baseNone, DamageType.IgnoreShields, Vector3.zero, null, WeaponImpact.normal);
@@ -53,7 +53,7 @@ public class DroneTests : GameTest
     public void ADroneBaysStatsShowTheWeaponOfItsOwnDroneType()
     {
         Combat.World();
-        string stats = Drone.GetStats(EquipmentDB.GetEquipment(12), 1);
+        string stats = Drone.GetStats(EquipmentDB.GetEquipment(22), 1);
         Assert.Contains(Drone.GetDroneWeapon(DroneType.Repair, 1).GetNameModified(1, 1), stats);
     }
 }
