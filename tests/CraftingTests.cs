@@ -11,10 +11,10 @@ public class CraftingTests : GameTest
     public void BlueprintPanelListsTheMaterialsAndRefusesToBuildWithoutThem()
     {
         var cs = MarketTests.NewGame().cs;
-        PChar.Char.AddBlueprint(3, 121, 1f);   // supplies: (3) alloy plates + (1) circuitry make 2
+        PChar.Char.AddBlueprint(3, 7, 1f);   // supplies: (3) alloy plates + (1) circuitry make 2
         var canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform,
             "Tooltip:Tooltip Inventory:Inventory InfoPanel/Text:Text InfoPanel/Warning:Text InfoPanel:InfoPanelControl").transform;
-        cs.StoreItem(3, 120, 1, 5);
+        cs.StoreItem(3, 6, 1, 5);
         var matSlot = MenuTests.Make(new GameObject("CraftMatSlot").transform,
             "Button/ItemName:Text Button/Quantity:Text Button/Image:Image Button/SelectImage").AddComponent<CraftingMaterialSlot>();
         var panel = MenuTests.Make(new GameObject("CraftingPanel").transform, "Weapons ShipEnhancement " +
@@ -24,16 +24,16 @@ public class CraftingTests : GameTest
         var crafting = panel.AddComponent<BlueprintCrafting>();
         crafting.craftMatSlot = matSlot.gameObject;
 
-        crafting.SelectBlueprint(new GenericCargoItem(3, 121, 1), true);
+        crafting.SelectBlueprint(new GenericCargoItem(3, 7, 1), true);
         var mats = panel.transform.Find("Blueprints/Item/Materials/ScrollView/Panel");
-        Assert.Equal(new[] { 120, 122 }, mats.Cast<Transform>().Select(t => t.GetComponent<CraftingMaterialSlot>().item.id));
+        Assert.Equal(new[] { 6, 8 }, mats.Cast<Transform>().Select(t => t.GetComponent<CraftingMaterialSlot>().item.id));
         Assert.StartsWith(ColorSys.silver, mats.GetChild(0).Find("Button/Quantity").GetComponent<Text>().text);   // enough aboard
         Assert.StartsWith(ColorSys.infoNeg, mats.GetChild(1).Find("Button/Quantity").GetComponent<Text>().text);  // missing
 
         crafting.Build(1);
         Assert.True(canvas.Find("InfoPanel/Warning").gameObject.activeSelf);   // not enough resources
-        Assert.Equal(5, cs.CheckCargoItemQuantity(3, 120, -1));
-        Assert.Equal(0, cs.CheckCargoItemQuantity(3, 121, -1));
+        Assert.Equal(5, cs.CheckCargoItemQuantity(3, 6, -1));
+        Assert.Equal(0, cs.CheckCargoItemQuantity(3, 7, -1));
     }
 
     static string Materials(int type, int id, int tier)
@@ -45,8 +45,8 @@ public class CraftingTests : GameTest
     public void MaterialsFollowTheItemsLevelSizeOriginAndTier()
     {
         MarketTests.NewGame();
-        Assert.Equal("3x120 1x122", Materials(3, 121, 1));  // an item's own list
-        Assert.Equal("3x42", Materials(3, 120, 1));         // none given: scrap
+        Assert.Equal("3x6 1x8", Materials(3, 7, 1));        // an item's own list
+        Assert.Equal("3x42", Materials(3, 6, 1));           // none given: scrap
         Assert.Equal("3x43", Materials(2, 0, 1));           // level 2, space 2: microchips, 2 + space / 2
         Assert.Equal("3x45", Materials(2, 7, 1));           // level 45: quantum cores
         Assert.Equal("3x43 1x51", Materials(2, 1, 1));      // a faction's equipment: a structural reinforcement too
@@ -72,7 +72,7 @@ public class CraftingTests : GameTest
         for (int i = 0; i < 10; i++) ch.AddBlueprint(2, 3, 1f);
         Assert.Equal(4, ch.GetBlueprintLevel(2, 3));        // equipment tops out at tier 4
         Assert.False(ch.AddBlueprint(2, 3, 1f));
-        ch.AddBlueprint(3, 121, 1f);
-        Assert.True(ch.HasBlueprintMaxed(3, 121));          // a plain item has a single level
+        ch.AddBlueprint(3, 7, 1f);
+        Assert.True(ch.HasBlueprintMaxed(3, 7));            // a plain item has a single level
     }
 }

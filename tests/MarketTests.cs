@@ -53,13 +53,13 @@ public class MarketTests : GameTest
         var cs = NewGame().cs;
         cs.cargoSpace = 10;
         cs.credits = 100f;
-        cs.StoreItem(3, 120, 1, 25, 40f);               // one space each: ten fit aboard
-        Assert.Equal(10, cs.CheckCargoItemQuantity(3, 120, -1));
+        cs.StoreItem(3, 6, 1, 25, 40f);               // one space each: ten fit aboard
+        Assert.Equal(10, cs.CheckCargoItemQuantity(3, 6, -1));
         Assert.Equal(0f, cs.FreeSpace());
-        cs.StoreItem(3, 120, 1, 25, 40f, 7);            // a station's storage takes them all
-        Assert.Equal(35, cs.CheckCargoItemQuantity(3, 120, 7, true));
-        Assert.False(cs.ConsumeItemVerified(3, 120, 11)); // more than aboard: nothing is taken
-        Assert.True(cs.ConsumeItemVerified(3, 120, 4));
+        cs.StoreItem(3, 6, 1, 25, 40f, 7);            // a station's storage takes them all
+        Assert.Equal(35, cs.CheckCargoItemQuantity(3, 6, 7, true));
+        Assert.False(cs.ConsumeItemVerified(3, 6, 11)); // more than aboard: nothing is taken
+        Assert.True(cs.ConsumeItemVerified(3, 6, 4));
         Assert.Equal(4f, cs.FreeSpace());
         Assert.False(cs.PayCreditCost(150f));
         Assert.True(cs.PayCreditCost(60f));
