@@ -39,7 +39,7 @@ public class NewGameTests : GameTest
         Assert.Equal("Ann", PChar.Char.name);
         Assert.Equal(300f, d.credits);
         Assert.Equal(-1, d.difficulty);
-        Assert.Equal(60, d.weaponList.Count);                           // the predefined weapons
+        Assert.Equal(67, d.weaponList.Count);                           // the predefined weapons
         Assert.Equal(3, d.spaceShipData.shipModelID);                   // the corvette
         Assert.Equal(new[] { 0, 7 }, d.spaceShipData.weapons.Select(w => w.weaponIndex));
         Assert.Equal(new[] { (int)KeyCode.Mouse0, (int)KeyCode.Mouse1 }, d.spaceShipData.weapons.Select(w => (int)w.key));

@@ -43,7 +43,7 @@ public class SaveLoadTests : GameTest
         Assert.Equal(saved.currentSectorIndex, d.currentSectorIndex);
         Assert.Equal(saved.galaxy.size, d.galaxy.size);
         Assert.Equal(saved.factionsData.Select(f => f.mainQuadrant.x * 100 + f.mainQuadrant.y), d.factionsData.Select(f => f.mainQuadrant.x * 100 + f.mainQuadrant.y));
-        Assert.Equal(60, d.weaponList.Count);
+        Assert.Equal(67, d.weaponList.Count);
         Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
         Assert.Empty(PlayerLoop.exceptions);
     }
