@@ -52,10 +52,9 @@ public class CraftingTests : GameTest
         Assert.Equal("3x43 1x51", Materials(2, 1, 1));      // a faction's equipment: a structural reinforcement too
         Assert.Equal("2x43 1x51", Materials(2, 2, 1));      // elite equipment: the same
         Assert.Equal("3x43 2x50", Materials(2, 3, 4));      // tier 4 generator: one more microchip, two power cells
-        var enhancement = Resources.Load<ShipBonus>("ShipBonus/Enhancements/DebrisCamouflage");
-        enhancement.shipEnhancementRank = 3;                 // the workshop's ship enhancements, by rank
-        Assert.Equal("7x43 2x46 2x50 2x51", string.Join(" ", Crafting.GetShipBonusCraftingMaterials(enhancement).Select(m => m.quantity + "x" + m.itemID)));
-        Assert.Equal(10, Crafting.GetShipBonusCraftingCostWithGearCharges(enhancement));
+        var enhancement = Resources.Load<ShipBonus>("ShipBonus/Enhancements/HullReinforcement");   // the workshop's ship enhancements, by rank: 1
+        Assert.Equal("3x43 1x44", string.Join(" ", Crafting.GetShipBonusCraftingMaterials(enhancement).Select(m => m.quantity + "x" + m.itemID)));
+        Assert.Equal(2, Crafting.GetShipBonusCraftingCostWithGearCharges(enhancement));
     }
 
     [Fact]
