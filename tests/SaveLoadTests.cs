@@ -78,4 +78,41 @@ public class SaveLoadTests : GameTest
         Assert.Equal("previous save", File.ReadAllText(GameData.fullSaveGamePath));
         Assert.False(File.Exists(GameData.tempSaveGamePath));
     }
+    // The load panel's slot asks through the confirm dialog (UI/ConfirmLoadGame) which of its saves to load: with both a
+    // manual and an autosave it shows both, the most recent marked; with one alone it loads that one without asking.
+    // (The load itself, MenuControl.LoadGame, is ASavedGameLoadsBackFromTheMenu's: no save can be read on this Mono.)
+    [Fact]
+    public void ASaveSlotLoadsThroughItsConfirmDialog()
+    {
+        NewGameTests.NoSaves();
+        MenuControl menu = MenuTests.Menu();
+        var slot = MenuTests.Make(menu.transform, "LoadPanel/Viewport/Content/Slot/Panel/HoverPanel").transform.Find("LoadPanel/Viewport/Content/Slot").gameObject.AddComponent<LoadGameSlot>();
+        PlayerLoop.RunFrame();
+        slot.gameFileIndex = 1;
+        Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
+        GameData.gameFileIndex = 1;
+        GameData.SetSaveType(GameData.SaveType.Manual);
+        File.WriteAllText(GameData.fullSaveGamePath, "not a save");
+        GameData.SetSaveType(GameData.SaveType.Automatic);
+        File.WriteAllText(GameData.fullSaveGamePath, "not a save");
+        using (FileStream f = File.Create(GameData.fullSaveInfoPath))
+            new BinaryFormatter().Serialize(f, new SaveFileInfo { charName = "Ann", recentSaveType = 1 });
+
+        slot.CallLoadGame();
+        var dialog = menu.GetComponentInChildren<ConfirmLoadGameDialog>();
+        Transform panel = dialog.transform.Find("Panel");
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Equal(Lang.Get(0, 415), panel.Find("BtnNormalSave/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.StartsWith(Lang.Get(0, 416) + ColorSys.infoText2, panel.Find("BtnAutoSave/Text").GetComponent<UnityEngine.UI.Text>().text);   // the most recent
+        dialog.CallLoadGame(1);                                         // its autosave button
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Equal("_Auto", GameData.saveType);
+        Assert.True(menu.InfoText.activeSelf);                          // "loading...": two frames later MenuControl.LoadGame
+        File.Delete(GameData.fullSaveGamePath);                         // the manual save alone: loaded without asking
+        slot.CallLoadGame();
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.Equal("", GameData.saveType);
+        Assert.True(menu.InfoText.activeSelf);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
