@@ -1,0 +1,180 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The play scene (Scene_1; no scene files exist): what the in-game jobs reach of it, built as the scene holds it and woken
+// together as a loaded scene wakes (the cameras and the HUD canvas with its panels, the galaxy map, the esc menu, the
+// player's ship), after the menu's NewGame loaded it. Panels that only open on demand stay closed (inactive).
+public static class Scene1
+{
+    public static void Frames(int n) { for (int i = 0; i < n; i++) PlayerLoop.RunFrame(); }   // Run stops at the Steam check's Quit
+
+    // as Unity loads a scene's component: its serialized lists, arrays and strings are never null
+    static void Serialized(MonoBehaviour m)
+    {
+        for (System.Type t = m.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && f.GetValue(m) == null)
+                {
+                    if (f.FieldType == typeof(string)) f.SetValue(m, "");
+                    else if (f.FieldType.IsArray) f.SetValue(m, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) f.SetValue(m, System.Activator.CreateInstance(f.FieldType));
+                }
+    }
+
+    // a prefab that the scene names in a field: a template kept aside, as an asset is
+    public static GameObject Template(string name, string paths)
+    {
+        var go = MenuTests.Make(new GameObject(name).transform, paths);
+        go.SetActive(false);
+        Object.DontDestroyOnLoad(go);
+        return go;
+    }
+
+    public static SpaceShip Start(int shipID)
+    {
+        NewGameTests.NoSaves();
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = shipID, startQuestCode = 0, galaxySize = 10 });
+        GameData.data.baseRand = new System.Random(7);
+        GameManager gm = GameManager.instance;
+        gm.enabled = false;                                           // its frame work (music, autosave, ships arriving) is the sector's, not these jobs'
+        gm.gameObject.AddComponent<ColorSys>();
+        var fx = new GameObject("FX");                                // the FX pools' object
+        fx.AddComponent<ParticleSystem>(); fx.AddComponent<FXControl>();
+        fx.SetActive(false);
+        Object.DontDestroyOnLoad(fx);
+        gm.objPool = Enumerable.Range(0, 10).Select(i => new ObjectPoolSystem { objToSpawn = fx, type = (ObjectType)i }).ToArray();
+        var scene = new GameObject("Scene");
+        scene.SetActive(false);
+        Transform s = scene.transform;
+        MenuTests.Make(s, "Sun:UnityEngine.Light Sun/AmbientLight:UnityEngine.Light SecondaryCamera/Camera:UnityEngine.Camera Grid/Quad:UnityEngine.MeshRenderer " +
+            "TempObjects/Spaceships TempObjects/Stations TempObjects/Collectibles TempObjects/Drones TempObjects/FXObjects TempObjects/QuestIcons " +
+            "EscMenu/GeneralInfoText/Text:Text EscMenu/Panel");
+        var cam = MenuTests.Make(new GameObject("Main Camera") { tag = "MainCamera" }.transform, "Background:UnityEngine.MeshRenderer");
+        cam.transform.SetParent(s);
+        cam.AddComponent<Camera>().gameObject.AddComponent<CameraControl>();
+        s.Find("TempObjects").tag = "TempObjects";
+        s.Find("EscMenu").tag = "EscMenu";
+        var esc = s.Find("EscMenu").gameObject.AddComponent<MenuControl>();
+        esc.menuMode = 2;
+        esc.enabled = false;                                          // the closed esc menu
+
+        Transform canvas = MenuTests.Make(s, "MainCanvas/Bars").transform.Find("MainCanvas");   // child 0: the ships' bars
+        canvas.tag = "MainCanvas";
+        canvas.gameObject.AddComponent<CanvasScaler>();
+        MenuTests.Make(canvas, "InfoPanel/Text:Text InfoPanel/Warning:Text");
+        canvas.Find("InfoPanel").tag = "InfoPanel";
+        canvas.Find("InfoPanel").gameObject.AddComponent<InfoPanelControl>();
+        MenuTests.Make(canvas, "PlayerUI/Credits/0 PlayerUI/Credits/1:Text PlayerUI/ButtonsPanel/ShortCutPanel PlayerUI/HPBar/0 PlayerUI/HPBar/1 PlayerUI/HPBar/2:Text " +
+            "PlayerUI/XPBar/0:Text PlayerUI/XPBar/1 PlayerUI/XPBar/2 PlayerUI/EnergyBar/0 PlayerUI/EnergyBar/1 " +
+            "PlayerUI/EnergyBar/2:Text PlayerUI/EnergyBar/3:Text PlayerUI/ShieldBar/0 PlayerUI/ShieldBar/1 " +
+            "PlayerUI/ShieldBar/2:Text PlayerUI/ShieldBar/3:Text PlayerUI/InfoText:Text PlayerUI/SteerMode/0:Text PlayerUI/SectorText " +
+            "PlayerUI/HeatControl/Panel PlayerUI/HeatControl/ImageShip:Image " +
+            "PlayerUI/EnergyControl/Bar0/Text:Text PlayerUI/EnergyControl/Bar0/Img:UnityEngine.RectTransform:RawImage PlayerUI/EnergyControl/Bar1/Text:Text PlayerUI/EnergyControl/Bar1/Img:UnityEngine.RectTransform:RawImage " +
+            "PlayerUI/EnergyControl/Bar2/Text:Text PlayerUI/EnergyControl/Bar2/Img:UnityEngine.RectTransform:RawImage Target/TargetText:Text Target/BtnHail BuffIconsBottom " +
+            "AimControl/Crosshair Tutorial/Panel/BG:Image Tutorial/Panel/MainText:Text Tutorial/Panel/Tittle:Text Tutorial/Panel/ShowToggle:Toggle Tutorial/Panel/PauseToggle:Toggle temp MinimapTemp/Objects:Image MinimapTemp/CustomWaypointTrigger:Image MinimapTemp/Buttons MinimapTemp/WaypointArrows MinimapTemp/CustomWaypointArrow " +
+            "Scanner/Images Scanner/ScannerText Scanner/SectorMapText:Text Tooltip Tooltip2 Character Inventory Dialog InputControl");
+        MenuTests.Make(canvas, "Fade:Image").transform.Find("Fade").gameObject.AddComponent<InterfaceFade>();
+        canvas.Find("PlayerUI").tag = "PlayerUI";
+        var heatSlot = new GameObject("HeatSlot");                    // the heat panel's slot (a prefab the scene names)
+        heatSlot.AddComponent<ColorBlink>().enabled = false;
+        new GameObject("HeatMeter").AddComponent<Image>().transform.SetParent(heatSlot.transform);
+        Object.DontDestroyOnLoad(heatSlot);
+        canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>().heatSlotObject = heatSlot;
+        canvas.Find("AimControl").gameObject.AddComponent<AimControl>();
+        canvas.Find("MinimapTemp").gameObject.AddComponent<WaypointMasterControl>();
+        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Character", "Inventory", "Dialog", "InputControl" })
+            canvas.Find(closed).gameObject.SetActive(false);
+        canvas.Find("Tutorial").gameObject.AddComponent<TutorialControl>();
+        canvas.Find("Tooltip").gameObject.AddComponent<Tooltip>();
+        canvas.Find("Tooltip2").gameObject.AddComponent<Tooltip>();
+        canvas.Find("Character").gameObject.AddComponent<CharacterScreen>();
+        canvas.Find("Inventory").gameObject.AddComponent<Inventory>();
+        canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>();
+        canvas.Find("Dialog").gameObject.AddComponent<NPCDialog>();
+        canvas.Find("InputControl").gameObject.AddComponent<EquipInputControl>();
+
+        MenuTests.Make(canvas, "StationDocking/DockingPanel/BtnMarket StationDocking/MarketPanel StationDocking/CraftingPanel " +
+            "StationDocking/LobbyPanel/MainButtons/RepairPanel/FullPriceText:Text StationDocking/LobbyPanel/MainButtons/RepairPanel/10PriceText:Text " +
+            "StationDocking/LobbyPanel/MainButtons/MissionsBtn StationDocking/LobbyPanel/MainButtons/AcademyBtn StationDocking/LobbyPanel/MainButtons/ContactsBtn " +
+            "StationDocking/LobbyPanel/Missions/Panel StationDocking/LobbyPanel/Academy/Panel StationDocking/LobbyPanel/Contacts/Panel");
+        canvas.Find("StationDocking").gameObject.AddComponent<DockingUI>();
+        MenuTests.Make(canvas, "SideInfo:Image SideInfo/0/Text:Text SideInfo/1/Text:Text");   // the side messages
+        foreach (Transform slot in canvas.Find("SideInfo")) slot.gameObject.AddComponent<SideInfoSlot>();
+        var side = MenuTests.Make(canvas, "SidePanel").transform.Find("SidePanel").gameObject.AddComponent<SidePanelControl>();   // unlock notices
+        side.sidePanelPerk = Template("SidePanelPerk", "Title:Text BG2 Placement");
+        side.perkGO = Template("Perk", "Image:Image BG:Image ShipBG BGHardcore");
+        side.perkGO.AddComponent<PerkControl>();
+
+        MenuTests.Make(canvas, "FleetControl/Panel/Title:Text FleetControl/Panel/Buttons/BtnDistance/Text:Text FleetControl/Panel/Panel/Content " +
+            "FleetControl/Panel/BG:Image FleetControl/HintPanel/Text:Text FleetControl/Behavior");
+        canvas.Find("FleetControl/Behavior").gameObject.SetActive(false);
+        canvas.Find("FleetControl/Behavior").gameObject.AddComponent<FleetBehaviorControl>();
+        canvas.Find("FleetControl").gameObject.AddComponent<FleetControl>();
+
+        MenuTests.Make(canvas, "QuestControl/ListPanel/ScrollView/Panel QuestControl/MainPanel/ObjectivesPanel QuestControl/MainPanel/ObjectiveTitle " +
+            "QuestControl/MainPanel/ChooseRewardsPanel QuestControl/MainPanel/FixedRewardsPanel QuestControl/MainPanel/AbandonPanel " +
+            "QuestControl/MainPanel/QuestTitle:Text QuestControl/MainPanel/QuestLevel:Text QuestControl/MainPanel/MainText:Text " +
+            "QuestControl/MainPanel/MainButtons/BtnPositive QuestControl/MainPanel/MainButtons/BtnNegative QuestControl/MainPanel/QuestCompletedText " +
+            "QuestControl/MainPanel/TimeToComplete:Text");
+        canvas.Find("QuestControl").gameObject.AddComponent<QuestControl>();
+
+        Transform map = MenuTests.Make(s, "GalaxyMap/Objects/Temp GalaxyMap/Objects/QuestIcons GalaxyMap/Objects/SensorRange GalaxyMap/Objects/JumpRange " +
+            "GalaxyMap/Objects/Stars:UnityEngine.ParticleSystem GalaxyMap/Camera/BG:UnityEngine.MeshRenderer GalaxyMap/Canvas/JumpPanel/BtnWarp/Text:Text GalaxyMap/Canvas/NotePanel GalaxyMap/Canvas/Temp GalaxyMap/Canvas/SectorInfo/TittleText:Text " +
+            "GalaxyMap/Canvas/SectorInfo/MainText:Text GalaxyMap/Canvas/JumpPanel/JumpText:Text GalaxyMap/Canvas/JumpPanel/NoDriveText:Text " +
+            "GalaxyMap/Canvas/JumpPanel/BtnWarp GalaxyMap/Canvas/Tooltip/Text1:Text GalaxyMap/Canvas/Tooltip/Text2:Text GalaxyMap/Canvas/Tooltip/LevelText:Text " +
+            "GalaxyMap/Canvas/Tooltip/CoordsText:Text GalaxyMap/Canvas/ToggleShowSectorLevel:Toggle GalaxyMap/Canvas/FactionInfluenceText:Text " +
+            "GalaxyMap/Canvas/SliderFactionInfluence:Slider").transform.Find("GalaxyMap");
+        map.tag = "GalaxyMap";
+        map.Find("Camera").gameObject.AddComponent<Camera>();
+        map.gameObject.AddComponent<GalaxyMap>().galaxyMapPPP = new UnityEngine.PostProcessing.PostProcessingProfile();
+
+        s.Find("SecondaryCamera").tag = "SecondaryCamera";
+        s.Find("SecondaryCamera").gameObject.AddComponent<Camera>().gameObject.AddComponent<MinimapControl>();
+
+        // the player's ship: Weapons first (PlayerControl reads child 0), its model and weapon slots
+        var player = MenuTests.Make(new GameObject("Player") { tag = "Player", layer = 8 }.transform, "Weapons:UnityEngine.AudioSource ShipModel WeaponSlots");
+        player.transform.SetParent(s);
+        player.AddComponent<Rigidbody>(); player.AddComponent<AudioSource>(); player.AddComponent<CapsuleCollider>();
+        player.AddComponent<CargoSystem>();
+        player.AddComponent<PlayerControl>();
+        player.AddComponent<SpaceShip>();
+        foreach (MonoBehaviour m in scene.GetComponentsInChildren<MonoBehaviour>(true)) Serialized(m);
+        scene.SetActive(true);
+        gm.Player = player;                                           // as its SetupGame finds it (the sector's own set-up is not built here)
+        Frames(2);
+        return player.GetComponent<SpaceShip>();
+    }
+}
+
+// The player's ship in the play scene: it wakes on the game's data, and the character's progress shows on it.
+public class PlayerShipTests : GameTest
+{
+    [Fact]
+    public void ThePlayerShipWakesOnANewGameAndLevelsUpWithFloatingText()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Assert.Equal(1, ss.stats.modelData.id);                                     // the shuttle the new game chose
+        Assert.True(ss.baseHP > 0);
+        Transform icon = ss.transform.Find("Minimap Icon Player");                  // Icons/MinimapIconPlayer
+        Assert.True(icon.gameObject.activeSelf);
+        Assert.NotNull(icon.GetComponentInChildren<LightBlink>());                  // the minimap blinks it while shown
+        Assert.NotNull(ss.transform.Find("MinimapRadius(Clone)"));                  // the scanner and loot ranges
+        Transform bars = GameObject.FindGameObjectWithTag("MainCanvas").transform.GetChild(0);
+        Assert.Same(ss.transform, ss.hpBarControl.owner);                           // HPBar, on the canvas
+        Assert.Same(bars, ss.HPBar.transform.parent);
+        Assert.False(ss.HPBar.transform.GetChild(0).Find("TextName").gameObject.activeSelf);   // the player's bar shows no name
+
+        int level = PChar.Char.level;
+        PChar.EarnXP(PChar.nextLevelXP - PChar.Char.currXP, 1, level);             // a kill worth a level (doubled)
+        Assert.Equal(level + 1, PChar.Char.level);
+        string[] texts = ss.hpBarControl.GetComponentsInChildren<FloatingText>().Select(t => t.GetComponent<Text>().text).ToArray();
+        Assert.Equal(2, texts.Length);                                              // UI/FloatingText: the XP, then the level-up
+        Assert.EndsWith(" " + Lang.Get(5, 0), texts[0]);
+        Assert.Equal("<size=16>" + Lang.Get(5, 6) + "</size>", texts[1]);
+        Scene1.Frames(120);                                                         // they float away and go
+        Assert.Empty(ss.hpBarControl.GetComponentsInChildren<FloatingText>());
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+}
