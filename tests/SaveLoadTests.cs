@@ -52,6 +52,7 @@ public class SaveLoadTests : GameTest
     public void MissingOrBrokenSaveFilesAndAFailedSaveLeaveThingsAsTheyWere()
     {
         NewGameTests.NoSaves();
+        GameData.data = null;                                                     // at the main menu, no game running
         MenuControl menu = MenuTests.Menu();
         var gd = GameManager.instance.GetComponent<GameData>();
         GameData.gameFileIndex = 1;

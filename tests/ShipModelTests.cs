@@ -67,7 +67,7 @@ public class ShipModelTests : GameTest
     {
         GameManager gm = Combat.World();
         gm.mercenaryBaseObj = Base<AIMercenary>();
-        SpaceShipData data = Combat.Data(new[] { 0 }, 10, 11, 14);
+        SpaceShipData data = Combat.Data(new[] { 0 }, 14);
         data.shipModelID = 61;                                                   // the carrier
         SpaceShip carrier = Combat.NPC(0, data);
         CarrierControl cc = carrier.GetComponent<CarrierControl>();
