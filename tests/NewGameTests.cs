@@ -16,12 +16,18 @@ public class NewGameTests : GameTest
         MenuTests.Make(gm.transform, "Music:UnityEngine.AudioSource AudioSource2:UnityEngine.AudioSource").AddComponent<AudioSource>();
         var manager = gm.AddComponent<GameManager>();
         manager.musicData = new MusicData { mainMenu = new[] { new AudioClipData() } };
+        Art(manager);
+        return gm.AddComponent<GameData>();
+    }
+
+    // the station and planet art that making a galaxy names
+    public static void Art(GameManager manager)
+    {
         var station = MenuTests.Make(new GameObject("Station").transform, "WeaponSlots/Turret");
         Object.DontDestroyOnLoad(station);                              // an asset, as the prefab is
         manager.stationModel = new StationGOArray[7];
         for (int f = 0; f < 7; f++) manager.stationModel[f] = new StationGOArray { model = new[] { station, station } };
         manager.planets = new PlanetSystemData { surfaces = new PlanetTexture[1], oceans = new PlanetTexture[1], clouds = new PlanetTexture[1], lights = new PlanetTexture[5], oceanColors = new Color[1] };
-        return gm.AddComponent<GameData>();
     }
 
     internal static void NoSaves() { string dir = Application.dataPath + GameData.saveFolderName; if (Directory.Exists(dir)) Directory.Delete(dir, true); }

@@ -93,4 +93,61 @@ public class ShipModelTests : GameTest
         Assert.False(cc.RemoveDockedShip(merc));                                 // it left the hangar
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    static void Set(GameManager gm, string field, object value) { typeof(GameManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm, value); }
+    static void Call(GameManager gm, string method, params object[] args) { typeof(GameManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gm, args); }
+
+    [Fact]
+    public void NpcShipsOfSeveralFactionsAndClassesSpawnThroughTheGameManagersSpawnersConfigured()
+    {
+        GameManager gm = Combat.World();
+        Transform tempObjects = GameObject.FindGameObjectWithTag("TempObjects").transform;
+        MenuTests.Make(tempObjects, "Spaceships");
+        MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "HPBars");   // the ships' HP bars go in its first child
+        NewGameTests.Art(gm);
+        var gd = gm.GetComponent<GameData>();
+        var setup = new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 };
+        gd.NewGame(setup);                                                       // MenuControl.NewGame, seeded
+        GameData.rand = new System.Random(18); GameData.itemRandom = new System.Random(18);
+        GameData.data.baseRand = new System.Random(18); GameData.data.blueprintRand = new System.Random(18);
+        gd.GetPredefinedData(); gd.CreateDefaultChar(setup); gd.CreateGalaxy();
+        TSector sector = GameData.data.sectors.Where(s => s.factionControl == 6).OrderByDescending(s => s.level).First();   // a Tecnomancer sector
+        GameData.data.currentSectorIndex = GameData.data.sectors.IndexOf(sector);   // the player goes there (GameData.GoToSector)
+        if (!sector.generated) sector.GenerateSectorData(2);
+        gm.spaceShipBaseObj = Resources.Load<GameObject>("Ships/SpaceShip");
+        gm.mercenaryBaseObj = Base<AIMercenary>();
+        gm.sentinelBaseObj = Base<AISentinel>();
+        gm.demoShipObj = Base<AIDemoControl>();
+        var player = new GameObject("Player") { tag = "Player" };               // the player's ship as far as the spawners read it
+        player.SetActive(false);
+        player.AddComponent<PlayerControl>().mercenaries = new List<Transform>();
+        var playerShip = player.AddComponent<SpaceShip>();
+        playerShip.stats = new ShipStats(playerShip);
+        gm.Player = player;                                                      // as SetupGame / PrepareNormalGame set them for the sector
+        Set(gm, "currSector", sector);
+        Set(gm, "spaceshipsGroup", tempObjects.Find("Spaceships"));
+
+        Call(gm, "PopulateSector", false, false, false);                        // the sector's traffic, as it starts
+        Call(gm, "SpawnSentinel", new Vector3(80, 0, 0), sector.factionControl, sector.level, null);   // beside a jump gate
+        gm.SpawnDemoShip(new Vector3(0, 0, 500), 30, 4, (sbyte)1, null);        // the menu demo
+        PlayerLoop.RunFrame();
+
+        SpaceShip[] ships = tempObjects.Find("Spaceships").GetComponentsInChildren<SpaceShip>();
+        Assert.True(ships.Length >= sector.GetSectorShipDensity() + 2);
+        foreach (SpaceShip ss in ships)
+        {
+            AICharacter c = ss.GetComponent<AIControl>().Char;
+            ShipModelData model = ShipDB.GetModel(ss.shipData.shipModelID);
+            Assert.Contains((TFaction)c.factionIndex, model.factions);                // a model of its faction
+            Assert.Equal("ShipModel" + model.id.ToString("00"), ss.transform.Find("ShipModel").GetChild(0).name);
+            Assert.NotEmpty(ss.weapons);                                           // ConfigureAI armed and equipped it
+            Assert.Contains(ss.shipData.equipments, e => EquipmentDB.GetEquipment(e.equipmentID).type == EquipType.Impulse);
+            Assert.True(ss.currHP > 0 && ss.currHP == ss.baseHP);
+        }
+        Assert.Single(ships, s => s.GetComponent<AISentinel>() && s.GetComponent<AIControl>().Char.factionIndex == sector.factionControl);
+        Assert.Single(ships, s => s.GetComponent<AIDemoControl>() && s.GetComponent<AIControl>().Char.factionIndex == 4);
+        Assert.True(ships.Select(s => s.GetComponent<AIControl>().Char.factionIndex).Distinct().Count() >= 3);
+        Assert.True(ships.Select(s => s.shipClass).Distinct().Count() >= 3);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
