@@ -155,7 +155,7 @@ public class PlayerShipTests : GameTest
     public void ThePlayerShipWakesOnANewGameAndLevelsUpWithFloatingText()
     {
         SpaceShip ss = Scene1.Start(1);
-        Assert.Equal(1, ss.stats.modelData.id);                                     // the shuttle the new game chose
+        Assert.NotNull(ss.transform.Find("ShipModel/ShipModel01"));                // the shuttle the new game chose
         Assert.True(ss.baseHP > 0);
         Transform icon = ss.transform.Find("Minimap Icon Player");                  // Icons/MinimapIconPlayer
         Assert.True(icon.gameObject.activeSelf);
