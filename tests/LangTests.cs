@@ -10,6 +10,10 @@ public class LangTests : GameTest
     [Fact]
     public void SetLanguageToReadsThatLanguagesFilesAndRefreshesTheTexts()
     {
+        string dir = Path.Combine(Path.GetTempPath(), "lang_test");                     // a copy of the folder, the shipped files untouched
+        Directory.CreateDirectory(Path.Combine(dir, "Language"));
+        foreach (string f in Directory.GetFiles("Language", "english_*")) File.Copy(f, Path.Combine(dir, f), true);
+        Directory.SetCurrentDirectory(dir);
         string[] files = { "Language/portuguese_main.txt", "Language/portuguese_lore.txt", "Language/portuguese_tutorial.txt" };
         File.WriteAllText(files[0], "# teste|\r\n[00 Geral]|\r\n000.Ola|\r\n001.Onda <par1>|\r\n002.<par1> de <par2>|\r\n003.<par1><par2><par3><par4>|\r\n[01 Armas]|\r\n");
         File.WriteAllText(files[1], "# teste|\r\n000.Era uma vez|\r\n");
@@ -37,11 +41,34 @@ public class LangTests : GameTest
         finally
         {
             Lang.SetLanguageTo(0);
-            foreach (string f in files) File.Delete(f);
+            Directory.SetCurrentDirectory(Root);
+            Directory.Delete(dir, true);
         }
         // the shipped english file: 25 sections, no lines yet
         Assert.Equal("LANG. ERROR on [0] 0", label.text);
         Assert.Equal("LANG. ERROR on [24] 7", Lang.Get(24, 7));
         Assert.Equal("LANG. ERROR: no section 25", Lang.Get(25, 0));
+    }
+
+    [Fact]
+    public void EveryLanguageTheOptionsOfferReadsItsOwnFilesAndSwitchesBack()
+    {
+        var gm = new GameObject("GameManager") { tag = "GameManager" };
+        gm.AddComponent<GameManager>();
+        gm.AddComponent<GameData>();
+        var label = new GameObject("Label").AddComponent<Text>();
+        label.gameObject.AddComponent<LangText>();                                           // a menu text, refreshed on each switch
+        try
+        {
+            for (int code = 1; code <= 10; code++)                                   // the options' language list
+            {
+                Lang.SetLanguageTo(code);                                            // reads <language>_main, _lore and (Tutorial.ChangeLanguage) _tutorial
+                Assert.Equal(code, Lang.current);
+                Assert.Equal("LANG. ERROR on [0] 0", label.text);                        // all 25 sections read
+                Assert.Equal("LANG. ERROR: no section 25", Lang.Get(25, 0));
+            }
+        }
+        finally { Lang.SetLanguageTo(0); }
+        Assert.Equal(0, PlayerPrefs.GetInt("currentLanguage", 0));
     }
 }
