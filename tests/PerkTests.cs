@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // Perks live in Steam stats: with Steam refusing, the perk database never loads and its panel never opens.
@@ -13,5 +18,72 @@ public class PerkTests : GameTest
         Assert.False(PerkDB.OpenCrewMembers(null));
         Assert.Null(PerkDB.GetAllPerks());                          // nothing loaded, so nothing to unlock
         Assert.Equal(0, holder.transform.childCount);               // no perks panel was built
+    }
+
+    // what PerkDB.Validate does once Steam has answered (with no stats: every perk unlocked); undone after the test
+    static void LoadPerksBehindTheCheck(bool load)
+    {
+        typeof(PerkDB).GetField("perks", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, load ? new List<Perk>() : null);
+        typeof(PerkDB).GetField("perksPanel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        if (!load) return;
+        typeof(PerkDB).GetMethod("LoadPerks", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        PerkDB.lockedSprite = Resources.Load<Sprite>("Sprites/locked");
+        PerkDB.CheckPurchaseDate(false);
+    }
+
+    [Fact]
+    public void LoadedPerksGiveTheNewGameABackgroundAndTheLevelTenPerkIsAcquired()
+    {
+        NewGameTests.NoSaves();
+        MenuControl menu = MenuTests.Menu();
+        menu.tag = "MainMenu";
+        new GameObject("PerkHolder") { tag = "PerkHolder" }.transform.SetParent(menu.transform);   // where UI/PerksPanel opens
+        var control = menu.newGamePanelGO.GetComponent<NewGameSetupControl>();
+        AddPerkControl slot = control.backgroundPerkGO;                                       // the new-game panel's background slot
+        MenuTests.Make(slot.transform, "EmptyPerk/TextAdd EmptyPerk/TextLevel:Text BtnRemove ImgLock");
+        slot.types = new[] { PerkType.Background };
+        slot.basePerkGO = Resources.Load<GameObject>("UI/PerksPanel").transform.Find("Panel/Perk").gameObject;
+        LoadPerksBehindTheCheck(true);
+        try
+        {
+            Assert.Equal(48, PerkDB.totalPerks);
+            menu.OpenNewGameSetup(0);
+            menu.newGamePanelGO.transform.Find("InputField/Text").GetComponent<Text>().text = "Ann";
+            control.SetStartingShip(1);                                                        // the shuttle costs no starting points
+
+            slot.CallOpenPerkPanel();                                                          // the slot's button
+            Transform panel = menu.transform.Find("PerkHolder").GetChild(0);
+            Assert.True(panel.gameObject.activeSelf);
+            Transform list = panel.Find("Panel");
+            var shown = Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i)).Where(t => t.gameObject.activeSelf).ToList();
+            Assert.Equal(Enumerable.Range(0, 8), shown.Select(t => t.GetComponent<PerkControl>().perk.id));   // the backgrounds
+            shown[6].GetComponent<PerkControl>().Click();                                      // Tough Lone Wolf
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Equal(PerkID.toughLoneWolf, NewGameSetupControl.selectedPerks.Single().id);
+
+            control.CallControllerSelection();                                                 // no default background needed now
+            Assert.True(menu.newGamePanelGO.transform.Find("ControlSelection").gameObject.activeSelf);
+            control.CreateGame();
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+            Assert.True(PChar.HasPerk(PerkID.toughLoneWolf));
+            // the game scene's canvas: the perk holder, the tooltip, the side info and the side panel that announce a new perk
+            Transform canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "PerkHolder SidePanel SideInfo:Image SideInfo/Slot/Text:Text").transform;
+            canvas.Find("SideInfo/Slot").gameObject.AddComponent<SideInfoSlot>();
+            canvas.Find("PerkHolder").tag = "PerkHolder";
+            var tip = new GameObject("Tooltip");
+            tip.SetActive(false);
+            tip.transform.SetParent(canvas);
+            tip.AddComponent<Tooltip>();
+            var side = canvas.Find("SidePanel").gameObject.AddComponent<SidePanelControl>();
+            side.sidePanelPerk = MenuTests.Make(new GameObject("SidePanelPerk").transform, "Title:Text BG2 Placement");
+            side.perkGO = slot.basePerkGO;
+
+            PerkDB.AcquirePerk(324);                                                           // the perk PChar.LevelUp unlocks at level 10
+            Assert.True(PChar.HasPerk(324));
+            Assert.Equal(324, canvas.Find("SidePanel").GetChild(0).Find("Placement/Perk(Clone)").GetComponent<PerkControl>().perk.id);   // announced
+            Assert.True(PChar.HasPerk(PerkID.toughLoneWolf));                                  // not a background: the background stays
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { LoadPerksBehindTheCheck(false); }
     }
 }
