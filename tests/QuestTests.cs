@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -69,5 +70,19 @@ public class QuestTests : GameTest
 
         // an unknown reference code gives an empty quest (refCode 0), which QuestControl refuses to open
         Assert.Equal(0, QuestDB.GetQuestRef(9999).refCode);
+    }
+
+    [Fact]
+    public void AStationsQuestBoardIsGeneratedFromTheShippedQuests()
+    {
+        NewGameTests.NoSaves();
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 });
+        Station station = StationSystem.GetStation(GameData.data.GetCurrentSector().stationIDs[0]);
+        station.genRand = new System.Random(3);
+        station.GenerateMarket();                                       // as on docking (DockingUI.Open)
+        station.GenerateQuests(-1, 0);
+        Assert.InRange(station.quests.Count, 3, 4);
+        Assert.All(station.quests, sq => Assert.Equal(sq.quest.refCode, QuestDB.GetQuestRef(sq.quest.refCode).refCode));
+        Assert.Empty(PlayerLoop.exceptions);
     }
 }

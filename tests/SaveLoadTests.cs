@@ -52,6 +52,7 @@ public class SaveLoadTests : GameTest
     public void MissingOrBrokenSaveFilesAndAFailedSaveLeaveThingsAsTheyWere()
     {
         NewGameTests.NoSaves();
+        GameData.data = null;                                                     // no game yet, as when the program starts
         MenuControl menu = MenuTests.Menu();
         var gd = GameManager.instance.GetComponent<GameData>();
         GameData.gameFileIndex = 1;
