@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Quests: QuestDB reads Resources/Quests, a station generates its copy, the player's quest log carries it to the end.
@@ -72,17 +74,142 @@ public class QuestTests : GameTest
         Assert.Equal(0, QuestDB.GetQuestRef(9999).refCode);
     }
 
-    [Fact]
-    public void AStationsQuestBoardIsGeneratedFromTheShippedQuests()
+    // A new game (galaxy, stations) and the game scene's pieces the quest window works with: the HUD and the player's ship
+    // (TutorialTests, made before the game data so that the ship's Awake stops early), the camera, galaxy map, minimap,
+    // info panel, inventory, tooltips, screen cover, and the quest window itself (QuestControl) on the main canvas.
+    static QuestControl QuestScreen()
     {
         NewGameTests.NoSaves();
         MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 });
+        GameManager.instance.enabled = false;               // its frame work runs a whole sector
+        GameManager.instance.gameObject.AddComponent<ColorSys>();
+        GameDataInfo data = GameData.data;
+        GameData.data = null;
+        Transform canvas = TutorialTests.Hud();
+        GameData.data = data;
+        var scene = new GameObject("Scene2");
+        scene.SetActive(false);
+        MenuTests.Make(scene.transform, "Main_Camera:UnityEngine.Camera TempObjects/QuestIcons GalaxyMap/Objects/QuestIcons SecondaryCamera InfoPanel/Text:Text InfoPanel/Warning:Text");
+        scene.transform.Find("Main_Camera").tag = "MainCamera";
+        scene.transform.Find("Main_Camera").gameObject.AddComponent<CameraControl>();
+        scene.transform.Find("TempObjects").tag = "TempObjects";
+        scene.transform.Find("GalaxyMap").tag = "GalaxyMap";
+        scene.transform.Find("GalaxyMap").gameObject.AddComponent<GalaxyMap>();
+        scene.transform.Find("SecondaryCamera").tag = "SecondaryCamera";
+        scene.transform.Find("SecondaryCamera").gameObject.AddComponent<MinimapControl>();
+        scene.transform.Find("InfoPanel").tag = "InfoPanel";
+        scene.transform.Find("InfoPanel").gameObject.AddComponent<InfoPanelControl>();
+        canvas.gameObject.SetActive(false);                // the canvas wakes again with its new windows
+        MenuTests.Make(canvas, "Tooltip:Tooltip Tooltip2:Tooltip Inventory:Inventory Inventory:ShipInfo Dialog:NPCDialog MinimapTemp/WaypointArrows " +
+            "SideInfo:Image SideInfo/Slot/Text:Text Cover/Panel:Image Character/MainPanel StationDocking/DockingPanel QuestControl/ListPanel/ScrollView/Panel QuestControl/MainPanel:LayoutElement " +
+            "QuestControl/MainPanel/ObjectivesPanel QuestControl/MainPanel/ObjectiveTitle QuestControl/MainPanel/ChooseRewardsPanel " +
+            "QuestControl/MainPanel/FixedRewardsPanel QuestControl/MainPanel/AbandonPanel QuestControl/MainPanel/QuestTitle:Text " +
+            "QuestControl/MainPanel/QuestLevel:Text QuestControl/MainPanel/MainText:Text QuestControl/MainPanel/MainButtons/BtnPositive/Text:Text " +
+            "QuestControl/MainPanel/MainButtons/BtnNegative/Text:Text QuestControl/MainPanel/QuestCompletedText QuestControl/MainPanel/TimeToComplete:Text " +
+            "QuestControl/MainPanel/NPC/Image:Image QuestControl/MainPanel/NPC/Name:Text QuestControl/MainPanel/RewardTitle:Text QuestControl/MainPanel/BG");
+        canvas.Find("SideInfo/Slot").gameObject.AddComponent<SideInfoSlot>();
+        canvas.Find("Cover").gameObject.AddComponent<UICoverControl>();
+        var control = canvas.Find("QuestControl").gameObject.AddComponent<QuestControl>();
+        control.fonts = new Font[1];
+        control.objectiveGO = MenuTests.Make(new GameObject("Objective").transform, "Hover:Image").AddComponent<Text>().gameObject;
+        control.objectiveGO.AddComponent<QuestObjectiveSlot>();
+        control.objectiveGO.SetActive(false);
+        control.chooseRewardGO = MenuTests.Make(new GameObject("Reward").transform, "Image:Image Quantity:Text HoverImage");
+        control.chooseRewardGO.AddComponent<Image>();
+        control.chooseRewardGO.AddComponent<ChooseRewardSlot>();
+        control.chooseRewardGO.SetActive(false);
+        control.minimapIcon = MenuTests.Make(new GameObject("MinimapIcon").transform, "Sprite:UnityEngine.MeshRenderer IconTarget IconWaypoint");
+        control.minimapIcon.AddComponent<FollowPosition>();
+        control.minimapIcon.transform.Find("Sprite").gameObject.AddComponent<SizeVariation>();
+        control.galaxymapIcon = MenuTests.Make(new GameObject("GalaxyIcon").transform, "Sprite:UnityEngine.MeshRenderer");
+        control.galaxymapIcon.transform.Find("Sprite").gameObject.AddComponent<SizeVariation>();
+        control.waypointArrow = MenuTests.Make(new GameObject("Arrow").transform, "0:Image 1:Image 2:Image 3:Image 4:Image 5:Image");
+        control.waypointArrow.AddComponent<WaypointArrowControl>();
+        foreach (GameObject g in new[] { control.minimapIcon, control.galaxymapIcon, control.waypointArrow }) g.SetActive(false);
+        // the panels MenuControl.IsAnyPanelOpen looks at when the window closes: all closed
+        var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "Panel");
+        esc.transform.Find("Panel").gameObject.SetActive(false);
+        esc.AddComponent<MenuControl>().enabled = false;
+        MenuTests.Make(canvas, "Inventory/ShipInfo StationDocking/DockingPanel");
+        canvas.Find("Inventory/ShipInfo").gameObject.SetActive(false);
+        canvas.Find("StationDocking/DockingPanel").gameObject.SetActive(false);
+        canvas.Find("Character/MainPanel").gameObject.SetActive(false);
+        canvas.Find("Character").GetComponent<CharacterScreen>().mainPanel = canvas.Find("Character/MainPanel").gameObject;
+        scene.transform.Find("GalaxyMap").GetComponent<GalaxyMap>().selCanvas = new GameObject("GalaxyMapCanvas");
+        scene.transform.Find("GalaxyMap").GetComponent<GalaxyMap>().selCanvas.SetActive(false);
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        var cargo = player.AddComponent<CargoSystem>();
+        cargo.ammoBuffers = new System.Collections.Generic.List<AmmoBuffer>();   // a scene's component: Unity serializes the list empty
+        cargo.cargo = data.spaceShipData.cargo;             // the hold, as SpaceShip.ValidateSpaceShipData gives it
+        new GameObject("Weapons").transform.SetParent(player.transform);
+        scene.SetActive(true);
+        canvas.gameObject.SetActive(true);
+        typeof(PlayerControl).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player.GetComponent<PlayerControl>(), null);   // its first frame
+        PlayerLoop.exceptions.Clear();                     // the galaxy map's own set-up needs its art: not the quests' job
+        return control;
+    }
+
+    [Fact]
+    public void AStationsQuestBoardIsGeneratedAndAQuestFromItAccepted()
+    {
+        QuestControl control = QuestScreen();
         Station station = StationSystem.GetStation(GameData.data.GetCurrentSector().stationIDs[0]);
         station.genRand = new System.Random(3);
-        station.GenerateMarket();                                       // as on docking (DockingUI.Open)
+        var docking = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("StationDocking").GetComponent<DockingUI>();
+        docking.station = station;                                      // docked (DockingControl)
+        station.GenerateMarket();                                       // as DockingUI.Open does on docking
         station.GenerateQuests(-1, 0);
         Assert.InRange(station.quests.Count, 3, 4);
         Assert.All(station.quests, sq => Assert.Equal(sq.quest.refCode, QuestDB.GetQuestRef(sq.quest.refCode).refCode));
+
+        int pick = station.quests.FindIndex(sq => sq.quest.refCode == 7 || sq.quest.refCode == 8);   // bring goods to the station
+        Quest offered = station.quests[pick].quest;
+        docking.OpenStationQuest(pick);                                 // the board's slot
+        Assert.True(control.mainPanel.activeSelf);
+        control.BtnPositiveClick();                                     // accept
+        Assert.False(control.mainPanel.activeSelf);
+        Quest taken = PChar.Char.activeQuests.Single();
+        Assert.Equal(offered.refCode, taken.refCode);
+        Assert.Equal(offered.objectives[0].par2, taken.objectives[0].par2);      // the goods the station asked for
+        Assert.Equal(station.id, taken.objectives[1].par1);                    // delivered here
+        Assert.DoesNotContain(station.quests, sq => sq.quest.refCode == offered.refCode && sq.quest.objectives[0].par2 == offered.objectives[0].par2);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void ADistressSignalOpensItsQuest()
+    {
+        QuestControl control = QuestScreen();
+        TSector sector = GameData.data.GetCurrentSector();
+        var signal = new DistressSignal(new Coordenates(40, 60), 1, sector);   // an escape pod's
+        var poi = new GameObject("Signal").AddComponent<POIControl>();
+        poi.Setup(signal);
+        poi.Discover(false);                                           // the player came close (POIControl.Update)
+        Assert.True(signal.discovered);
+        Assert.True(control.mainPanel.activeSelf);
+        control.BtnPositiveClick();
+        Quest quest = PChar.Char.activeQuests.Single();
+        Assert.Equal(14, quest.refCode);
+        Assert.Equal(new[] { 16 }, quest.nextQuests);                  // the escape pod's continuation
+        Assert.Equal((QuestObjectiveType.GoToCoordenates, GameData.data.currentSectorIndex, 40, 60),
+            (quest.objectives[0].type, quest.objectives[0].par1, quest.objectives[0].par3, quest.objectives[0].par4));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheStartQuestOpensFromItsTrigger()
+    {
+        QuestControl control = QuestScreen();
+        Assert.Equal(100, GameData.data.startQuestCode);                      // the tutorial's
+        GameData.data.AddQuestTrigger(GameData.data.startQuestCode, 1);       // as GameManager does in the first sector
+        GameData.data.VerifyQuestTriggers();
+        Assert.False(control.mainPanel.activeSelf);                          // a second later
+        GameData.timePlayed += 1f;
+        GameData.data.VerifyQuestTriggers();
+        Assert.True(control.mainPanel.activeSelf);
+        Assert.Empty(GameData.data.questTrigger);
+        control.BtnPositiveClick();
+        Assert.True(PChar.Char.HasQuest(100));
         Assert.Empty(PlayerLoop.exceptions);
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 public class TutorialTests : GameTest
 {
     // the scene's objects wake together, as a loaded scene's do: the canvas first, then the player's ship
-    static Transform Hud()
+    internal static Transform Hud()
     {
         var audio = new GameObject("GameManager") { tag = "GameManager" };   // SoundSys plays on its audio sources
         audio.AddComponent<AudioSource>();
