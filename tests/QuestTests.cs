@@ -77,7 +77,7 @@ public class QuestTests : GameTest
     // A new game (galaxy, stations) and the game scene's pieces the quest window works with: the HUD and the player's ship
     // (TutorialTests, made before the game data so that the ship's Awake stops early), the camera, galaxy map, minimap,
     // info panel, inventory, tooltips, screen cover, and the quest window itself (QuestControl) on the main canvas.
-    static QuestControl QuestScreen()
+    internal static QuestControl QuestScreen()
     {
         NewGameTests.NoSaves();
         MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 });
@@ -89,7 +89,7 @@ public class QuestTests : GameTest
         GameData.data = data;
         var scene = new GameObject("Scene2");
         scene.SetActive(false);
-        MenuTests.Make(scene.transform, "Main_Camera:UnityEngine.Camera TempObjects/QuestIcons GalaxyMap/Objects/QuestIcons SecondaryCamera InfoPanel/Text:Text InfoPanel/Warning:Text");
+        MenuTests.Make(scene.transform, "Main_Camera:UnityEngine.Camera Main_Camera/Background TempObjects/QuestIcons GalaxyMap/Objects/QuestIcons SecondaryCamera InfoPanel/Text:Text InfoPanel/Warning:Text");
         scene.transform.Find("Main_Camera").tag = "MainCamera";
         scene.transform.Find("Main_Camera").gameObject.AddComponent<CameraControl>();
         scene.transform.Find("TempObjects").tag = "TempObjects";
@@ -115,9 +115,9 @@ public class QuestTests : GameTest
         control.objectiveGO.AddComponent<QuestObjectiveSlot>();
         control.objectiveGO.SetActive(false);
         control.chooseRewardGO = MenuTests.Make(new GameObject("Reward").transform, "Image:Image Quantity:Text HoverImage");
+        control.chooseRewardGO.SetActive(false);
         control.chooseRewardGO.AddComponent<Image>();
         control.chooseRewardGO.AddComponent<ChooseRewardSlot>();
-        control.chooseRewardGO.SetActive(false);
         control.minimapIcon = MenuTests.Make(new GameObject("MinimapIcon").transform, "Sprite:UnityEngine.MeshRenderer IconTarget IconWaypoint");
         control.minimapIcon.AddComponent<FollowPosition>();
         control.minimapIcon.transform.Find("Sprite").gameObject.AddComponent<SizeVariation>();
@@ -127,10 +127,10 @@ public class QuestTests : GameTest
         control.waypointArrow.AddComponent<WaypointArrowControl>();
         foreach (GameObject g in new[] { control.minimapIcon, control.galaxymapIcon, control.waypointArrow }) g.SetActive(false);
         // the panels MenuControl.IsAnyPanelOpen looks at when the window closes: all closed
-        var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "Panel");
+        var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "Panel GeneralInfoText");
         esc.transform.Find("Panel").gameObject.SetActive(false);
         esc.AddComponent<MenuControl>().enabled = false;
-        MenuTests.Make(canvas, "Inventory/ShipInfo StationDocking/DockingPanel");
+        MenuTests.Make(canvas, "Inventory/ShipInfo");
         canvas.Find("Inventory/ShipInfo").gameObject.SetActive(false);
         canvas.Find("StationDocking/DockingPanel").gameObject.SetActive(false);
         canvas.Find("Character/MainPanel").gameObject.SetActive(false);
@@ -145,7 +145,8 @@ public class QuestTests : GameTest
         scene.SetActive(true);
         canvas.gameObject.SetActive(true);
         typeof(PlayerControl).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player.GetComponent<PlayerControl>(), null);   // its first frame
-        PlayerLoop.exceptions.Clear();                     // the galaxy map's own set-up needs its art: not the quests' job
+        Assert.All(PlayerLoop.exceptions, e => Assert.Contains("GalaxyMap.Awake", e.StackTrace));   // the map's own set-up needs its
+        PlayerLoop.exceptions.Clear();                                                              // art: not the quests' job
         return control;
     }
 

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -67,6 +68,29 @@ public class TutorialTests : GameTest
         PChar.ShowTutorial(2);
         Assert.Equal("Sectors", title.text.TrimEnd());
         Assert.Equal(0, PChar.Char.tutorialSeen[2]);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void AnAutosaveShowsItsTutorial()
+    {
+        QuestTests.QuestScreen();                                           // a game scene with its HUD
+        GameObject esc = GameObject.FindGameObjectWithTag("EscMenu");       // the game's esc menu wakes (menu mode 2)
+        MenuTests.Make(esc.transform, "DeathPanel QuitConfirmation Panel/BtnLoad:Button Panel/BtnSave:Button");
+        var menu = esc.GetComponent<MenuControl>();
+        menu.menuMode = 2;
+        menu.setupPanelGO = new GameObject("Setup"); menu.helpPanelGO = new GameObject("Help"); menu.creditsPanelGO = new GameObject("Credits");
+        typeof(MenuControl).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, null);
+        var ship = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+        ship.currHP = ship.baseHP;                                          // a sound ship (its own set-up is the combat jobs')
+        GameData.data.difficulty = -1;                                      // relaxed: the player counts as safe anywhere
+        GameManager.timeToSaveGame = 0f;                                    // the autosave time has come (GameManager.Update)
+        Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+
+        menu.VerifyAutoSave();                                              // on docking, jumping...
+        Assert.True(canvas.Find("Tutorial").GetComponent<TutorialControl>().panelStatus);
+        Assert.Equal("Autosave", canvas.Find("Tutorial/Panel/Tittle").GetComponent<Text>().text.TrimEnd());
+        Assert.StartsWith("The game saves by itself", canvas.Find("Tutorial/Panel/MainText").GetComponent<Text>().text);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
