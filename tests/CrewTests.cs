@@ -88,4 +88,31 @@ public class CrewTests : GameTest
         Assert.True(CrewDB.RemoveCrewMember(cm.id));
         Assert.Null(CrewDB.GetCrewMember(cm.id));
     }
+
+    [Fact]
+    public void ACrewmanHiredAtAStationIsStoredAboard()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Station station = GameData.data.stationList[0];                     // the starting station, which has an academy
+        DockingUI docking = Scene1.Dock(station);
+        docking.OpenLobbyAcademy();
+        Transform slots = docking.transform.Find("LobbyPanel/Academy/Panel");
+        int offered = station.crewForHireIDs.Count;
+        Assert.True(offered > 0);
+        Assert.Equal(offered, slots.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+        CrewHireSlot slot = slots.GetChild(0).GetComponent<CrewHireSlot>();
+        CrewMember cm = slot.crewMember;
+        Assert.Same(PortraitDB.Get(cm.aiChar.imgIndex), slot.transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite);   // its portrait
+
+        PChar.Char.fighterPilot = cm.GetRequirement(false);                 // qualified to lead him
+        float price = cm.GetHirePrice();
+        ss.cs.credits = price + 10f;
+        slot.HireCrew();                                                    // the slot's hire button
+        Assert.Equal(10f, ss.cs.credits, 3);
+        Assert.Equal(0f, ss.cs.FreeSpace(true, (int)ItemType.CrewMember, cm.id));           // the shuttle has no crew quarters to spare:
+        Assert.Equal(1, ss.cs.CheckCargoItemQuantity((int)ItemType.CrewMember, cm.id, station.id, true));   // he waits in the station's storage
+        Assert.DoesNotContain(cm.id, station.crewForHireIDs);
+        Assert.Equal(offered - 1, slots.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

@@ -32,6 +32,17 @@ public static class Scene1
         return go;
     }
 
+    // the station the player is docked at, as StartDockingStation leaves it (its lobby and offers)
+    public static DockingUI Dock(Station station)
+    {
+        var docking = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("StationDocking").GetComponent<DockingUI>();
+        docking.station = station;
+        docking.transform.parent.Find("Inventory").GetComponent<Inventory>().currStation = station;
+        if (station.crewForHireIDs == null) station.GenerateCrewForHire();
+        docking.playerDocked = true;
+        return docking;
+    }
+
     public static SpaceShip Start(int shipID)
     {
         NewGameTests.NoSaves();
@@ -49,7 +60,9 @@ public static class Scene1
         scene.SetActive(false);
         Transform s = scene.transform;
         MenuTests.Make(s, "Sun:UnityEngine.Light Sun/AmbientLight:UnityEngine.Light SecondaryCamera/Camera:UnityEngine.Camera Grid/Quad:UnityEngine.MeshRenderer " +
-            "TempObjects/Spaceships TempObjects/Stations TempObjects/Collectibles TempObjects/Drones TempObjects/FXObjects TempObjects/QuestIcons " +
+            "TempObjects/Spaceships TempObjects/Stations TempObjects/Planets TempObjects/Asteroids TempObjects/AsteroidFields TempObjects/FOW " +
+            "TempObjects/DebrisFields TempObjects/BigAsteroids TempObjects/BackgroundAsteroids TempObjects/BackgroundDebrisField TempObjects/Hideouts " +
+            "TempObjects/NebulaClouds TempObjects/Other TempObjects/POIs TempObjects/Collectibles TempObjects/Drones TempObjects/FXObjects TempObjects/QuestIcons " +
             "EscMenu/GeneralInfoText/Text:Text EscMenu/Panel");
         var cam = MenuTests.Make(new GameObject("Main Camera") { tag = "MainCamera" }.transform, "Background:UnityEngine.MeshRenderer");
         cam.transform.SetParent(s);
@@ -74,7 +87,7 @@ public static class Scene1
             "PlayerUI/EnergyControl/Bar0/Text:Text PlayerUI/EnergyControl/Bar0/Img:UnityEngine.RectTransform:RawImage PlayerUI/EnergyControl/Bar1/Text:Text PlayerUI/EnergyControl/Bar1/Img:UnityEngine.RectTransform:RawImage " +
             "PlayerUI/EnergyControl/Bar2/Text:Text PlayerUI/EnergyControl/Bar2/Img:UnityEngine.RectTransform:RawImage Target/TargetText:Text Target/BtnHail BuffIconsBottom " +
             "AimControl/Crosshair Tutorial/Panel/BG:Image Tutorial/Panel/MainText:Text Tutorial/Panel/Tittle:Text Tutorial/Panel/ShowToggle:Toggle Tutorial/Panel/PauseToggle:Toggle temp MinimapTemp/Objects:Image MinimapTemp/CustomWaypointTrigger:Image MinimapTemp/Buttons MinimapTemp/WaypointArrows MinimapTemp/CustomWaypointArrow " +
-            "Scanner/Images Scanner/ScannerText Scanner/SectorMapText:Text Tooltip Tooltip2 Character Inventory Dialog InputControl");
+            "Scanner/Images Scanner/ScannerText Scanner/SectorMapText:Text Tooltip Tooltip2 Character Dialog InputControl");
         MenuTests.Make(canvas, "Fade:Image").transform.Find("Fade").gameObject.AddComponent<InterfaceFade>();
         canvas.Find("PlayerUI").tag = "PlayerUI";
         var heatSlot = new GameObject("HeatSlot");                    // the heat panel's slot (a prefab the scene names)
@@ -84,23 +97,35 @@ public static class Scene1
         canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>().heatSlotObject = heatSlot;
         canvas.Find("AimControl").gameObject.AddComponent<AimControl>();
         canvas.Find("MinimapTemp").gameObject.AddComponent<WaypointMasterControl>();
-        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Character", "Inventory", "Dialog", "InputControl" })
+        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Character", "Dialog", "InputControl" })
             canvas.Find(closed).gameObject.SetActive(false);
         canvas.Find("Tutorial").gameObject.AddComponent<TutorialControl>();
         canvas.Find("Tooltip").gameObject.AddComponent<Tooltip>();
         canvas.Find("Tooltip2").gameObject.AddComponent<Tooltip>();
         canvas.Find("Character").gameObject.AddComponent<CharacterScreen>();
-        canvas.Find("Inventory").gameObject.AddComponent<Inventory>();
-        canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>();
+        MenuTests.Make(canvas, "Inventory/ConfirmPanel Inventory/InventoryUI/SellPanel Inventory/InventoryUI/ScrollView/Panel " +
+            string.Join(" ", new[] { "BtnCargo", "BtnPassengers", "BtnFleet" }.Select(b => "Inventory/InventoryUI/Selection/" + b + "/ItemCount:Text Inventory/InventoryUI/Selection/" + b + "/Selection")) + " " +
+            string.Join(" ", new[] { "BtnEquip", "BtnLoad", "BtnLoadX", "BtnLoadAll", "BtnStashMaterials", "BtnDestroy", "BtnDestroyAll", "BtnAddToFleet", "BtnRename", "BtnUpgrade", "BtnScrap", "BtnJettison", "BtnJettisonX" }.Select(b => "Inventory/InventoryUI/" + b)));
+        canvas.Find("Inventory").gameObject.AddComponent<Inventory>();      // the inventory window (InventoryUI) stays closed
+        canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>().enabled = false;   // the ship window: not opened here
         canvas.Find("Dialog").gameObject.AddComponent<NPCDialog>();
         canvas.Find("InputControl").gameObject.AddComponent<EquipInputControl>();
 
-        MenuTests.Make(canvas, "StationDocking/DockingPanel/BtnMarket StationDocking/MarketPanel StationDocking/CraftingPanel " +
+        MenuTests.Make(canvas, "StationDocking/DockingPanel StationDocking/LobbyPanel StationDocking/MarketPanel");   // the market is child 2
+        canvas.Find("StationDocking/MarketPanel").gameObject.AddComponent<Market>().enabled = false;   // closed
+        MenuTests.Make(canvas, "StationDocking/DockingPanel/BtnMarket StationDocking/DockingPanel/LblStationName:Text StationDocking/DockingPanel/LblFaction:Text StationDocking/DockingPanel/LblLevel:Text " +
+            "StationDocking/MarketPanel StationDocking/CraftingPanel " +
             "StationDocking/LobbyPanel/MainButtons/RepairPanel/FullPriceText:Text StationDocking/LobbyPanel/MainButtons/RepairPanel/10PriceText:Text " +
             "StationDocking/LobbyPanel/MainButtons/MissionsBtn StationDocking/LobbyPanel/MainButtons/AcademyBtn StationDocking/LobbyPanel/MainButtons/ContactsBtn " +
             "StationDocking/LobbyPanel/Missions/Panel StationDocking/LobbyPanel/Academy/Panel StationDocking/LobbyPanel/Contacts/Panel");
-        canvas.Find("StationDocking").gameObject.AddComponent<DockingUI>();
-        MenuTests.Make(canvas, "SideInfo:Image SideInfo/0/Text:Text SideInfo/1/Text:Text");   // the side messages
+        var docking = canvas.Find("StationDocking").gameObject.AddComponent<DockingUI>();
+        docking.crewHireSlot = Template("CrewHireSlot", "Name:Text Image:Image Price:Text Requirement:Text");
+        docking.crewHireSlot.AddComponent<CrewHireSlot>();
+        docking.contactSlot = Template("ContactSlot", "Tittle:Text Price:Text Requirement:Text BtnPurchase:Button BtnPurchase/Text:Text");
+        docking.contactSlot.AddComponent<ContactSlot>();
+        docking.stationQuestSlot = Template("QuestSlot", "Button/QuestName:Text Button/Requirement:Text Button/LevelText:Text Button/ImageKind:Image Button/ImageRank1 Button/ImageRank2");
+        docking.stationQuestSlot.AddComponent<StationQuestSlot>();
+        MenuTests.Make(canvas, "SideInfo:UnityEngine.RectTransform:Image SideInfo/0/Text:Text SideInfo/1/Text:Text");   // the side messages
         foreach (Transform slot in canvas.Find("SideInfo")) slot.gameObject.AddComponent<SideInfoSlot>();
         var side = MenuTests.Make(canvas, "SidePanel").transform.Find("SidePanel").gameObject.AddComponent<SidePanelControl>();   // unlock notices
         side.sidePanelPerk = Template("SidePanelPerk", "Title:Text BG2 Placement");
@@ -142,7 +167,7 @@ public static class Scene1
         player.AddComponent<SpaceShip>();
         foreach (MonoBehaviour m in scene.GetComponentsInChildren<MonoBehaviour>(true)) Serialized(m);
         scene.SetActive(true);
-        gm.Player = player;                                           // as its SetupGame finds it (the sector's own set-up is not built here)
+        gm.Player = player;                                           // as its SetupGame finds it (the sector's contents are not spawned here)
         Frames(2);
         return player.GetComponent<SpaceShip>();
     }
