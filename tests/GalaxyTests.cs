@@ -1,3 +1,4 @@
+using UnityEngine.UI;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -57,5 +58,30 @@ public class GalaxyTests : GameTest
         Assert.False(d.fixedSize);
         Assert.Equal(6, d.galaxy.size);
         Assert.NotNull(d.GetExistingQuadrant(0, 7));                             // a quadrant added on the border
+    }
+
+    // The galaxy map (G): its sector tiles with their labels, the jump gate lines, the player's note and stored cargo on their sectors.
+    [Fact]
+    public void TheGalaxyMapOpensWithItsLabelsAndANote()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        TSector start = GameData.data.GetCurrentSector();
+        start.userNote = "ore here";
+        start.noteColor = "FF0000";
+        ss.cs.StoreItem(3, 23, 1, 1, 0f, start.stationIDs[0]);            // cargo kept in a station's storage
+        var map = GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>();
+        map.ShowHideGalaxyMap();
+        Assert.True(map.active);
+        Transform temp = map.transform.Find("Canvas/Temp");
+        int shown = GameData.data.sectors.Count(s => s.discovered || s.IsInSensorRange(ss.stats.sensorPower));
+        Assert.Equal(shown, temp.GetComponentsInChildren<GalaxyMapLabel>().Count(l => l.GetComponent<SectorNoteControl>() == null && l.GetComponent<SectorItemsControl>() == null));
+        SectorNoteControl note = temp.GetComponentInChildren<SectorNoteControl>();
+        Assert.Equal(Color.red, note.GetComponent<Image>().color);
+        Assert.Same(map.transform.Find("Objects/Temp/SectorTile" + start.x + "x" + start.y).GetChild(0).Find("NotePosition"), note.GetComponent<GalaxyMapLabel>().owner);
+        Assert.NotNull(temp.GetComponentInChildren<SectorItemsControl>());  // ItemBoxIcon
+        TSector gated = GameData.data.sectors.First(s => s.jumpGates.Count > 0);
+        Transform gates = map.transform.Find("Objects/Temp/SectorTile" + gated.x + "x" + gated.y).GetChild(0).Find("Gates");
+        Assert.Equal(gated.jumpGates.Count, gates.GetComponentsInChildren<LineRenderer>().Length);   // Effects/GateConnection: a line per gate
+        Assert.Empty(PlayerLoop.exceptions);
     }
 }

@@ -97,15 +97,17 @@ public static class Scene1
         canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>().heatSlotObject = heatSlot;
         canvas.Find("AimControl").gameObject.AddComponent<AimControl>();
         canvas.Find("MinimapTemp").gameObject.AddComponent<WaypointMasterControl>();
-        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Character", "Dialog", "InputControl" })
+        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Dialog", "InputControl" })
             canvas.Find(closed).gameObject.SetActive(false);
         canvas.Find("Tutorial").gameObject.AddComponent<TutorialControl>();
         canvas.Find("Tooltip").gameObject.AddComponent<Tooltip>();
         canvas.Find("Tooltip2").gameObject.AddComponent<Tooltip>();
-        canvas.Find("Character").gameObject.AddComponent<CharacterScreen>();
-        MenuTests.Make(canvas, "Inventory/ConfirmPanel Inventory/InventoryUI/SellPanel Inventory/InventoryUI/ScrollView/Panel " +
+        MenuTests.Make(canvas, "Character/MainPanel").transform.Find("Character/MainPanel").gameObject.SetActive(false);
+        canvas.Find("Character").gameObject.AddComponent<CharacterScreen>().enabled = false;   // the character window: closed
+        MenuTests.Make(canvas, "Inventory/ConfirmPanel Inventory/ShipInfo Inventory/InventoryUI/SellPanel Inventory/InventoryUI/ScrollView/Panel " +
             string.Join(" ", new[] { "BtnCargo", "BtnPassengers", "BtnFleet" }.Select(b => "Inventory/InventoryUI/Selection/" + b + "/ItemCount:Text Inventory/InventoryUI/Selection/" + b + "/Selection")) + " " +
             string.Join(" ", new[] { "BtnEquip", "BtnLoad", "BtnLoadX", "BtnLoadAll", "BtnStashMaterials", "BtnDestroy", "BtnDestroyAll", "BtnAddToFleet", "BtnRename", "BtnUpgrade", "BtnScrap", "BtnJettison", "BtnJettisonX" }.Select(b => "Inventory/InventoryUI/" + b)));
+        canvas.Find("Inventory/ShipInfo").gameObject.SetActive(false);
         canvas.Find("Inventory").gameObject.AddComponent<Inventory>();      // the inventory window (InventoryUI) stays closed
         canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>().enabled = false;   // the ship window: not opened here
         canvas.Find("Dialog").gameObject.AddComponent<NPCDialog>();
@@ -133,7 +135,11 @@ public static class Scene1
         side.perkGO.AddComponent<PerkControl>();
 
         MenuTests.Make(canvas, "FleetControl/Panel/Title:Text FleetControl/Panel/Buttons/BtnDistance/Text:Text FleetControl/Panel/Panel/Content " +
-            "FleetControl/Panel/BG:Image FleetControl/HintPanel/Text:Text FleetControl/Behavior");
+            "FleetControl/Panel/BG:Image FleetControl/HintPanel/Text:Text FleetControl/Behavior/Title:Text FleetControl/Behavior/LaunchKey:Text " +
+            "FleetControl/Behavior/DockKey:Text FleetControl/Behavior/RoleDropdown:Dropdown FleetControl/Behavior/FavTacticDropdown:Dropdown " +
+            "FleetControl/Behavior/AvoidCollisionDropdown:Dropdown FleetControl/Behavior/EmergencyWarp/Dropdown:Dropdown FleetControl/Behavior/EmergencyWarpImpossible " +
+            "FleetControl/Behavior/HangarDock/Dropdown:Dropdown FleetControl/Behavior/HangarDock/AutoLaunchToggle:Toggle FleetControl/Behavior/HangarDockImpossible " +
+            "FleetControl/Behavior/AutoDockWhenPlayerDocks:Toggle FleetControl/Behavior/CollectLoot:Toggle");
         canvas.Find("FleetControl/Behavior").gameObject.SetActive(false);
         canvas.Find("FleetControl/Behavior").gameObject.AddComponent<FleetBehaviorControl>();
         canvas.Find("FleetControl").gameObject.AddComponent<FleetControl>();
@@ -153,7 +159,16 @@ public static class Scene1
             "GalaxyMap/Canvas/SliderFactionInfluence:Slider").transform.Find("GalaxyMap");
         map.tag = "GalaxyMap";
         map.Find("Camera").gameObject.AddComponent<Camera>();
-        map.gameObject.AddComponent<GalaxyMap>().galaxyMapPPP = new UnityEngine.PostProcessing.PostProcessingProfile();
+        var galaxyMap = map.gameObject.AddComponent<GalaxyMap>();
+        galaxyMap.sectorTile = Template("SectorTile", "Tile/Contour:UnityEngine.MeshRenderer Tile/FactionGlow:UnityEngine.MeshRenderer Tile/Quadrant:UnityEngine.MeshRenderer " +
+            "Tile/Gates Tile/LabelPosition Tile/NotePosition Tile/BoxPosition");
+        galaxyMap.sectorTile.AddComponent<BoxCollider>(); galaxyMap.sectorTile.AddComponent<SectorTile>();
+        galaxyMap.playerTile = Template("PlayerTile", "Tile");
+        MenuTests.Make(map, "Objects/SelectedTile Objects/HoveredTile Objects/HoveredTile2 Objects/WarpTile");   // its markers
+        galaxyMap.selectedTile = map.Find("Objects/SelectedTile").gameObject; galaxyMap.hoveredTile = map.Find("Objects/HoveredTile").gameObject;
+        galaxyMap.hoveredTile2 = map.Find("Objects/HoveredTile2").gameObject; galaxyMap.warpTile = map.Find("Objects/WarpTile").gameObject;
+        galaxyMap.colors = new[] { Color.gray, Color.cyan };                  // gate lines: other sectors', the current one's
+        galaxyMap.galaxyMapPPP = new UnityEngine.PostProcessing.PostProcessingProfile();
 
         s.Find("SecondaryCamera").tag = "SecondaryCamera";
         s.Find("SecondaryCamera").gameObject.AddComponent<Camera>().gameObject.AddComponent<MinimapControl>();
