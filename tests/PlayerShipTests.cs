@@ -153,7 +153,7 @@ public static class Scene1
 
         Transform map = MenuTests.Make(s, "GalaxyMap/Objects/Temp GalaxyMap/Objects/QuestIcons GalaxyMap/Objects/SensorRange GalaxyMap/Objects/JumpRange " +
             "GalaxyMap/Objects/Stars:UnityEngine.ParticleSystem GalaxyMap/Camera/BG:UnityEngine.MeshRenderer GalaxyMap/Canvas/JumpPanel/BtnWarp/Text:Text GalaxyMap/Canvas/NotePanel GalaxyMap/Canvas/Temp GalaxyMap/Canvas/SectorInfo/TittleText:Text " +
-            "GalaxyMap/Canvas/SectorInfo/MainText:Text GalaxyMap/Canvas/JumpPanel/JumpText:Text GalaxyMap/Canvas/JumpPanel/NoDriveText:Text " +
+            "GalaxyMap/Canvas/SectorInfo/MainText:Text GalaxyMap/Canvas/SectorInfo/Note/Text:Text GalaxyMap/Canvas/JumpPanel/BtnWarp/Cost/Text:Text GalaxyMap/Canvas/JumpPanel/JumpText:Text GalaxyMap/Canvas/JumpPanel/NoDriveText:Text " +
             "GalaxyMap/Canvas/JumpPanel/BtnWarp GalaxyMap/Canvas/Tooltip/Text1:Text GalaxyMap/Canvas/Tooltip/Text2:Text GalaxyMap/Canvas/Tooltip/LevelText:Text " +
             "GalaxyMap/Canvas/Tooltip/CoordsText:Text GalaxyMap/Canvas/ToggleShowSectorLevel:Toggle GalaxyMap/Canvas/FactionInfluenceText:Text " +
             "GalaxyMap/Canvas/SliderFactionInfluence:Slider").transform.Find("GalaxyMap");
