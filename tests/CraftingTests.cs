@@ -7,6 +7,59 @@ using Xunit;
 // (GenericCargoItem.GetCraftingMaterials, Crafting), and the blueprint panel (BlueprintCrafting) that builds from the cargo.
 public class CraftingTests : GameTest
 {
+    // The station's crafting panel (StationDocking/CraftingPanel) with its blueprint list
+    static BlueprintCrafting Panel(Transform panel)
+    {
+        var matSlot = MenuTests.Make(new GameObject("CraftMatSlot").transform,
+            "Button/ItemName:Text Button/Quantity:Text Button/Image:Image Button/SelectImage").AddComponent<CraftingMaterialSlot>();
+        MenuTests.Make(panel, "Weapons ShipEnhancement " +
+            "Blueprints/BlueprintsPanel/ScrollView/Panel:UnityEngine.RectTransform Blueprints/Item/Materials/ScrollView/Panel:UnityEngine.RectTransform " +
+            "Blueprints/Item/ItemText:Text Blueprints/Item/ItemText/Image:Image Blueprints/QuantityText:Text Blueprints/TierPanel/TierText:Text " +
+            "Blueprints/Toggles/BtnWeapons/Selection Blueprints/Toggles/BtnEquipment/Selection Blueprints/Toggles/BtnItems/Selection Blueprints/Toggles/BtnShips/Selection");
+        var crafting = panel.gameObject.AddComponent<BlueprintCrafting>();
+        crafting.craftMatSlot = matSlot.gameObject;
+        crafting.blueprintSlot = Prefab("BlueprintSlot", "Button/ItemName:Text Button/Image:Image Button/SelectImage");
+        crafting.blueprintSlot.AddComponent<BlueprintSlot>();
+        return crafting;
+    }
+
+    // a prefab the scene names in a field: active, asleep under an inactive holder (its copies wake when made)
+    public static GameObject Prefab(string name, string paths)
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        Object.DontDestroyOnLoad(holder);
+        var go = MenuTests.Make(new GameObject(name).transform, paths);
+        go.transform.SetParent(holder.transform);
+        return go;
+    }
+
+    // The play scene's inventory opened: its item list (an item slot per cargo stack) and the ship info beside it, set up in a frame
+    public static Inventory OpenInventory()
+    {
+        Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+        MenuTests.Make(canvas, "SideInfo:UnityEngine.RectTransform");               // the side messages' panel shrinks beside it
+        Transform inv = canvas.Find("Inventory");
+        MenuTests.Make(inv, "InventoryUI/Selection/BtnCargo/ItemCount:Text InventoryUI/Selection/BtnCargo/Selection InventoryUI/Selection/BtnPassengers/ItemCount:Text " +
+            "InventoryUI/Selection/BtnPassengers/Selection InventoryUI/Selection/BtnFleet/ItemCount:Text InventoryUI/Selection/BtnFleet/Selection " +
+            "InventoryUI/BtnEquip InventoryUI/BtnLoad InventoryUI/BtnLoadX InventoryUI/BtnLoadAll InventoryUI/BtnStashMaterials InventoryUI/BtnDestroy " +
+            "InventoryUI/BtnDestroyAll InventoryUI/BtnAddToFleet InventoryUI/BtnRename InventoryUI/BtnUpgrade InventoryUI/BtnScrap InventoryUI/BtnJettison " +
+            "InventoryUI/BtnJettisonX InventoryUI/ScrollView/Panel:UnityEngine.RectTransform InventoryUI/SellPanel/ButtonSell:Button InventoryUI/SellPanel/ButtonSellX:Button InventoryUI/SellPanel/ButtonSellAll:Button " +
+            "InventoryUI/SellPanel/TextSellAll:Text InventoryUI/SellPanel/PriceSellAll:Text InventoryUI/SellPanel/PriceSell:Text InventoryUI/FreeSpace:Text InventoryUI/Credits:Text ConfirmPanel/MainText:Text " +
+            "" +
+            "ShipInfo/BtnEndEditing ShipInfo/ShipView/ShipImage:Image ShipInfo/ShipView/3DShipView:RawImage ShipInfo/ShipView/WeaponSlotPlaces " +
+            "ShipInfo/ShipView/ShipName:Text ShipDataScreen ShipInfo/Equipments/ScrollView/Panel ShipInfo/Equipments/Selection/BtnCrew/Image:Image Lootfilter");
+        inv.Find("Lootfilter").gameObject.SetActive(false);
+        inv.Find("Lootfilter").gameObject.AddComponent<LootfilterControl>();
+        var slot = Prefab("InventorySlot", "Button/New Button/ItemName:UnityEngine.RectTransform:Text Button/Image:Image Button/SelectImage");
+        slot.transform.Find("Button").gameObject.AddComponent<Button>();
+        slot.AddComponent<InventorySlot>();
+        inv.GetComponent<Inventory>().Slot = slot;
+        inv.gameObject.SetActive(true);
+        Scene1.Frames(1);
+        return inv.GetComponent<Inventory>();
+    }
+
     [Fact]
     public void BlueprintPanelListsTheMaterialsAndRefusesToBuildWithoutThem()
     {
@@ -15,14 +68,8 @@ public class CraftingTests : GameTest
         var canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform,
             "Tooltip:Tooltip Inventory:Inventory InfoPanel/Text:Text InfoPanel/Warning:Text InfoPanel:InfoPanelControl").transform;
         cs.StoreItem(3, 6, 1, 5);
-        var matSlot = MenuTests.Make(new GameObject("CraftMatSlot").transform,
-            "Button/ItemName:Text Button/Quantity:Text Button/Image:Image Button/SelectImage").AddComponent<CraftingMaterialSlot>();
-        var panel = MenuTests.Make(new GameObject("CraftingPanel").transform, "Weapons ShipEnhancement " +
-            "Blueprints/BlueprintsPanel/ScrollView/Panel:UnityEngine.RectTransform Blueprints/Item/Materials/ScrollView/Panel:UnityEngine.RectTransform " +
-            "Blueprints/Item/ItemText:Text Blueprints/Item/ItemText/Image:Image Blueprints/QuantityText:Text Blueprints/TierPanel/TierText:Text " +
-            "Blueprints/Toggles/BtnWeapons/Selection Blueprints/Toggles/BtnEquipment/Selection Blueprints/Toggles/BtnItems/Selection Blueprints/Toggles/BtnShips/Selection");
-        var crafting = panel.AddComponent<BlueprintCrafting>();
-        crafting.craftMatSlot = matSlot.gameObject;
+        var crafting = Panel(new GameObject("CraftingPanel").transform);
+        var panel = crafting.gameObject;
 
         crafting.SelectBlueprint(new GenericCargoItem(3, 7, 1), true);
         var mats = panel.transform.Find("Blueprints/Item/Materials/ScrollView/Panel");
@@ -73,5 +120,27 @@ public class CraftingTests : GameTest
         Assert.False(ch.AddBlueprint(2, 3, 1f));
         ch.AddBlueprint(3, 7, 1f);
         Assert.True(ch.HasBlueprintMaxed(3, 7));            // a plain item has a single level
+    }
+
+    [Fact]
+    public void BlueprintPanelBuildsTheItemFromTheMaterialsAboard()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+        OpenInventory();
+        PChar.Char.AddBlueprint(3, 20, 1f);    // the upgrade kit, a new game's blueprint: (2) microchips + (1) power cell
+        ss.cs.StoreItem(3, 43, 1, 3);
+        ss.cs.StoreItem(3, 50, 1, 1);
+        var crafting = Panel(canvas.Find("StationDocking/CraftingPanel"));
+        crafting.Open();                                                            // the station's crafting screen, with the inventory
+        crafting.SelectBlueprint(new GenericCargoItem(3, 20, 1), true);
+        float xp = PChar.Char.currXP;
+        crafting.Build(1);
+        Assert.Equal(1, ss.cs.CheckCargoItemQuantity(3, 20, -1));
+        Assert.Equal(1, ss.cs.CheckCargoItemQuantity(3, 43, -1));
+        Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 50, -1));
+        Assert.True(PChar.Char.currXP > xp);
+        Assert.False(canvas.Find("InfoPanel/Warning").gameObject.activeSelf);
+        Assert.Empty(PlayerLoop.exceptions);
     }
 }

@@ -65,4 +65,20 @@ public class MarketTests : GameTest
         Assert.True(cs.PayCreditCost(60f));
         Assert.Equal(40f, cs.credits);
     }
+
+    [Fact]
+    public void StationMarketOffersGoodsAndWeaponsOfItsLevel()
+    {
+        NewGame();
+        var station = new Station(3, new Coordenates(0, 0), 0);
+        station.GenerateMarket();
+        var goods = station.market.Where(m => m.itemType == 3).ToList();
+        Assert.Contains(goods, m => m.itemID == 1);                              // the walk over the item ids reaches past 0
+        Assert.Contains(goods, m => m.itemID == 50);                             // ... up to the crafting materials
+        Assert.All(goods, m => Assert.NotEqual(0, ItemDB.GetItem(m.itemID).tradeChance[0]));
+        var weapons = station.market.Where(m => m.itemType == 1).ToList();
+        Assert.NotEmpty(weapons);
+        Assert.All(weapons, m => Assert.True(GameData.data.weaponList[m.itemID].tradable && GameData.data.weaponList[m.itemID].itemLevel <= 5 + 6));   // level 5, a few up to 6 above
+        Assert.DoesNotContain(weapons, m => m.itemID == 21);                     // the repair drone's weapon is not sold
+    }
 }

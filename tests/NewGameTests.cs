@@ -102,4 +102,20 @@ public class NewGameTests : GameTest
         Assert.False(panel.Find("ControlSelection").gameObject.activeSelf);         // so the game never gets created
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void ANewGamesShipWakesWithItsEngineWarpEngineAndCargoBay()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Assert.Equal(new[] { 0, 9, 16, 3, 12, 11, 65, 20 }, GameData.data.spaceShipData.equipments.Select(e => e.equipmentID));
+        Assert.True(ss.stats.acceleration > 0 && ss.stats.maxSpeed > 0);           // the engine
+        Assert.True(ss.stats.energyGenerated >= 15);                                // generator and aux power core
+        Assert.Equal(3f, ss.stats.warpDistance);                                    // the warp engine
+        TSector here = GameData.data.GetCurrentSector();
+        var pc = ss.GetComponent<PlayerControl>();
+        Assert.True(pc.CheckWarpTo(here.realX + 2, here.realY) > 0);                // a warp within reach costs fuel
+        Assert.Equal(0, pc.CheckWarpTo(here.realX + 4, here.realY));                // beyond it: no
+        Assert.Equal(3 * Mathf.RoundToInt(ShipDB.GetModel(1).cargoSpace * 1.2f), ss.cs.cargoSpace);   // the cargo bay: +20%, the player's three times
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
