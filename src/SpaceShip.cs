@@ -2460,6 +2460,9 @@ public class SpaceShip : Entity
             case 59:     //Audio Range
                 stats.AddVarStat(VariableStatType.LootSoundWarning, 1f);
                 break;
+            case 60:    //Loot filter
+                lootfilter = true;
+                break;
             case 61:    //Repair Cost
                 stats.repairCost *= Mathf.Pow(effect.value * effectValue, qnt);
                 break;

@@ -9,7 +9,9 @@ public class GalaxyTests : GameTest
     static GameDataInfo NewGalaxy(int size)
     {
         NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = size });
+        MenuControl menu = MenuTests.Menu();
+        GameData.rand = new System.Random(0);                                    // GameData.Awake leaves it unseeded
+        menu.NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = size });
         return GameData.data;
     }
 
@@ -32,11 +34,12 @@ public class GalaxyTests : GameTest
         for (int i = 0; i < d.sectors.Count; i++)                                // sectors keep a free square around them
             for (int j = i + 1; j < d.sectors.Count; j++)
                 Assert.False(Mathf.Abs(d.sectors[i].x - d.sectors[j].x) <= 1 && Mathf.Abs(d.sectors[i].y - d.sectors[j].y) <= 1);
-        for (int f = 1; f < FactionDB.count; f++)                                // each faction got its main sector
-            Assert.NotNull(d.GetExistingSector(d.factionsData[f].mainSector.x, d.factionsData[f].mainSector.y));
         d.FindNearestSector();
         float nearest = d.sectors.Where(s => s != start).Min(s => Vector2.Distance(s.posV2, start.posV2));
         Assert.Equal(nearest, Vector2.Distance(d.sectors[d.nearestSectorIndex].posV2, start.posV2));
+        foreach (GameDataInfo g in new[] { d, NewGalaxy(5) })                    // each faction got its main sector, in a small galaxy too
+            for (int f = 1; f < FactionDB.count; f++)
+                Assert.NotNull(g.GetExistingSector(g.factionsData[f].mainSector.x, g.factionsData[f].mainSector.y));
         Assert.Empty(PlayerLoop.exceptions);
     }
 

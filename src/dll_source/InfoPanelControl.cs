@@ -63,7 +63,7 @@ public class InfoPanelControl : MonoBehaviour
         type = Mathf.Clamp(type, 0, colors.Length - 1);
         this.warningLabel.text = colors[type] + msg + "</color>";
         this.warningLabel.gameObject.SetActive(true);
-        if (playSound)
+        if (playSound && (type != 7 || GameOptions.GetAlarmSound()))  // 7: the alarm, which the alarm sounds option mutes
         {
             SoundSys.PlaySound(InfoPanelControl.warnSounds[type], true);
         }

@@ -930,7 +930,7 @@ public class QuestControl : MonoBehaviour {
     }
 
     public void AbandonQuest() {
-        if (quest.type == QuestType.LocalQuest) { return; }
+        if (quest.type != QuestType.LocalQuest) { return; }
         PChar.Char.AbandonQuest(quest.id);
         ReloadListIfOpen();
         UpdateMinimapIcons();

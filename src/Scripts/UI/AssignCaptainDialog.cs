@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// lists the crew members in the cargo; the one picked captains the ship that Inventory adds to the fleet
+// lists the crew members aboard or at the docked station; the one picked captains the ship that Inventory adds to the fleet
 public class AssignCaptainDialog : MonoBehaviour
 {
     public static AssignCaptainDialog inst;
@@ -43,9 +43,12 @@ public class AssignCaptainDialog : MonoBehaviour
         this.titleText.text = ship.modelName;
         this.overCapWarning.SetActive(shipIsOverCap);
         int num = 0;
+        Station station = Inventory.instance.currStation;
         for (int i = 0; i < this.cs.cargo.Count; i++)
         {
-            if (this.cs.cargo[i].itemType != 5)
+            // only crew aboard or at this station: Inventory.AddToFleet takes the captain from there
+            int stock = this.cs.cargo[i].stockStationID;
+            if (this.cs.cargo[i].itemType != 5 || (stock != -1 && (station == null || stock != station.id)))
             {
                 continue;
             }

@@ -12,14 +12,16 @@ public class EquipmentSlot : MonoBehaviour
 
     public bool isBuiltInEquipment;
 
-    private ShipInfo shipInfo;
+    private ShipInfo info;
+
+    // resolved when first needed: ShipInfo.AddItemSlot parents the slot after its Awake
+    private ShipInfo shipInfo { get { if (info == null) info = GetComponentInParent<ShipInfo>(); return info; } }
 
     private Transform textTrans;
 
     private void Awake()
     {
         textTrans = transform.GetChild(0).Find("EquipName");
-        shipInfo = GetComponentInParent<ShipInfo>();
     }
 
     public void SlotClick()

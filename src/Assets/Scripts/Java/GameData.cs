@@ -368,7 +368,6 @@ public class GameData : MonoBehaviour
 
     public void CreateGalaxy()
     {
-        CreateInitialSector();
         data.galaxy.shape = GalaxyShape.Sphere;
         int realSize = data.galaxy.size + 1;
 
@@ -384,6 +383,7 @@ public class GameData : MonoBehaviour
             realSize += 1;
             data.galaxy.size ++;
         }
+        CreateInitialSector();  // after fixedSize and the size: the factions' main quadrants are placed in the galaxy as it is
 
         float sizeFactorToCreate = 0f;
         for (int i = -realSize; i <= realSize; i ++)

@@ -36,7 +36,7 @@ public class WeaponsManagement : MonoBehaviour {
 
 	public void LoadWeapons()
 	{
-		int tempNum = EquipmentDB.count;
+		int tempNum = GameManager.predefinitions.weapons.Length;
 
 		UpdateSlotsNumber(tempNum);			
 
