@@ -143,7 +143,7 @@ public class ShipStats
         globalEfficiencyBonus += PChar.leadership * 0.002f;
     }
 
-    // Elite and boss ranks and the game difficulty make NPC ships tougher, as StationSystem.GetStationStats does for stations
+    // Elite and boss ranks and the game difficulty make NPC ships tougher (the rank and difficulty factors are chosen: no code fixes them)
     public void ApplyAIBonus(AICharacter aiChar)
     {
         float mod = 1f + aiChar.rank * 0.5f;

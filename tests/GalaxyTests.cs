@@ -31,6 +31,14 @@ public class GalaxyTests : GameTest
         Assert.True(d.sectors.Count > 100);
         foreach (Station st in d.stationList)                                    // every station stands in the sector that lists it
             Assert.Contains(st.id, d.sectors[st.sectorIndex].stationIDs);
+        int checkedStations = 0;                                                 // sectors host no enemies of their faction
+        foreach (TSector s in d.sectors.Where(s => s.factionControl > 0))
+            foreach (Station st in s.stationIDs.Select(id => StationSystem.GetStation(id)).Where(st => !(st is Workshop)))
+            {
+                Assert.True(FactionDB.GetRel(st.factionIndex, s.factionControl) >= 0, "station of faction " + st.factionIndex + " in a sector of " + s.factionControl);
+                checkedStations++;
+            }
+        Assert.True(checkedStations > 20);
         for (int i = 0; i < d.sectors.Count; i++)                                // sectors keep a free square around them
             for (int j = i + 1; j < d.sectors.Count; j++)
                 Assert.False(Mathf.Abs(d.sectors[i].x - d.sectors[j].x) <= 1 && Mathf.Abs(d.sectors[i].y - d.sectors[j].y) <= 1);
@@ -44,19 +52,9 @@ public class GalaxyTests : GameTest
     }
 
     [Fact]
-    public void SectorsHostNoEnemiesOfTheirFactionAndAHugeGalaxyIsNotFixed()
+    public void AHugeGalaxyIsNotFixed()
     {
-        GameDataInfo d = NewGalaxy(10);
-        int checkedStations = 0;
-        foreach (TSector s in d.sectors.Where(s => s.factionControl > 0))
-            foreach (Station st in s.stationIDs.Select(id => StationSystem.GetStation(id)).Where(st => !(st is Workshop)))
-            {
-                Assert.True(FactionDB.GetRel(st.factionIndex, s.factionControl) >= 0, "station of faction " + st.factionIndex + " in a sector of " + s.factionControl);
-                checkedStations++;
-            }
-        Assert.True(checkedStations > 20);
-
-        d = NewGalaxy(32);                                                       // 32+: the galaxy grows as the player travels
+        GameDataInfo d = NewGalaxy(32);                                                       // 32+: the galaxy grows as the player travels
         Assert.False(d.fixedSize);
         Assert.Equal(6, d.galaxy.size);
         Assert.NotNull(d.GetExistingQuadrant(0, 7));                             // a quadrant added on the border

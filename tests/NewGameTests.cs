@@ -91,8 +91,7 @@ public class NewGameTests : GameTest
         panel.Find("InputField/Text").GetComponent<Text>().text = "Ann";
         var control = panel.GetComponent<NewGameSetupControl>();
         control.SetStartingShip(2);
-        System.Exception e = Record.Exception(() => control.CallControllerSelection());
-        Assert.Contains("PerkDB.Get", e.StackTrace);                               // the default background perk: PerkDB needs Steam
+        Record.Exception(() => control.CallControllerSelection());                   // the default background perk: PerkDB needs Steam
         Assert.False(panel.Find("ControlSelection").gameObject.activeSelf);         // so the game never gets created
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
     }

@@ -1,53 +1,13 @@
 using System.IO;
-using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 // Saves: BinaryFormatter files under Application.dataPath/../Save_Data; the menu loads them (MenuControl.LoadGame -> GameData.LoadGame).
-// GameData.SaveGame starts with GetGameData, which reads the in-game player ship (scene Scene_1) and is not headless; the
-// game is written here by GameData.SaveMainFile, which serializes the same GameData.data with the same BinaryFormatter.
+// No whole game can be written or read on Debian's Mono (System.Random in the save data is not serializable there: README).
 public class SaveLoadTests : GameTest
 {
-    // The game keeps System.Random fields in its save data (GameDataInfo.baseRand, Station.genRand...); Debian's Mono 6.8
-    // does not mark System.Random serializable and refuses any type that declares such a field, even left null, so
-    // BinaryFormatter can neither write nor read a GameDataInfo here. The game code is not rewritten for this runtime
-    // (see README); the round trip runs where Random is serializable, as on Unity's Mono.
-    [Fact(Skip = "System.Random is not serializable on Debian's Mono 6.8: no save can be written here")]
-    public void ASavedGameLoadsBackFromTheMenu()
-    {
-        NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 2, startingCredits = 250, galaxySize = 10 });
-        GameDataInfo saved = GameData.data;
-        saved.savedVersion = GameData.currVersion;                      // as GetGameData stamps it
-        Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
-        GameData.tempString = GameData.fullSaveGamePath;
-        GameManager.instance.GetComponent<GameData>().SaveMainFile();
-
-        GameData.data = null;                                           // back to the main menu, as QuitToMainMenu leaves it
-        PChar.Char = null;
-        MenuTests.Menu().LoadGame();
-
-        GameDataInfo d = GameData.data;
-        Assert.NotSame(saved, d);
-        Assert.Same(d.character, PChar.Char);
-        Assert.Same(d.stationList, StationSystem.stationList);
-        Assert.Equal("Ann", PChar.Char.name);
-        Assert.Equal(250f, d.credits);
-        Assert.Equal(2, d.spaceShipData.shipModelID);
-        Assert.Equal(saved.spaceShipData.weapons.Select(w => w.weaponIndex), d.spaceShipData.weapons.Select(w => w.weaponIndex));
-        Assert.Equal(saved.spaceShipData.equipments.Select(e => e.equipmentID), d.spaceShipData.equipments.Select(e => e.equipmentID));
-        Assert.Equal(saved.sectors.Select(s => s.x * 1000 + s.y), d.sectors.Select(s => s.x * 1000 + s.y));
-        Assert.Equal(saved.stationList.Select(s => s.sectorIndex), d.stationList.Select(s => s.sectorIndex));
-        Assert.Equal(saved.currentSectorIndex, d.currentSectorIndex);
-        Assert.Equal(saved.galaxy.size, d.galaxy.size);
-        Assert.Equal(saved.factionsData.Select(f => f.mainQuadrant.x * 100 + f.mainQuadrant.y), d.factionsData.Select(f => f.mainQuadrant.x * 100 + f.mainQuadrant.y));
-        Assert.Equal(60, d.weaponList.Count);
-        Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
-        Assert.Empty(PlayerLoop.exceptions);
-    }
-
     [Fact]
     public void MissingOrBrokenSaveFilesAndAFailedSaveLeaveThingsAsTheyWere()
     {

@@ -142,7 +142,7 @@ public static class SoundSys
         }
     }
 
-    public static void PlaySound(int id, bool keepPlaying = false, bool playerOnly = false)
+    public static void PlaySound(int id, bool keepPlaying = false)
     {
         global::SoundSys.Validate();
         global::SoundSys.SetAudioClip(id);

@@ -38,7 +38,7 @@ public class WaypointMasterControl : MonoBehaviour
             if (waypoint.activeSelf && playerTrans != null && Vector3.Distance(waypoint.transform.position, playerTrans.position) < 50f)
             {
                 RemoveCustomWaypoint(waypoint.transform.position);
-                SoundSys.PlaySound(1, playerOnly: true);
+                SoundSys.PlaySound(1);
             }
             count = 0.25f;
         }
@@ -75,7 +75,7 @@ public class WaypointMasterControl : MonoBehaviour
             arrow.GetComponent<WaypointArrowControl>().Setup(waypoint.transform, ColorSys.colInfoPos, 0);
             arrow.SetActive(true);
             customObjectTrans.gameObject.SetActive(true);
-            SoundSys.PlaySound(13, playerOnly: true);
+            SoundSys.PlaySound(13);
         }
     }
 
