@@ -48,4 +48,23 @@ public class InfoPanelTests : GameTest
         Assert.False(warning.gameObject.activeSelf);
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void TheAlarmIsHeardOnlyWithTheAlarmSoundsOption()
+    {
+        NewGameTests.Manager();                                         // the GameManager, whose audio sources SoundSys plays on
+        GameManager.instance.enabled = false;                           // its frame work (music, the Steam check) is not the alarm's
+        MenuTests.Make(new GameObject("InfoPanel") { tag = "InfoPanel" }.transform, "Text:Text Warning:Text").AddComponent<InfoPanelControl>();
+        PlayerLoop.RunFrame();
+        AudioSource oneShots = GameManager.instance.transform.Find("AudioSource2").GetComponent<AudioSource>();
+        foreach (bool on in new[] { false, true })
+        {
+            GameOptions.SetAlarmSound(on);                              // the options' alarm sounds toggle
+            oneShots.volume = -1f;                                      // SoundSys sets it to the effects volume as it plays
+            GameManager.instance.Invoke("ShowAlarmWithSound", 0f);      // as an enemy spawn event of a quest does
+            PlayerLoop.Run(2);
+            Assert.Equal(ColorSys.infoNeg + Lang.Get(6, 100) + "</color>", InfoPanelControl.inst.transform.Find("Warning").GetComponent<Text>().text);
+            Assert.Equal(on, oneShots.volume >= 0f);
+        }
+    }
 }

@@ -95,4 +95,21 @@ public class NewGameTests : GameTest
         Assert.False(panel.Find("ControlSelection").gameObject.activeSelf);         // so the game never gets created
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void TheGalaxySizeSliderShowsTheDefaultSizeAndHandsOnTheChosenOne()
+    {
+        NoSaves();
+        MenuControl menu = MenuTests.Menu();
+        menu.OpenNewGameSetup(0);
+        Transform panel = menu.newGamePanelGO.transform;
+        var slider = panel.Find("GalaxySizeSlider").GetComponent<Slider>();
+        Assert.Equal(15f, slider.value);                                            // the panel's default size
+        var control = panel.GetComponent<NewGameSetupControl>();
+        slider.value = 20f;
+        control.SetGalaxySize(slider.value);                                        // what the slider's change event calls
+        panel.Find("InputField/Text").GetComponent<Text>().text = "Ann";
+        control.CreateGame();
+        Assert.Equal(21, GameData.data.galaxy.size);                                // CreateGalaxy counts one more ring
+    }
 }
