@@ -38,13 +38,18 @@ public class CraftingTests : GameTest
     public static Inventory OpenInventory()
     {
         Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
-        MenuTests.Make(canvas, "SideInfo:UnityEngine.RectTransform");               // the side messages' panel shrinks beside it
+        MenuTests.Make(canvas, "SideInfo:UnityEngine.RectTransform AssignCaptainDialog/Panel/Panel AssignCaptainDialog/Panel/Tittle:Text AssignCaptainDialog/Panel/Warning " +
+            "InputDialog/Panel/NumberInput:InputField InputDialog/Panel/TextInput:InputField InputDialog/Panel/BtnExecute/Text:Text InputDialog/Panel/Text:Text " +
+            "CrewAssignDialog/Panel/Panel");                                      // the dialogs it closes
+        canvas.Find("AssignCaptainDialog").gameObject.AddComponent<AssignCaptainDialog>();
+        canvas.Find("InputDialog").gameObject.AddComponent<InputDialog>();
+        canvas.Find("CrewAssignDialog").gameObject.AddComponent<CrewAssignDialog>();
         Transform inv = canvas.Find("Inventory");
         MenuTests.Make(inv, "InventoryUI/Selection/BtnCargo/ItemCount:Text InventoryUI/Selection/BtnCargo/Selection InventoryUI/Selection/BtnPassengers/ItemCount:Text " +
             "InventoryUI/Selection/BtnPassengers/Selection InventoryUI/Selection/BtnFleet/ItemCount:Text InventoryUI/Selection/BtnFleet/Selection " +
-            "InventoryUI/BtnEquip InventoryUI/BtnLoad InventoryUI/BtnLoadX InventoryUI/BtnLoadAll InventoryUI/BtnStashMaterials InventoryUI/BtnDestroy " +
-            "InventoryUI/BtnDestroyAll InventoryUI/BtnAddToFleet InventoryUI/BtnRename InventoryUI/BtnUpgrade InventoryUI/BtnScrap InventoryUI/BtnJettison " +
-            "InventoryUI/BtnJettisonX InventoryUI/ScrollView/Panel:UnityEngine.RectTransform InventoryUI/SellPanel/ButtonSell:Button InventoryUI/SellPanel/ButtonSellX:Button InventoryUI/SellPanel/ButtonSellAll:Button " +
+            "InventoryUI/BtnEquip/Text:Text InventoryUI/BtnLoad/Text:Text InventoryUI/BtnLoadX/Text:Text InventoryUI/BtnLoadAll/Text:Text InventoryUI/BtnStashMaterials/Text:Text " +
+            "InventoryUI/BtnDestroy/Text:Text InventoryUI/BtnDestroyAll/Text:Text InventoryUI/BtnAddToFleet/Text:Text InventoryUI/BtnRename/Text:Text InventoryUI/BtnUpgrade/Text:Text " +
+            "InventoryUI/BtnScrap/Text:Text InventoryUI/BtnJettison/Text:Text InventoryUI/BtnJettisonX/Text:Text InventoryUI/BtnLoad/Image:UnityEngine.RectTransform InventoryUI/BtnLoadAll/Image:UnityEngine.RectTransform InventoryUI/ScrollView/Panel:UnityEngine.RectTransform InventoryUI/SellPanel/ButtonSell:Button InventoryUI/SellPanel/ButtonSellX:Button InventoryUI/SellPanel/ButtonSellAll:Button " +
             "InventoryUI/SellPanel/TextSellAll:Text InventoryUI/SellPanel/PriceSellAll:Text InventoryUI/SellPanel/PriceSell:Text InventoryUI/FreeSpace:Text InventoryUI/Credits:Text ConfirmPanel/MainText:Text " +
             "" +
             "ShipInfo/BtnEndEditing ShipInfo/ShipView/ShipImage:Image ShipInfo/ShipView/3DShipView:RawImage ShipInfo/ShipView/WeaponSlotPlaces " +
@@ -141,6 +146,36 @@ public class CraftingTests : GameTest
         Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 50, -1));
         Assert.True(PChar.Char.currXP > xp);
         Assert.False(canvas.Find("InfoPanel/Warning").gameObject.activeSelf);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    // the inventory's slot showing this cargo stack, clicked
+    static void Select(Inventory inv, int itemType, int itemID, int rarity)
+    {
+        var cs = GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>();
+        Transform list = inv.transform.Find("InventoryUI/ScrollView/Panel");
+        list.Cast<Transform>().Select(t => t.GetComponent<InventorySlot>()).First(sl => sl.itemIndex >= 0 && cs.cargo[sl.itemIndex].itemType == itemType
+            && cs.cargo[sl.itemIndex].itemID == itemID && cs.cargo[sl.itemIndex].rarity == rarity).SlotClick();
+    }
+
+    [Fact]
+    public void TheInventoryScrapsEquipmentIntoPartsAndUpgradesAnotherWithAKit()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Inventory inv = OpenInventory();
+        ss.cs.StoreItem(2, 8, 1, 1);                   // a cargo bay upgrade (space 2)
+        ss.cs.StoreItem(2, 3, 1, 1);                   // a primary generator
+        ss.cs.StoreItem(3, 20, 1, 1);                  // an upgrade kit: up to tier 2
+        inv.Open(1);
+        Select(inv, 2, 8, 1);
+        inv.ScrapItem();
+        Assert.Equal(0, ss.cs.CheckCargoItemQuantity(2, 8, -1));
+        Assert.Equal(3, ss.cs.CheckCargoItemQuantity(3, 1, -1));                 // 1 + its space in copper
+        Assert.NotNull(PChar.Char.GetBlueprint(2, 8, false));                    // and a start on its blueprint
+        Select(inv, 2, 3, 1);
+        inv.UpgradeItem();
+        Assert.Equal(1, ss.cs.cargo.Count(c => c.itemType == 2 && c.itemID == 3 && c.rarity == 2));
+        Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 20, -1));                // the kit is spent
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
