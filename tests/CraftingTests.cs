@@ -34,6 +34,34 @@ public class CraftingTests : GameTest
         return go;
     }
 
+    // the crafting panel's other screens: the ship enhancements and the custom weapons, beside the blueprints
+    static ShipEnhancement Workshop(Transform panel)
+    {
+        BlueprintCrafting crafting = Panel(panel);
+        MenuTests.Make(panel, "ShipEnhancement/ModelText:Text ShipEnhancement/SlotsPanel ShipEnhancement/ShipBonusPanel:UnityEngine.RectTransform " +
+            "ShipEnhancement/ShipBonusPanel/ScrollView/Panel:UnityEngine.RectTransform ShipEnhancement/ShipBonusPanel/BonusInfo/BonusText:Text " +
+            "ShipEnhancement/ShipBonusPanel/BonusInfo/GearChargeText:Text ShipEnhancement/ShipBonusPanel/BonusInfo/BtnBuildWithCharges " +
+            "ShipEnhancement/ShipBonusPanel/BonusInfo/Materials/ScrollView/Panel:UnityEngine.RectTransform " +
+            "Weapons/Panels/Components/ScrollView/Panel:UnityEngine.RectTransform Weapons/Panels/Components/FreeBoosterText:Text " +
+            "Weapons/Panels/Modifiers/ScrollView/Panel:UnityEngine.RectTransform Weapons/MixPanels/Components/ScrollView/Panel:UnityEngine.RectTransform " +
+            "Weapons/MixPanels/Modifiers/ScrollView/Panel:UnityEngine.RectTransform Weapons/Result/Text1:Text Weapons/Result/Text2:Text " +
+            "Weapons/Result/CompareText:Text Weapons/Result/ShowRawToggle:Toggle Weapons/Result/EdtWeaponName:InputField");
+        var workshop = panel.gameObject.AddComponent<ShipEnhancement>();
+        workshop.shipEnhanceSlot = Prefab("EnhancementSlot", "Text:Text Button/Text:Text");
+        workshop.shipEnhanceSlot.AddComponent<ShipEnhancementSlot>();
+        workshop.shipEnhanceShipBonusSlot = workshop.shipEnhanceSlot;
+        workshop.craftMatSlot = crafting.craftMatSlot;
+        var weapons = panel.gameObject.AddComponent<WeaponCrafting>();
+        weapons.currWeapon = new TWeapon();                                      // a scene's component: Unity serializes the field, never null
+        weapons.componentSlot = Prefab("ComponentSlot", "Button/New Button/Text:Text Button/Image:Image");
+        weapons.componentSlot.transform.Find("Button").gameObject.AddComponent<Button>();
+        weapons.componentSlot.AddComponent<WeaponComponentSlot>();
+        weapons.modifierSlot = Prefab("ModifierSlot", "Button/New Button/Text:Text Button/Image:Image");
+        weapons.modifierSlot.transform.Find("Button").gameObject.AddComponent<Button>();
+        weapons.modifierSlot.AddComponent<WeaponModifierSlot>();
+        return workshop;
+    }
+
     // The play scene's inventory opened: its item list (an item slot per cargo stack) and the ship info beside it, set up in a frame
     public static Inventory OpenInventory()
     {
@@ -176,6 +204,59 @@ public class CraftingTests : GameTest
         inv.UpgradeItem();
         Assert.Equal(1, ss.cs.cargo.Count(c => c.itemType == 2 && c.itemID == 3 && c.rarity == 2));
         Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 20, -1));                // the kit is spent
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheWorkshopBuildsAShipEnhancementFromItsMaterials()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        OpenInventory();
+        ss.cs.StoreItem(3, 43, 1, 3);                  // a rank 1 enhancement: (3) microchips + (1) computer board
+        ss.cs.StoreItem(3, 44, 1, 1);
+        Transform panel = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("StationDocking/CraftingPanel");
+        ShipEnhancement workshop = Workshop(panel);
+        workshop.Open();
+        int id = ShipBonusDB.GetShipEnhancementBonusIDList().Single();         // the shipped one (ShipBonus/Enhancements/HullReinforcement)
+        float hp = ss.baseHP;
+        workshop.SelectShipBonus(id);
+        workshop.Build(1);
+        Assert.Equal(new[] { id }, GameData.data.spaceShipData.enhancements);
+        Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 43, -1) + ss.cs.CheckCargoItemQuantity(3, 44, -1));
+        Assert.Equal(hp + 40, ss.baseHP);                                        // its hull bonus
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheWorkshopBuildsACustomWeaponFromAComponent()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        OpenInventory();
+        Transform panel = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("StationDocking/CraftingPanel");
+        Workshop(panel);
+        Scene1.Frames(1);                                                        // the weapon screen sets itself up and closes the panel
+        Station station = GameData.data.stationList[0];
+        panel.parent.GetComponent<DockingUI>().station = station;               // docked there
+        panel.gameObject.SetActive(true);
+        Transform character = MenuTests.Make(panel.parent.parent, "Character/MainPanel").transform.Find("Character");
+        character.gameObject.SetActive(true);                                    // the character screen has woken, closed
+        character.Find("MainPanel").gameObject.SetActive(false);
+        character.gameObject.SetActive(false);
+        var weapons = panel.GetComponent<WeaponCrafting>();
+        weapons.Open();
+        ss.cs.StoreItem(3, 9, 1, 2);                   // the laser core: (2) titanium + (2) microchips
+        ss.cs.StoreItem(3, 43, 1, 2);
+        ss.cs.credits = 5000f;
+        int count = GameData.data.weaponList.Count;
+        weapons.SelectComponent(0, 0);
+        weapons.AddComponent();
+        weapons.BuildWeapon();
+        Assert.Equal(count + 1, GameData.data.weaponList.Count);
+        TWeapon made = GameData.data.weaponList[count];
+        Assert.True(made.isCrafted && made.type == WeaponType.Energy && made.damage == 6);
+        Assert.Equal(1, ss.cs.CheckCargoItemQuantity(1, count, -1));
+        Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 9, -1) + ss.cs.CheckCargoItemQuantity(3, 43, -1));
+        Assert.True(ss.cs.credits < 5000f);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
