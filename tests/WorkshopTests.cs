@@ -47,4 +47,28 @@ public class WorkshopTests : GameTest
         Assert.Same(generator, data.spaceShipData.GetUniqueEquipmentInstalled(EquipmentDB.GetEquipment(4), false));
         Assert.Null(data.spaceShipData.GetUniqueEquipmentInstalled(cargoBay, false));
     }
+
+    [Fact]
+    public void AnInstalledLootFilterDestroysIgnoresOrCollectsAPickupByItsTier()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        CraftingTests.OpenInventory();                                           // the inventory, set up (pickups refresh it)
+        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(60), 1, KeyCode.None);   // the loot filter
+        ss.GetComponent<PlayerControl>().CalculateShip();
+        Lootfilter filter = ss.shipData.GetLootfilter();                        // as its setup panel sets it
+        filter.tierCollect = 2;
+        filter.tierDestroy = 1;
+        var drops = new[] { 0, 1, 2 }.Select(rarity =>
+        {
+            var c = Object.Instantiate(Resources.Load<GameObject>("Collectibles/Collectible")).GetComponent<Collectible>();
+            c.itemType = 2; c.itemID = 3; c.rarity = rarity; c.qnt = 1; c.collectEnabled = true;
+            return c;
+        }).ToList();
+        foreach (var c in drops) ss.cs.CollectItem(c.gameObject);                // the ship's pickups, as they touch it
+        PlayerLoop.RunFrame();
+        Assert.False(drops[0]);                                                  // below the destroy tier: gone
+        Assert.True(drops[1] && drops[1].collectEnabled);                        // between: left floating
+        Assert.Equal(new[] { 2 }, ss.cs.cargo.Where(c => c.itemType == 2 && c.itemID == 3).Select(c => c.rarity));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
