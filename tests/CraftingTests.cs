@@ -4,7 +4,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Crafting: the blueprints the character learns (PlayerCharacter.AddBlueprint/GetBlueprint), the materials things take
-// (GenericCargoItem.GetCraftingMaterials, Crafting), and the blueprint panel (BlueprintCrafting) that builds from the cargo.
+// (GenericCargoItem.GetCraftingMaterials, Crafting), the blueprint panel (BlueprintCrafting) that builds from the cargo, the
+// workshop's ship enhancements and custom weapons beside it, and the inventory's scrapping and upgrades.
 public class CraftingTests : GameTest
 {
     // The station's crafting panel (StationDocking/CraftingPanel) with its blueprint list
