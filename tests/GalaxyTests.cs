@@ -10,7 +10,9 @@ public class GalaxyTests : GameTest
     static GameDataInfo NewGalaxy(int size)
     {
         NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = size });
+        MenuControl menu = MenuTests.Menu();
+        GameData.rand = new System.Random(0);                                    // GameData.Awake leaves it unseeded
+        menu.NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = size });
         return GameData.data;
     }
 
@@ -30,22 +32,7 @@ public class GalaxyTests : GameTest
         Assert.True(d.sectors.Count > 100);
         foreach (Station st in d.stationList)                                    // every station stands in the sector that lists it
             Assert.Contains(st.id, d.sectors[st.sectorIndex].stationIDs);
-        for (int i = 0; i < d.sectors.Count; i++)                                // sectors keep a free square around them
-            for (int j = i + 1; j < d.sectors.Count; j++)
-                Assert.False(Mathf.Abs(d.sectors[i].x - d.sectors[j].x) <= 1 && Mathf.Abs(d.sectors[i].y - d.sectors[j].y) <= 1);
-        for (int f = 1; f < FactionDB.count; f++)                                // each faction got its main sector
-            Assert.NotNull(d.GetExistingSector(d.factionsData[f].mainSector.x, d.factionsData[f].mainSector.y));
-        d.FindNearestSector();
-        float nearest = d.sectors.Where(s => s != start).Min(s => Vector2.Distance(s.posV2, start.posV2));
-        Assert.Equal(nearest, Vector2.Distance(d.sectors[d.nearestSectorIndex].posV2, start.posV2));
-        Assert.Empty(PlayerLoop.exceptions);
-    }
-
-    [Fact]
-    public void SectorsHostNoEnemiesOfTheirFactionAndAHugeGalaxyIsNotFixed()
-    {
-        GameDataInfo d = NewGalaxy(10);
-        int checkedStations = 0;
+        int checkedStations = 0;                                                 // sectors host no enemies of their faction
         foreach (TSector s in d.sectors.Where(s => s.factionControl > 0))
             foreach (Station st in s.stationIDs.Select(id => StationSystem.GetStation(id)).Where(st => !(st is Workshop)))
             {
@@ -53,8 +40,22 @@ public class GalaxyTests : GameTest
                 checkedStations++;
             }
         Assert.True(checkedStations > 20);
+        for (int i = 0; i < d.sectors.Count; i++)                                // sectors keep a free square around them
+            for (int j = i + 1; j < d.sectors.Count; j++)
+                Assert.False(Mathf.Abs(d.sectors[i].x - d.sectors[j].x) <= 1 && Mathf.Abs(d.sectors[i].y - d.sectors[j].y) <= 1);
+        d.FindNearestSector();
+        float nearest = d.sectors.Where(s => s != start).Min(s => Vector2.Distance(s.posV2, start.posV2));
+        Assert.Equal(nearest, Vector2.Distance(d.sectors[d.nearestSectorIndex].posV2, start.posV2));
+        foreach (GameDataInfo g in new[] { d, NewGalaxy(5) })                    // each faction got its main sector, in a small galaxy too
+            for (int f = 1; f < FactionDB.count; f++)
+                Assert.NotNull(g.GetExistingSector(g.factionsData[f].mainSector.x, g.factionsData[f].mainSector.y));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 
-        d = NewGalaxy(32);                                                       // 32+: the galaxy grows as the player travels
+    [Fact]
+    public void AHugeGalaxyIsNotFixed()
+    {
+        GameDataInfo d = NewGalaxy(32);                                                       // 32+: the galaxy grows as the player travels
         Assert.False(d.fixedSize);
         Assert.Equal(6, d.galaxy.size);
         Assert.NotNull(d.GetExistingQuadrant(0, 7));                             // a quadrant added on the border
