@@ -45,6 +45,13 @@ public static class Scene1
         fx.SetActive(false);
         Object.DontDestroyOnLoad(fx);
         gm.objPool = Enumerable.Range(0, 10).Select(i => new ObjectPoolSystem { objToSpawn = fx, type = (ObjectType)i }).ToArray();
+        return Scene();
+    }
+
+    // the play scene on the current game's data
+    public static SpaceShip Scene()
+    {
+        GameManager gm = GameManager.instance;
         var scene = new GameObject("Scene");
         scene.SetActive(false);
         Transform s = scene.transform;

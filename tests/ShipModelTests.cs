@@ -3,22 +3,23 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The ship models (Resources/Ship Models/ShipModelNN, loaded by ShipDB up to the first missing number) that the game reaches
 // by id: the ship a deed unlocks for later games (GenData, Application.dataPath/general.dat), the carrier model whose hangar
-// launches ships; and the NPC ships GameManager's spawners make from its base objects.
+// launches ships, the prize ship of the first cutscene; and the NPC ships GameManager's spawners pick by class, faction and power.
 public class ShipModelTests : GameTest
 {
     // a base object of the game scene (a prefab there): the NPC ship prefab (Ships/SpaceShip) with the AI of type T in place of
     // AIControl, before the SpaceShip as there (it wakes first); asleep under an inactive holder
-    public static GameObject Base<T>() where T : AIControl
+    public static GameObject Base<T>() where T : MonoBehaviour
     {
         var holder = new GameObject("Prefabs");
         holder.SetActive(false);
         var prefab = Resources.Load<GameObject>("Ships/SpaceShip");
         GameObject go = Object.Instantiate(prefab, holder.transform);
+        go.name = typeof(T).Name;
         Object.Destroy(go.GetComponent<AIControl>());
         Object.Destroy(go.GetComponent<SpaceShip>());
         PlayerLoop.RunFrame();
@@ -41,11 +42,10 @@ public class ShipModelTests : GameTest
         File.Delete(Application.dataPath + "/general_Bkp.dat");
         NewRun();
         NewGameTests.Manager();                                                  // SoundSys plays on its audio sources
-        Transform canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "SidePanel Tooltip").transform;
-        canvas.Find("Tooltip").gameObject.AddComponent<Tooltip>();
+        Transform canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "SidePanel Tooltip:Tooltip").transform;
         var side = canvas.Find("SidePanel").gameObject.AddComponent<SidePanelControl>();
-        side.sidePanelPerk = MenuTests.Make(new GameObject("SidePanelPerk").transform, "Title:Text BG2 Placement");
-        side.perkGO = MenuTests.Make(new GameObject("Perk").transform, "Image:Image BG:Image ShipBG BGHardcore");
+        side.sidePanelPerk = Scene1.Template("SidePanelPerk", "Title:Text BG2 Placement");
+        side.perkGO = Scene1.Template("Perk", "Image:Image BG:Image ShipBG BGHardcore");
         side.perkGO.AddComponent<PerkControl>();
         GameData.data = new GameDataInfo { perkUnlocks = true };
         PChar.Char = new PlayerCharacter("Ann");
@@ -111,7 +111,7 @@ public class ShipModelTests : GameTest
         GameData.rand = new System.Random(18); GameData.itemRandom = new System.Random(18);
         GameData.data.baseRand = new System.Random(18); GameData.data.blueprintRand = new System.Random(18);
         gd.GetPredefinedData(); gd.CreateDefaultChar(setup); gd.CreateGalaxy();
-        TSector sector = GameData.data.sectors.Where(s => s.factionControl == 6).OrderByDescending(s => s.level).First();   // a Tecnomancer sector
+        TSector sector = GameData.data.sectors.Where(s => s.factionControl > 0).OrderByDescending(s => s.level).First();
         GameData.data.currentSectorIndex = GameData.data.sectors.IndexOf(sector);   // the player goes there (GameData.GoToSector)
         if (!sector.generated) sector.GenerateSectorData(2);
         gm.spaceShipBaseObj = Resources.Load<GameObject>("Ships/SpaceShip");
@@ -128,7 +128,7 @@ public class ShipModelTests : GameTest
         Set(gm, "spaceshipsGroup", tempObjects.Find("Spaceships"));
 
         Call(gm, "PopulateSector", false, false, false);                        // the sector's traffic, as it starts
-        Call(gm, "SpawnSentinel", new Vector3(80, 0, 0), sector.factionControl, sector.level, null);   // beside a jump gate
+        Call(gm, "SpawnSentinel", new Vector3(80, 0, 0), 6, sector.level, null);   // a Tecnomancer station's sentinel
         gm.SpawnDemoShip(new Vector3(0, 0, 500), 30, 4, (sbyte)1, null);        // the menu demo
         PlayerLoop.RunFrame();
 
@@ -144,10 +144,33 @@ public class ShipModelTests : GameTest
             Assert.Contains(ss.shipData.equipments, e => EquipmentDB.GetEquipment(e.equipmentID).type == EquipType.Impulse);
             Assert.True(ss.currHP > 0 && ss.currHP == ss.baseHP);
         }
-        Assert.Single(ships, s => s.GetComponent<AISentinel>() && s.GetComponent<AIControl>().Char.factionIndex == sector.factionControl);
+        Assert.Single(ships, s => s.GetComponent<AISentinel>() && s.GetComponent<AIControl>().Char.factionIndex == 6);
         Assert.Single(ships, s => s.GetComponent<AIDemoControl>() && s.GetComponent<AIControl>().Char.factionIndex == 4);
         Assert.True(ships.Select(s => s.GetComponent<AIControl>().Char.factionIndex).Distinct().Count() >= 3);
         Assert.True(ships.Select(s => s.shipClass).Distinct().Count() >= 3);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheCutscenesPrizeShipIsBuiltInTheNextPlayScene()
+    {
+        Scene1.Start(2);
+        GameManager gm = GameManager.instance;
+        Set(gm, "currSector", GameData.data.GetCurrentSector());                // as PrepareNormalGame sets it
+        gm.PrepareCutScene(1);                                                   // the special quest's event: CutScene_1
+        Assert.Equal("CutScene_1", SceneManager.GetActiveScene().name);
+        SpaceShipData d = GameData.data.spaceShipData;
+        Assert.Equal(83, d.shipModelID);
+        Assert.Contains(d.cargo, c => c.itemType == 1 && c.stockStationID == -3);   // the old weapons and gear wait in storage
+        Assert.Contains(d.cargo, c => c.itemType == 2 && c.stockStationID == -4);
+
+        SceneManager.LoadScene("Scene_1");                                       // CutSceneControl.LoadScene, at its end
+        SpaceShip ss = Scene1.Scene();
+        Assert.NotNull(ss.transform.Find("ShipModel/ShipModel83"));              // the prize ship
+        Assert.Equal(ShipDB.GetModel(83).shipClass, (ShipClassLevel)ss.shipClass);
+        Assert.Equal(new[] { 11 }, ss.weapons.Select(w => w.wRef.index));       // with its prize gear
+        Assert.Equal(new[] { 28, 40, 12, 102, 190 }, d.equipments.Select(e => e.equipmentID));
+        Assert.True(ss.baseHP >= ShipDB.GetModel(83).hullPoints);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
