@@ -94,6 +94,7 @@ public class CrewTests : GameTest
     {
         SpaceShip ss = Scene1.Start(1);
         Station station = GameData.data.stationList[0];                     // the starting station, which has an academy
+        CraftingTests.OpenInventory();                                      // the inventory, which counts what comes aboard
         DockingUI docking = Scene1.Dock(station);
         docking.OpenLobbyAcademy();
         Transform slots = docking.transform.Find("LobbyPanel/Academy/Panel");

@@ -69,6 +69,7 @@ public class GalaxyTests : GameTest
         TSector start = GameData.data.GetCurrentSector();
         start.userNote = "ore here";
         start.noteColor = "FF0000";
+        CraftingTests.OpenInventory();                                              // the inventory, which counts what comes aboard
         ss.cs.StoreItem(3, 23, 1, 1, 0f, start.stationIDs[0]);            // cargo kept in a station's storage
         var map = GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>();
         map.ShowHideGalaxyMap();

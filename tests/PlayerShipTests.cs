@@ -111,12 +111,10 @@ public static class Scene1
         canvas.Find("Tooltip2").gameObject.AddComponent<Tooltip>();
         MenuTests.Make(canvas, "Character/MainPanel").transform.Find("Character/MainPanel").gameObject.SetActive(false);
         canvas.Find("Character").gameObject.AddComponent<CharacterScreen>().enabled = false;   // the character window: closed
-        MenuTests.Make(canvas, "Inventory/ConfirmPanel Inventory/ShipInfo Inventory/InventoryUI/SellPanel Inventory/InventoryUI/ScrollView/Panel " +
-            string.Join(" ", new[] { "BtnCargo", "BtnPassengers", "BtnFleet" }.Select(b => "Inventory/InventoryUI/Selection/" + b + "/ItemCount:Text Inventory/InventoryUI/Selection/" + b + "/Selection")) + " " +
-            string.Join(" ", new[] { "BtnEquip", "BtnLoad", "BtnLoadX", "BtnLoadAll", "BtnStashMaterials", "BtnDestroy", "BtnDestroyAll", "BtnAddToFleet", "BtnRename", "BtnUpgrade", "BtnScrap", "BtnJettison", "BtnJettisonX" }.Select(b => "Inventory/InventoryUI/" + b)));
+        MenuTests.Make(canvas, "Inventory/ShipInfo").transform.Find("Inventory").gameObject.SetActive(false);   // closed: set up when first opened
         canvas.Find("Inventory/ShipInfo").gameObject.SetActive(false);
-        canvas.Find("Inventory").gameObject.AddComponent<Inventory>();      // the inventory window (InventoryUI) stays closed
-        canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>().enabled = false;   // the ship window: not opened here
+        canvas.Find("Inventory").gameObject.AddComponent<Inventory>();
+        canvas.Find("Inventory").gameObject.AddComponent<ShipInfo>();
         canvas.Find("Dialog").gameObject.AddComponent<NPCDialog>();
         canvas.Find("InputControl").gameObject.AddComponent<EquipInputControl>();
 

@@ -22,6 +22,7 @@ public class WarpTests : GameTest
         map.ShowHideGalaxyMap();
         Scene1.Frames(1);
         map.SelectSector(next);
+        CraftingTests.OpenInventory();                                              // the inventory, which counts what comes aboard
         ss.cs.StoreItem(3, 18, 1, 10);                                              // warp fuel: the energy doesn't cover the jump
         int fuel = ss.cs.CheckCargoItemQuantity(3, 18, -1);
         map.Warp();
