@@ -42,7 +42,7 @@ public class SaveLoadTests : GameTest
 
     // The load panel's slot asks through the confirm dialog (UI/ConfirmLoadGame) which of its saves to load: with both a
     // manual and an autosave it shows both, the most recent marked; with one alone it loads that one without asking.
-    // (The load itself, MenuControl.LoadGame, is ASavedGameLoadsBackFromTheMenu's: no save can be read on this Mono.)
+    // (The load itself, MenuControl.LoadGame, stops there: no save can be read on this Mono, see README.)
     [Fact]
     public void ASaveSlotLoadsThroughItsConfirmDialog()
     {
