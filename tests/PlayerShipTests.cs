@@ -43,10 +43,10 @@ public static class Scene1
         return docking;
     }
 
-    public static SpaceShip Start(int shipID)
+    public static SpaceShip Start(int shipID, int startQuestCode = 0)
     {
         NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = shipID, startQuestCode = 0, galaxySize = 10 });
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = shipID, startQuestCode = startQuestCode, galaxySize = 10 });
         GameData.data.baseRand = new System.Random(7);
         GameManager gm = GameManager.instance;
         gm.enabled = false;                                           // its frame work (music, autosave, ships arriving) is the sector's, not these jobs'
@@ -153,7 +153,10 @@ public static class Scene1
             "QuestControl/MainPanel/ChooseRewardsPanel QuestControl/MainPanel/FixedRewardsPanel QuestControl/MainPanel/AbandonPanel " +
             "QuestControl/MainPanel/QuestTitle:Text QuestControl/MainPanel/QuestLevel:Text QuestControl/MainPanel/MainText:Text " +
             "QuestControl/MainPanel/MainButtons/BtnPositive QuestControl/MainPanel/MainButtons/BtnNegative QuestControl/MainPanel/QuestCompletedText " +
-            "QuestControl/MainPanel/TimeToComplete:Text");
+            "QuestControl/MainPanel/TimeToComplete:Text QuestControl/MainPanel:LayoutElement QuestControl/MainPanel/NPC/Image:Image QuestControl/MainPanel/NPC/Name:Text " +
+            "QuestControl/MainPanel/RewardTitle:Text QuestControl/MainPanel/BG QuestControl/MainPanel/MainButtons/BtnPositive/Text:Text " +
+            "QuestControl/MainPanel/MainButtons/BtnNegative/Text:Text Cover/Panel:Image");
+        canvas.Find("Cover").gameObject.AddComponent<UICoverControl>();
         canvas.Find("QuestControl").gameObject.AddComponent<QuestControl>();
 
         Transform map = MenuTests.Make(s, "GalaxyMap/Objects/Temp GalaxyMap/Objects/QuestIcons GalaxyMap/Objects/SensorRange GalaxyMap/Objects/JumpRange " +

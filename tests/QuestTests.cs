@@ -74,42 +74,11 @@ public class QuestTests : GameTest
         Assert.Equal(0, QuestDB.GetQuestRef(9999).refCode);
     }
 
-    // A new game (galaxy, stations) and the game scene's pieces the quest window works with: the HUD and the player's ship
-    // (TutorialTests, made before the game data so that the ship's Awake stops early), the camera, galaxy map, minimap,
-    // info panel, inventory, tooltips, screen cover, and the quest window itself (QuestControl) on the main canvas.
-    internal static QuestControl QuestScreen()
+    // The play scene (Scene1) on a new game, with the prefabs the quest window names (objectives, rewards, map icons, arrows).
+    internal static QuestControl QuestScreen(int startQuestCode = 0)
     {
-        NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 });
-        GameManager.instance.enabled = false;               // its frame work runs a whole sector
-        GameManager.instance.gameObject.AddComponent<ColorSys>();
-        GameDataInfo data = GameData.data;
-        GameData.data = null;
-        Transform canvas = TutorialTests.Hud();
-        GameData.data = data;
-        var scene = new GameObject("Scene2");
-        scene.SetActive(false);
-        MenuTests.Make(scene.transform, "Main_Camera:UnityEngine.Camera Main_Camera/Background TempObjects/QuestIcons GalaxyMap/Objects/QuestIcons SecondaryCamera InfoPanel/Text:Text InfoPanel/Warning:Text");
-        scene.transform.Find("Main_Camera").tag = "MainCamera";
-        scene.transform.Find("Main_Camera").gameObject.AddComponent<CameraControl>();
-        scene.transform.Find("TempObjects").tag = "TempObjects";
-        scene.transform.Find("GalaxyMap").tag = "GalaxyMap";
-        scene.transform.Find("GalaxyMap").gameObject.AddComponent<GalaxyMap>();
-        scene.transform.Find("SecondaryCamera").tag = "SecondaryCamera";
-        scene.transform.Find("SecondaryCamera").gameObject.AddComponent<MinimapControl>();
-        scene.transform.Find("InfoPanel").tag = "InfoPanel";
-        scene.transform.Find("InfoPanel").gameObject.AddComponent<InfoPanelControl>();
-        canvas.gameObject.SetActive(false);                // the canvas wakes again with its new windows
-        MenuTests.Make(canvas, "Tooltip:Tooltip Tooltip2:Tooltip Inventory:Inventory Inventory:ShipInfo Dialog:NPCDialog MinimapTemp/WaypointArrows " +
-            "SideInfo:Image SideInfo/Slot/Text:Text Cover/Panel:Image Character/MainPanel StationDocking/DockingPanel QuestControl/ListPanel/ScrollView/Panel QuestControl/MainPanel:LayoutElement " +
-            "QuestControl/MainPanel/ObjectivesPanel QuestControl/MainPanel/ObjectiveTitle QuestControl/MainPanel/ChooseRewardsPanel " +
-            "QuestControl/MainPanel/FixedRewardsPanel QuestControl/MainPanel/AbandonPanel QuestControl/MainPanel/QuestTitle:Text " +
-            "QuestControl/MainPanel/QuestLevel:Text QuestControl/MainPanel/MainText:Text QuestControl/MainPanel/MainButtons/BtnPositive/Text:Text " +
-            "QuestControl/MainPanel/MainButtons/BtnNegative/Text:Text QuestControl/MainPanel/QuestCompletedText QuestControl/MainPanel/TimeToComplete:Text " +
-            "QuestControl/MainPanel/NPC/Image:Image QuestControl/MainPanel/NPC/Name:Text QuestControl/MainPanel/RewardTitle:Text QuestControl/MainPanel/BG");
-        canvas.Find("SideInfo/Slot").gameObject.AddComponent<SideInfoSlot>();
-        canvas.Find("Cover").gameObject.AddComponent<UICoverControl>();
-        var control = canvas.Find("QuestControl").gameObject.AddComponent<QuestControl>();
+        Scene1.Start(1, startQuestCode);
+        var control = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("QuestControl").GetComponent<QuestControl>();
         control.fonts = new Font[1];
         control.objectiveGO = MenuTests.Make(new GameObject("Objective").transform, "Hover:Image").AddComponent<Text>().gameObject;
         control.objectiveGO.AddComponent<QuestObjectiveSlot>();
@@ -126,27 +95,6 @@ public class QuestTests : GameTest
         control.waypointArrow = MenuTests.Make(new GameObject("Arrow").transform, "0:Image 1:Image 2:Image 3:Image 4:Image 5:Image");
         control.waypointArrow.AddComponent<WaypointArrowControl>();
         foreach (GameObject g in new[] { control.minimapIcon, control.galaxymapIcon, control.waypointArrow }) g.SetActive(false);
-        // the panels MenuControl.IsAnyPanelOpen looks at when the window closes: all closed
-        var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "Panel GeneralInfoText");
-        esc.transform.Find("Panel").gameObject.SetActive(false);
-        esc.AddComponent<MenuControl>().enabled = false;
-        MenuTests.Make(canvas, "Inventory/ShipInfo");
-        canvas.Find("Inventory/ShipInfo").gameObject.SetActive(false);
-        canvas.Find("StationDocking/DockingPanel").gameObject.SetActive(false);
-        canvas.Find("Character/MainPanel").gameObject.SetActive(false);
-        canvas.Find("Character").GetComponent<CharacterScreen>().mainPanel = canvas.Find("Character/MainPanel").gameObject;
-        scene.transform.Find("GalaxyMap").GetComponent<GalaxyMap>().selCanvas = new GameObject("GalaxyMapCanvas");
-        scene.transform.Find("GalaxyMap").GetComponent<GalaxyMap>().selCanvas.SetActive(false);
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
-        var cargo = player.AddComponent<CargoSystem>();
-        cargo.ammoBuffers = new System.Collections.Generic.List<AmmoBuffer>();   // a scene's component: Unity serializes the list empty
-        cargo.cargo = data.spaceShipData.cargo;             // the hold, as SpaceShip.ValidateSpaceShipData gives it
-        new GameObject("Weapons").transform.SetParent(player.transform);
-        scene.SetActive(true);
-        canvas.gameObject.SetActive(true);
-        typeof(PlayerControl).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player.GetComponent<PlayerControl>(), null);   // its first frame
-        Assert.All(PlayerLoop.exceptions, e => Assert.Contains("GalaxyMap.Awake", e.StackTrace));   // the map's own set-up needs its
-        PlayerLoop.exceptions.Clear();                                                              // art: not the quests' job
         return control;
     }
 
@@ -200,7 +148,7 @@ public class QuestTests : GameTest
     [Fact]
     public void TheStartQuestOpensFromItsTrigger()
     {
-        QuestControl control = QuestScreen();
+        QuestControl control = QuestScreen(100);
         Assert.Equal(100, GameData.data.startQuestCode);                      // the tutorial's
         GameData.data.AddQuestTrigger(GameData.data.startQuestCode, 1);       // as GameManager does in the first sector
         GameData.data.VerifyQuestTriggers();
