@@ -149,7 +149,7 @@ public static class Scene1
         canvas.Find("FleetControl/Behavior").gameObject.AddComponent<FleetBehaviorControl>();
         canvas.Find("FleetControl").gameObject.AddComponent<FleetControl>();
 
-        MenuTests.Make(canvas, "QuestControl/ListPanel/ScrollView/Panel QuestControl/MainPanel/ObjectivesPanel QuestControl/MainPanel/ObjectiveTitle " +
+        MenuTests.Make(canvas, "QuestControl/ListPanel/ScrollView/Panel:UnityEngine.RectTransform QuestControl/MainPanel/ObjectivesPanel QuestControl/MainPanel/ObjectiveTitle " +
             "QuestControl/MainPanel/ChooseRewardsPanel QuestControl/MainPanel/FixedRewardsPanel QuestControl/MainPanel/AbandonPanel " +
             "QuestControl/MainPanel/QuestTitle:Text QuestControl/MainPanel/QuestLevel:Text QuestControl/MainPanel/MainText:Text " +
             "QuestControl/MainPanel/MainButtons/BtnPositive QuestControl/MainPanel/MainButtons/BtnNegative QuestControl/MainPanel/QuestCompletedText " +

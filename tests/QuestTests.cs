@@ -161,4 +161,31 @@ public class QuestTests : GameTest
         Assert.True(PChar.Char.HasQuest(100));
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void OnlyALocalQuestCanBeAbandonedFromTheQuestLog()
+    {
+        QuestControl control = QuestScreen();
+        control.questSlot = Scene1.Template("QuestSlot", "Button/QuestName:Text Button/LevelText:Text Button/ImageKind:Image Button/ImageRank1 Button/ImageRank2");
+        control.questSlot.AddComponent<QuestSlot>();
+        foreach (int code in new[] { 100, 150 })                                 // a story quest, a local quest, accepted
+        {
+            Quest q = QuestDB.VerifyGeneratedData(QuestDB.GetQuestForStation(code, 1, 0, 1f, 1, -1, new System.Random(1)), -1, null);
+            q.status = 1;
+            PChar.Char.AddQuest(q);
+        }
+        GameObject abandon = control.mainPanel.transform.Find("AbandonPanel").gameObject;
+        Transform log = control.transform.Find("ListPanel/ScrollView/Panel");
+        control.OpenQuestList(false);
+        log.GetChild(PChar.Char.GetActiveQuestIndexByRefCode(100)).GetComponent<QuestSlot>().SlotClick();   // the story quest's slot
+        Assert.False(abandon.activeSelf);
+        control.AbandonQuest();
+        Assert.True(PChar.Char.HasQuest(100));
+        log.GetChild(PChar.Char.GetActiveQuestIndexByRefCode(150)).GetComponent<QuestSlot>().SlotClick();   // the local quest's
+        Assert.True(abandon.activeSelf);
+        control.AbandonQuest();                                                 // the panel's button
+        Assert.False(PChar.Char.HasQuest(150));
+        Assert.True(PChar.Char.HasQuest(100));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
