@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Crew: CrewDB creates crewmen, the player hires them, seats them, and their skills and traits work on the ship.
@@ -114,6 +115,29 @@ public class CrewTests : GameTest
         Assert.Equal(1, ss.cs.CheckCargoItemQuantity((int)ItemType.CrewMember, cm.id, station.id, true));   // he waits in the station's storage
         Assert.DoesNotContain(cm.id, station.crewForHireIDs);
         Assert.Equal(offered - 1, slots.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void TheCaptainDialogListsOnlyCrewAboardOrAtTheDockedStation()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Station here = StationSystem.GetStation(GameData.data.GetCurrentSector().stationIDs[0]);
+        Station there = GameData.data.stationList.First(st => st != here);
+        CraftingTests.OpenInventory();
+        Scene1.Dock(here);
+        var names = new List<string>();
+        foreach (int stock in new[] { -1, here.id, there.id })                    // aboard, stored here, stored at another station
+        {
+            CrewMember cm = CrewDB.CreateCrewMember(5, 1, 1, -1, false, new System.Random(names.Count));
+            ss.cs.cargo.Add(new CargoItem(5, cm.id, 1, 1, stock));
+            names.Add(cm.GetNameModified(14, false));
+        }
+        AssignCaptainDialog dialog = AssignCaptainDialog.inst;
+        dialog.captainSlot = Scene1.Template("CaptainSlot", "Name:Text Button:Button");
+        dialog.ShowDialog(ShipDB.GetModel(1), false);                             // Inventory.OpenAssignCaptainDialog, for a ship in the hold
+        Transform list = dialog.transform.Find("Panel/Panel");
+        Assert.Equal(names.Take(2), list.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.Find("Name").GetComponent<Text>().text));
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
