@@ -82,7 +82,7 @@ public class CraftingTests : GameTest
             "InventoryUI/SellPanel/TextSellAll:Text InventoryUI/SellPanel/PriceSellAll:Text InventoryUI/SellPanel/PriceSell:Text InventoryUI/FreeSpace:Text InventoryUI/Credits:Text ConfirmPanel/MainText:Text " +
             "" +
             "ShipInfo/BtnEndEditing ShipInfo/ShipView/ShipImage:Image ShipInfo/ShipView/3DShipView:RawImage ShipInfo/ShipView/WeaponSlotPlaces " +
-            "ShipInfo/ShipView/ShipName:Text ShipDataScreen ShipInfo/Equipments/ScrollView/Panel ShipInfo/Equipments/Selection/BtnCrew/Image:Image Lootfilter");
+            "ShipInfo/ShipView/ShipName:Text ShipDataScreen ShipInfo/Equipments/ScrollView/Panel:UnityEngine.RectTransform ShipInfo/Equipments/Selection/BtnCrew/Image:Image Lootfilter");
         inv.Find("Lootfilter").gameObject.SetActive(false);
         inv.Find("Lootfilter").gameObject.AddComponent<LootfilterControl>();
         var slot = Prefab("InventorySlot", "Button/New Button/ItemName:UnityEngine.RectTransform:Text Button/Image:Image Button/SelectImage");

@@ -225,4 +225,30 @@ public class PlayerShipTests : GameTest
         Assert.Empty(ss.hpBarControl.GetComponentsInChildren<FloatingText>());
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void AnEquipmentSlotOfTheShipScreenSelectsItsEquipment()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        Inventory inv = CraftingTests.OpenInventory();
+        MenuTests.Make(inv.transform, "ShipInfo:Image ShipInfo/BtnClose ShipDataScreen/Text:Text ShipInfo/ShipView/HelpText ShipInfo/Equipments/TextDelay:Text " +
+            "ShipInfo/Equipments/BtnRemove/Text:Text ShipInfo/Equipments/BtnRemoveAll/Text:Text ShipInfo/Equipments/BtnChangeDelay ShipInfo/Equipments/BtnChangeKey " +
+            "ShipInfo/Equipments/BtnUpgrade ShipInfo/Equipments/BtnSetup ShipInfo/Equipments/BtnSetControl ShipInfo/Equipments/BtnSetControlAll " +
+            "ShipInfo/Equipments/Selection/BtnWeapons/Selection ShipInfo/Equipments/Selection/BtnEquipment/Selection ShipInfo/Equipments/Selection/BtnCrew/Selection");
+        inv.transform.Find("ShipInfo/Equipments/Selection/BtnCrew/Image").gameObject.AddComponent<ColorLerpAnimated>();
+        var info = inv.GetComponent<ShipInfo>();
+        info.equipmentSlot = MenuTests.Make(new GameObject("EquipmentSlot").transform, "Button/SelectImage Button/EquipName:UnityEngine.RectTransform:Text Button/Image:Image Button/ButtonName:Text");
+        Object.DontDestroyOnLoad(info.equipmentSlot);                               // a prefab: active, so a copy wakes before ShipInfo parents it
+        info.equipmentSlot.transform.Find("Button").gameObject.AddComponent<Button>();
+        info.equipmentSlot.AddComponent<EquipmentSlot>();
+        info.Open(0);                                                               // the ship screen
+        info.SwitchGearMode(1);                                                     // its equipment tab
+        EquipmentSlot slot = inv.transform.Find("ShipInfo/Equipments/ScrollView/Panel").Cast<Transform>()
+            .Select(t => t.GetComponent<EquipmentSlot>()).First(e => e.gameObject.activeSelf && e.itemType == 2);
+        slot.SlotClick();
+        Assert.True(slot.transform.Find("Button/SelectImage").gameObject.activeSelf);
+        Assert.Equal(!EquipmentDB.GetEquipment(ss.shipData.equipments[slot.itemIndex].equipmentID).permanent,
+            inv.transform.Find("ShipInfo/Equipments/BtnRemove").gameObject.activeSelf);   // what can be taken out offers its button
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
