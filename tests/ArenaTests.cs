@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -31,6 +32,12 @@ public class ArenaTests : GameTest
         var esc = MenuTests.Make(new GameObject("EscMenu") { tag = "EscMenu" }.transform, "GeneralInfoText/Text:Text Panel");
         esc.AddComponent<MenuControl>().enabled = false;   // the closed esc menu
 
+        return AddArena();
+    }
+
+    // the arena object of the Arena scene: station, force field, world-space canvas, mercenaries, the station's trigger
+    static ArenaControl AddArena()
+    {
         Transform arena = MenuTests.Make(new GameObject("Arena") { tag = "Arena" }.transform, "Station Arena/ForceField " +
             "Canvas/topText:Text Canvas/timeText:Text Canvas/BtnStartWave Mercenaries StationTrigger").transform;
         arena.gameObject.SetActive(false);
@@ -106,20 +113,26 @@ public class ArenaTests : GameTest
     }
 
     [Fact]
-    public void WavePrizesDropAsCollectiblesBesideTheStation()
+    public void AWonWaveDropsItsPrizeBesideTheStationAndPaysItsCredits()
     {
-        Arena(14);
-        var loot = GameManager.instance.GetComponent<LootSystem>();
-        loot.InstantiateDrop(2, 95, 1, new Vector3(0f, 0f, -30f), 1, -1f, 40f, -1);   // DropPrize: a free-for-all wave's weapon
-        loot.InstantiateDrop(3, 24, 3, new Vector3(0f, 0f, -30f), 1, -1f, 40f, -1);   // an elite or boss wave's prize
-        loot.DropCredits(new Vector3(0f, 0f, -20f), 0);                                // nothing to pay: no drop
-        loot.DropCredits(new Vector3(0f, 0f, -20f), 1500);
-        Collectible[] drops = GameObject.FindGameObjectWithTag("TempObjects").transform.Find("Collectibles").GetComponentsInChildren<Collectible>();
-        Assert.Equal(new[] { "2 95 1 1 -1", "3 24 3 1 -1", "3 0 1 1500 0" },
-            System.Array.ConvertAll(drops, c => c.itemType + " " + c.itemID + " " + c.rarity + " " + c.qnt + " " + c.pricePaid));
-        Assert.Equal(new Vector3(0f, 0f, -20f), drops[2].transform.position);
-        foreach (Collectible c in drops)                                                 // thrown out flat, in some direction
-            Assert.True(c.GetComponent<Rigidbody>().velocity.y == 0f && c.GetComponent<Rigidbody>().velocity.magnitude >= 20f);
+        SpaceShip ss = Scene1.Start(1);                                                  // the player's ship and HUD, as the Arena scene holds them
+        GameData.data.gameMode = 1;
+        GameData.data.arenaData = new ArenaPlayerData { waveNumber = 14, aiMercs = new List<AIMercenaryCharacter>() };   // a free-for-all wave
+        GameManager.instance.gameObject.AddComponent<LootSystem>().enemyItemLootTable = new[] { ItemDB.GetItem(23) };
+        GameManager.instance.mercenaryBaseObj = ShipModelTests.Base<AIMercenary>();
+        ArenaControl arena = AddArena();
+        ss.transform.position = Vector3.zero;
+        Scene1.Frames(15);                                                               // preparation: the wave is shown
+        float credits = ss.cs.credits;
+        ArenaControl.playerTookDamage = true;                                            // no bonus for a flawless wave
+        arena.currPhase = 2;                                                             // in combat, every ship spawned and gone
+        Scene1.Frames(120);
+        Collectible drop = GameObject.FindGameObjectWithTag("TempObjects").transform.Find("Collectibles").GetComponentInChildren<Collectible>();
+        Assert.Equal("2 95 1", drop.itemType + " " + drop.itemID + " " + drop.rarity);  // the free-for-all prize: equipment 94 + wave / 10
+        Assert.Equal(50f + 14 * 50f, ss.cs.credits - credits);                          // its credits, collected beside the station
+        Assert.Equal(15, GameData.data.arenaData.waveNumber);                            // the next wave is prepared, with mercenaries for hire
+        Assert.Equal(1, arena.currPhase);
+        Assert.Equal(3, arena.transform.Find("Mercenaries").childCount);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
