@@ -111,7 +111,8 @@ public class QuestTests : GameTest
         Assert.InRange(station.quests.Count, 3, 4);
         Assert.All(station.quests, sq => Assert.Equal(sq.quest.refCode, QuestDB.GetQuestRef(sq.quest.refCode).refCode));
 
-        int pick = station.quests.FindIndex(sq => sq.quest.refCode == 7 || sq.quest.refCode == 8);   // bring goods to the station
+        CraftingTests.OpenInventory();                                  // the hold the package goes to
+        int pick = station.quests.FindIndex(sq => sq.quest.refCode == 2);   // a local delivery
         Quest offered = station.quests[pick].quest;
         docking.OpenStationQuest(pick);                                 // the board's slot
         Assert.True(control.mainPanel.activeSelf);
@@ -119,9 +120,11 @@ public class QuestTests : GameTest
         Assert.False(control.mainPanel.activeSelf);
         Quest taken = PChar.Char.activeQuests.Single();
         Assert.Equal(offered.refCode, taken.refCode);
-        Assert.Equal(offered.objectives[0].par2, taken.objectives[0].par2);      // the goods the station asked for
-        Assert.Equal(station.id, taken.objectives[1].par1);                    // delivered here
-        Assert.DoesNotContain(station.quests, sq => sq.quest.refCode == offered.refCode && sq.quest.objectives[0].par2 == offered.objectives[0].par2);
+        QuestObjective load = taken.objectives[0];
+        Assert.InRange(load.par2, 55, 56);                              // one of the packages Station names, loaded aboard
+        Assert.True(GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>().ExistCargoItem(3, load.par2, 1, -1, new CI_Data_Package(load.par1)) >= 0);
+        Assert.Equal(offered.objectives[1].par1, taken.objectives[1].par1);      // delivered to the station it names
+        Assert.DoesNotContain(station.quests, sq => sq.quest.refCode == offered.refCode && sq.quest.objectives[0].par1 == load.par1);
         Assert.Empty(PlayerLoop.exceptions);
     }
 
