@@ -21,7 +21,7 @@ public class PerkTests : GameTest
     }
 
     // what PerkDB.Validate does once Steam has answered (with no stats: every perk unlocked); undone after the test
-    static void LoadPerksBehindTheCheck(bool load)
+    internal static void LoadPerksBehindTheCheck(bool load)
     {
         typeof(PerkDB).GetField("perks", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, load ? new List<Perk>() : null);
         typeof(PerkDB).GetField("perksPanel", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

@@ -41,21 +41,23 @@ public class ShipModelTests : GameTest
         File.Delete(Application.dataPath + "/general.dat");
         File.Delete(Application.dataPath + "/general_Bkp.dat");
         NewRun();
-        NewGameTests.Manager();                                                  // SoundSys plays on its audio sources
-        Transform canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "SidePanel Tooltip:Tooltip").transform;
+        GameData gd = NewGameTests.Manager();                                    // SoundSys plays on its audio sources
+        Transform canvas = MenuTests.Make(new GameObject("MainCanvas") { tag = "MainCanvas" }.transform, "SidePanel Tooltip:Tooltip PerkHolder SideInfo:Image SideInfo/0/Text:Text SideInfo/0:SideInfoSlot").transform;
+        canvas.Find("PerkHolder").tag = "PerkHolder";                           // where the perks panel opens
         var side = canvas.Find("SidePanel").gameObject.AddComponent<SidePanelControl>();
         side.sidePanelPerk = Scene1.Template("SidePanelPerk", "Title:Text BG2 Placement");
         side.perkGO = Scene1.Template("Perk", "Image:Image BG:Image ShipBG BGHardcore");
         side.perkGO.AddComponent<PerkControl>();
-        GameData.data = new GameDataInfo { perkUnlocks = true };
-        PChar.Char = new PlayerCharacter("Ann");
+        var setup = new NewGameSetup { charName = "Ann" };
+        gd.NewGame(setup); gd.GetPredefinedData(); gd.CreateDefaultChar(setup);   // a new game's character (MenuControl.NewGame)
+        GameData.data.perkUnlocks = true;
 
-        // PlayerDeeds: the fifth boss beaten in a yacht or shuttle acquires its perk first, and perks live in Steam
-        System.Exception e = Record.Exception(() => new PlayerDeeds().Set("DefeatedBossWithYachtOrShuttle", 5));
-        Assert.Contains("PerkDB.Get", e.StackTrace);
-        GenData.UnlockShip(68);                                                  // the deed's unlock
-        Assert.Equal(1, canvas.Find("SidePanel").childCount);                   // the side panel shows the ship
-        GenData.FlushTempStuff();                                                // as each save does (MenuControl.SaveGame)
+        // PlayerDeeds: the fifth boss beaten in a yacht or shuttle acquires its perk, unlocks ship 68 and flushes it
+        PerkTests.LoadPerksBehindTheCheck(true);                                 // perks live behind Steam
+        try { new PlayerDeeds().Set("DefeatedBossWithYachtOrShuttle", 5); }
+        finally { PerkTests.LoadPerksBehindTheCheck(false); }
+        Assert.True(PChar.HasPerk(209));
+        Assert.Equal(2, canvas.Find("SidePanel").childCount);                   // the side panel shows the perk and the ship
 
         NewRun();
         Assert.Equal(new[] { 6, 8, 11, 53, 68 }, GenData.GetUnlockedShips().ToArray().OrderBy(i => i));   // the starting ships and 68
