@@ -58,4 +58,22 @@ public class BuffTests : GameTest
         Assert.True(camo.active && ss.IsCloaked);
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void TheRefineryTurnsOreAboardIntoMetalWhileItIsOn()
+    {
+        Combat.World();
+        SpaceShip ss = Combat.NPC(1, Combat.Data(new int[0], 61, 14, 16));   // refinery, reactor, cargo bay
+        CargoSystem cs = ss.GetComponent<CargoSystem>();
+        cs.StoreItem(3, 40, 1, 10);                                          // hematite
+        var refinery = Assert.IsType<AE_BuffBased>(ss.activeEquips.Single());
+        refinery.ActivateDeactivate(false);
+        PlayerLoop.Run(60 * 6 + 30);                                         // one ore every 1.5 s
+        Assert.Equal(6, cs.CheckCargoItemQuantity(3, 40, -1, false));
+        Assert.Contains(cs.cargo, c => c.itemType == 3 && c.itemID != 40);   // metal came out of it
+        refinery.ActivateDeactivate(false);                                  // off: the ore stays
+        PlayerLoop.Run(60 * 3);
+        Assert.Equal(6, cs.CheckCargoItemQuantity(3, 40, -1, false));
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }
