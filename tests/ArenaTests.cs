@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -133,6 +134,21 @@ public class ArenaTests : GameTest
         Assert.Equal(15, GameData.data.arenaData.waveNumber);                            // the next wave is prepared, with mercenaries for hire
         Assert.Equal(1, arena.currPhase);
         Assert.Equal(3, arena.transform.Find("Mercenaries").childCount);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void AnArenaGameCountsAsInGameAfterAStoryGamePlayedTheIntro()
+    {
+        NewGameTests.NoSaves();
+        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = 1, galaxySize = 10 });   // the intro plays first
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+        SpaceShip ss = Scene1.Start(1, 0, 1);                                            // back at the menu: an arena game
+        GameManager.instance.gameObject.AddComponent<FPS_Counter>().enabled = false;
+        ss.gameObject.AddComponent<GameLauncher>();                                      // the play scene's launcher
+        Scene1.Frames(3);
+        Assert.Equal("Arena", SceneManager.GetActiveScene().name);
+        Assert.True(GameManager.instance.inGame);                                        // its frame work runs, saves are allowed
         Assert.Empty(PlayerLoop.exceptions);
     }
 }

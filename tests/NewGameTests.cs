@@ -15,7 +15,8 @@ public class NewGameTests : GameTest
         var gm = new GameObject("GameManager") { tag = "GameManager" };
         MenuTests.Make(gm.transform, "Music:UnityEngine.AudioSource AudioSource2:UnityEngine.AudioSource").AddComponent<AudioSource>();
         var manager = gm.AddComponent<GameManager>();
-        manager.musicData = new MusicData { mainMenu = new[] { new AudioClipData() } };
+        var track = new[] { new AudioClipData() };                    // a track for each mood the game plays
+        manager.musicData = new MusicData { mainMenu = track, lobby = track, chill = track, tense = track, battle = track, cutscene = track };
         Art(manager);
         return gm.AddComponent<GameData>();
     }
