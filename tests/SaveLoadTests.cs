@@ -1,10 +1,12 @@
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Saves: BinaryFormatter files under Application.dataPath/../Save_Data; the menu loads them (MenuControl.LoadGame -> GameData.LoadGame).
+// Saves: BinaryFormatter files under Application.dataPath/../Save_Data; the menu loads them (MenuControl.LoadGame -> GameData.LoadGame)
+// and its load panel's slot deletes them (LoadGameSlot.CallDeleteGame -> MenuControl.DeleteSaveGame).
 // No whole game can be written or read on Debian's Mono (System.Random in the save data is not serializable there: README).
 public class SaveLoadTests : GameTest
 {
@@ -75,6 +77,41 @@ public class SaveLoadTests : GameTest
         Assert.False(panel.gameObject.activeSelf);
         Assert.Equal("", GameData.saveType);
         Assert.True(menu.InfoText.activeSelf);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    // The load panel lists a slot per save; a slot's delete button removes that slot's files (manual, auto, info, backup),
+    // leaves the other slots' and lists the saves again.
+    [Fact]
+    public void ASaveSlotDeletesItsFilesAndKeepsTheOthers()
+    {
+        NewGameTests.NoSaves();
+        MenuControl menu = MenuTests.Menu();
+        Transform panel = MenuTests.Make(menu.transform, "LoadPanel/Viewport/Content:UnityEngine.RectTransform").transform.Find("LoadPanel");
+        panel.gameObject.SetActive(false);                              // closed, as the menu's Start leaves it
+        var load = panel.gameObject.AddComponent<LoadGameControl>();
+        load.gamesPanel = panel.Find("Viewport/Content");
+        load.loadGameSlot = Scene1.Template("LoadGameSlot", "Panel/HoverPanel Panel/GameName:Text Panel/ShipPortrait/Frame/Image:Image " +
+            "Panel/DifficultyImage/Image:Image Panel/GameVersion:Text Panel/GameMode:Text Panel/TimePlayed:Text");
+        load.loadGameSlot.AddComponent<LoadGameSlot>();
+        menu.loadGamePanelGO = panel.gameObject;
+        Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
+        string[] ann = { "01.dat", "01_Auto.dat", "01_Info.dat", "01_Bkp.dat" }, bo = { "02.dat", "02_Info.dat" };
+        foreach (string f in ann.Concat(bo)) File.WriteAllText(GameData.shortSaveGamePath + f, "");
+        foreach (var (index, name) in new[] { (1, "Ann"), (2, "Bo") })
+            using (FileStream f = File.Create(GameData.shortInfoGamePath + index.ToString("00") + "_Info.dat"))
+                new BinaryFormatter().Serialize(f, new SaveFileInfo { charName = name, shipModelID = 1 });
+
+        menu.OpenLoadGameDialog();                                      // the menu's load button
+        PlayerLoop.RunFrame();
+        LoadGameSlot[] Shown() => load.gamesPanel.GetComponentsInChildren<LoadGameSlot>().Where(s => s.gameObject.activeSelf).ToArray();
+        Assert.Equal(new[] { 1, 2 }, Shown().Select(s => s.gameFileIndex).OrderBy(i => i));
+        Shown().Single(s => s.gameFileIndex == 1).CallDeleteGame();     // Ann's delete button
+        Assert.All(ann, f => Assert.False(File.Exists(GameData.shortSaveGamePath + f)));
+        Assert.All(bo, f => Assert.True(File.Exists(GameData.shortSaveGamePath + f)));
+        LoadGameSlot left = Shown().Single();                           // the panel lists the saves again
+        Assert.Equal(2, left.gameFileIndex);
+        Assert.StartsWith("<b>Bo</b>", left.transform.Find("Panel/GameName").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
