@@ -96,7 +96,7 @@ public class SaveLoadTests : GameTest
         load.loadGameSlot.AddComponent<LoadGameSlot>();
         menu.loadGamePanelGO = panel.gameObject;
         Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
-        string[] ann = { "01.dat", "01_Auto.dat", "01_Info.dat", "01_Bkp.dat" }, bo = { "02.dat", "02_Info.dat" };
+        string[] ann = { "01.dat", "01_Info.dat" }, bo = { "02.dat", "02_Auto.dat", "02_Info.dat", "02_Bkp.dat" };
         foreach (string f in ann.Concat(bo)) File.WriteAllText(GameData.shortSaveGamePath + f, "");
         foreach (var (index, name) in new[] { (1, "Ann"), (2, "Bo") })
             using (FileStream f = File.Create(GameData.shortInfoGamePath + index.ToString("00") + "_Info.dat"))
@@ -106,12 +106,12 @@ public class SaveLoadTests : GameTest
         PlayerLoop.RunFrame();
         LoadGameSlot[] Shown() => load.gamesPanel.GetComponentsInChildren<LoadGameSlot>().Where(s => s.gameObject.activeSelf).ToArray();
         Assert.Equal(new[] { 1, 2 }, Shown().Select(s => s.gameFileIndex).OrderBy(i => i));
-        Shown().Single(s => s.gameFileIndex == 1).CallDeleteGame();     // Ann's delete button
-        Assert.All(ann, f => Assert.False(File.Exists(GameData.shortSaveGamePath + f)));
-        Assert.All(bo, f => Assert.True(File.Exists(GameData.shortSaveGamePath + f)));
+        Shown().Single(s => s.gameFileIndex == 2).CallDeleteGame();     // Bo's delete button
+        Assert.All(bo, f => Assert.False(File.Exists(GameData.shortSaveGamePath + f)));
+        Assert.All(ann, f => Assert.True(File.Exists(GameData.shortSaveGamePath + f)));
         LoadGameSlot left = Shown().Single();                           // the panel lists the saves again
-        Assert.Equal(2, left.gameFileIndex);
-        Assert.StartsWith("<b>Bo</b>", left.transform.Find("Panel/GameName").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(1, left.gameFileIndex);
+        Assert.StartsWith("<b>Ann</b>", left.transform.Find("Panel/GameName").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
