@@ -30,6 +30,7 @@ public class QuitAndDeathTests : GameTest
         return menu;
     }
 
+    // this game's save files, placed as saving leaves them (no save can be written on this Mono: README)
     static string[] SlotFiles()
     {
         Directory.CreateDirectory(Application.dataPath + GameData.saveFolderName);
