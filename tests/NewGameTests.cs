@@ -6,7 +6,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // New game: the menu's NewGame (what the new-game panel's CreateGame hands its NewGameSetup to) ->
-// GameData.NewGame / GetPredefinedData / CreateDefaultChar / CreateGalaxy, then the first scene.
+// GameData.NewGame / GetPredefinedData / CreateDefaultChar / CreateGalaxy, then the first scene; the walks of the
+// equipment ids from 0 (the level 10 perk's blueprints, GameManagement.SaveItemNames).
 public class NewGameTests : GameTest
 {
     // The scene's GameManager object (kept across scenes) with GameData beside it, its music and the station and planet art it names.
@@ -134,5 +135,45 @@ public class NewGameTests : GameTest
         panel.Find("InputField/Text").GetComponent<Text>().text = "Ann";
         control.CreateGame();
         Assert.Equal(21, GameData.data.galaxy.size);                                // CreateGalaxy counts one more ring
+    }
+
+    [Fact]
+    public void ALevelTenNewGameKnowsTheEquipmentBlueprintsAndTheItemNamesListEveryEquipment()
+    {
+        NoSaves();
+        MenuControl menu = MenuTests.Menu();
+        menu.tag = "MainMenu";
+        new GameObject("PerkHolder") { tag = "PerkHolder" }.transform.SetParent(menu.transform);   // where UI/PerksPanel opens
+        var slot = MenuTests.Make(new GameObject("OtherPerk").transform, "EmptyPerk/TextAdd EmptyPerk/TextLevel:Text BtnRemove ImgLock").AddComponent<AddPerkControl>();
+        slot.types = new[] { PerkType.Feat, PerkType.Karma };                              // the panel's other perks slot
+        slot.basePerkGO = Resources.Load<GameObject>("UI/PerksPanel").transform.Find("Panel/Perk").gameObject;
+        PerkTests.LoadPerksBehindTheCheck(true);
+        try
+        {
+            menu.OpenNewGameSetup(0);
+            var control = menu.newGamePanelGO.GetComponent<NewGameSetupControl>();
+            menu.newGamePanelGO.transform.Find("InputField/Text").GetComponent<Text>().text = "Ann";
+            control.SetStartingShip(1);                                                        // the shuttle costs no starting points
+            slot.CallOpenPerkPanel();                                                          // the slot's button
+            Transform list = menu.transform.Find("PerkHolder").GetChild(0).Find("Panel");
+            Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).GetComponent<PerkControl>()).First(p => p.perk.id == 324).Click();   // Level 10
+            control.CallControllerSelection();                                                 // the default background
+            control.CreateGame();
+
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name);                       // the game is made, galaxy and all
+            Assert.True(GameData.data.sectors.Count > 100);
+            Assert.True(PChar.HasPerk(324));
+            Assert.Equal(191, EquipmentDB.count);                                              // ids 0-190
+            var known = PChar.Char.blueprints.Where(b => b.itemType == (int)ItemType.ShipEquipmentConstruction).Select(b => b.itemID).OrderBy(id => id);
+            Assert.Equal(EquipmentDB.GetList(6).Select(e => e.id).Union(new[] { 45, 33, 34, 118 }).OrderBy(id => id), known);   // item level 6 or less, and the four it names
+
+            Directory.SetCurrentDirectory(Path.GetTempPath());                                 // where temp.txt goes
+            new GameObject("GameManagement").AddComponent<GameManagement>().SaveItemNames();
+            var lines = File.ReadAllLines("temp.txt").SkipWhile(l => l != "=== Equipments ===").Skip(2).TakeWhile(l => l != "");
+            var names = EquipmentDB.GetList(999).OrderBy(e => e.id).SelectMany(e => new[] { e.refName, e.description }).Select((n, i) => i.ToString("000") + " " + n + "|");
+            Assert.Equal(names, lines);                                                        // a name and a description line for each, by id
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { PerkTests.LoadPerksBehindTheCheck(false); }
     }
 }
