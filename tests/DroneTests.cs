@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// Drone bays: launching and recalling their drones, the repair drone's beam, the bay's stats.
 public class DroneTests : GameTest
 {
     static SpaceShip DroneCarrier(int droneParts)
@@ -35,6 +36,35 @@ public class DroneTests : GameTest
         PlayerLoop.RunFrame();
         Assert.True(drone.inHangar && !drone.gameObject.activeSelf);
         Assert.Equal(1, ss.cs.CheckCargoItemQuantity(3, 23, -1));   // docking gives the part back
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void ThePlayersRepairDroneMountsARepairBeamAndFiresItAtItsDamagedShip()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        GameManager.instance.repairDroneBaseObj = new[] { Resources.Load<GameObject>("Drones/RepairDrone") };
+        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(22), 1, KeyCode.None);   // as the inventory installs the repair drone bay
+        ss.changeActiveEquipment = true;
+        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        ss.cs.cargo.Add(new CargoItem(3, 23, 1, 1));                // a drone part aboard
+        ss.currHP = ss.baseHP / 2;                                  // a damaged hull (the launcher, not run here, sets the HP)
+        ActiveEquipment bay = ss.activeEquips.Single(ae => ae.id == 22);
+        Drone drone = ss.repairDrones.Single();
+
+        bay.ActivateDeactivate(false);                              // the drone key: no target picked, so its own ship
+        Assert.Equal(ss.transform, drone.target);
+        Random.InitState(5);                                        // the beam's width flickers
+        float scale = ss.transform.localScale.x, distance = 4 + 3.5f * scale + 2 * scale;
+        drone.transform.position = ss.transform.position + Vector3.forward * distance;   // physics isn't rebuilt: where its flight ends
+        Scene1.Frames(3);
+        BeamWeapon beam = Assert.IsType<BeamWeapon>(drone.transform.Find("Weapons").GetChild(0).GetComponent<Weapon>());
+        Assert.NotNull(beam.baseLaserBeamObject);                   // Projectiles/LaserBeams/<beamName>
+        LineRenderer line = beam.GetComponent<LineRenderer>();
+        Assert.True(line.enabled);                                  // it fires at the damaged hull
+        Assert.InRange(line.startWidth / (beam.size.y * beam.sizeMod * 5 * scale), 0.7f, 1.3f);   // a repair beam as wide as its target
+        Vector3 end = ss.transform.Find("Beam Weapon target").position;
+        Assert.Equal(ss.transform.position.z + distance - beam.wRef.range, end.z, 3);   // no physics hit: it reaches its range, through the ship
         Assert.Empty(PlayerLoop.exceptions);
     }
 
