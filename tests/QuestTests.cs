@@ -129,11 +129,12 @@ public class QuestTests : GameTest
     }
 
     [Fact]
-    public void ADistressSignalOpensItsQuest()
+    public void ADistressSignalOpensItsQuestWhichIsFinishedAtItsCoordinates()
     {
         QuestControl control = QuestScreen();
+        CraftingTests.OpenInventory();                                  // the hold that finishing a quest reloads
         TSector sector = GameData.data.GetCurrentSector();
-        var signal = new DistressSignal(new Coordenates(40, 60), 1, sector);   // an escape pod's
+        var signal = new DistressSignal(new Coordenates(400, 300), 1, sector) { isTrap = false };   // an escape pod's, no trap
         var poi = new GameObject("Signal").AddComponent<POIControl>();
         poi.Setup(signal);
         poi.Discover(false);                                           // the player came close (POIControl.Update)
@@ -143,8 +144,22 @@ public class QuestTests : GameTest
         Quest quest = PChar.Char.activeQuests.Single();
         Assert.Equal(14, quest.refCode);
         Assert.Equal(new[] { 16 }, quest.nextQuests);                  // the escape pod's continuation
-        Assert.Equal((QuestObjectiveType.GoToCoordenates, GameData.data.currentSectorIndex, 40, 60),
+        Assert.Equal((QuestObjectiveType.GoToCoordenates, GameData.data.currentSectorIndex, 400, 300),
             (quest.objectives[0].type, quest.objectives[0].par1, quest.objectives[0].par3, quest.objectives[0].par4));
+        Scene1.Frames(30);
+        Assert.False(control.mainPanel.activeSelf);                    // far from it
+
+        var cs = GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>();
+        float credits = cs.credits + QuestDB.GetCreditsReward(quest);
+        cs.transform.position = new Vector3(400f, 0f, 300f);           // arrived (PlayerControl.Update verifies location quests)
+        Scene1.Frames(30);
+        Assert.True(control.mainPanel.activeSelf);
+        control.BtnPositiveClick();                                    // finish
+        Assert.Equal(credits, cs.credits);                             // its reward
+        Assert.False(PChar.Char.HasQuest(14));
+        Assert.True(control.mainPanel.activeSelf);                     // the escape pod's quest is offered next
+        control.BtnPositiveClick();
+        Assert.Equal(16, PChar.Char.activeQuests.Single().refCode);
         Assert.Empty(PlayerLoop.exceptions);
     }
 

@@ -3,7 +3,8 @@
 // Format (Newtonsoft.Json):
 //  * data asset (ScriptableObject, or any other Object type):  { "$type": "Item", "field": value, ... }
 //    "$type" is a class name (or full name) from any loaded assembly; the fields filled are the ones Unity serializes
-//    (public or [SerializeField]; all fields and settable properties of the stand-in's own types).
+//    (public or [SerializeField]; all fields and settable properties of the stand-in's own types). As Unity's serializer
+//    leaves them, strings, arrays, lists, [Serializable] classes and structs the file leaves out are empty, not null.
 //  * prefab (GameObject):  { "name": "X", "tag": "Untagged", "layer": 0, "active": true,
 //      "localPosition": {"x":0,"y":0,"z":0}, "localEulerAngles": {...}, "localScale": {...},
 //      "components": [ { "$type": "SplashControl", "enabled": true, "field": value, ... } ],  ("$type": "RectTransform" replaces the Transform)
@@ -133,20 +134,26 @@ namespace UnityEngine
             NoNulls(target, 0);
         }
         // as Unity's serializer: serialized strings, arrays, lists and [Serializable] class fields are never null,
-// inside the elements of a list or array too
+        // inside [Serializable] struct fields and the elements of a list or array too (a struct is filled as a boxed copy, then written back)
         static void NoNulls(object o, int depth)
         {
             if (depth > 10) return;
             foreach (FieldInfo f in Object.SerializedFields(o.GetType()))
             {
                 Type t = f.FieldType;
-                if (t.IsValueType || typeof(Object).IsAssignableFrom(t) || Object.IsStub(f.DeclaringType)) continue;
+                if ((t.IsValueType && !Struct(t)) || typeof(Object).IsAssignableFrom(t) || Object.IsStub(f.DeclaringType)) continue;
                 object v = f.GetValue(o);
                 if (v == null) f.SetValue(o, v = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Object.New(t));
-                if (v is System.Collections.IList) { foreach (object e in (System.Collections.IList)v) if (e != null && !(e is string) && !(e is Object) && !e.GetType().IsValueType) NoNulls(e, depth + 1); }
-                else if (!(v is string)) NoNulls(v, depth + 1);
+                if (v is System.Collections.IList)
+                {
+                    var l = (System.Collections.IList)v;
+                    for (int i = 0; i < l.Count; i++)
+                        if (l[i] != null && !(l[i] is string) && !(l[i] is Object) && (!l[i].GetType().IsValueType || Struct(l[i].GetType()))) { object e = l[i]; NoNulls(e, depth + 1); l[i] = e; }
+                }
+                else if (!(v is string)) { NoNulls(v, depth + 1); f.SetValue(o, v); }
             }
         }
+        static bool Struct(Type t) { return t.IsValueType && !t.IsEnum && t.IsSerializable && !Object.IsStub(t) && !(t.Namespace ?? "").StartsWith("System"); }
 
         static GameObject Prefab(JObject jo, string name)
         {
