@@ -6,7 +6,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Perks live in Steam stats: with Steam refusing, the perk database never loads and its panel never opens.
+// Perks live in Steam stats: with Steam refusing, the perk database never loads and its panel never opens. Loaded behind
+// the check: the new game's background, a perk acquired in game, and the character screen's perks page.
 public class PerkTests : GameTest
 {
     [Fact]
@@ -82,6 +83,48 @@ public class PerkTests : GameTest
             Assert.True(PChar.HasPerk(324));
             Assert.Equal(324, canvas.Find("SidePanel").GetChild(0).Find("Placement/Perk(Clone)").GetComponent<PerkControl>().perk.id);   // announced
             Assert.True(PChar.HasPerk(PerkID.toughLoneWolf));                                  // not a background: the background stays
+            Assert.Empty(PlayerLoop.exceptions);
+        }
+        finally { LoadPerksBehindTheCheck(false); }
+    }
+
+    [Fact]
+    public void TheCharacterScreenOpensAndItsPerksPageShowsTheCharactersPerks()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        LoadPerksBehindTheCheck(true);
+        try
+        {
+            Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+            MenuTests.Make(canvas, "PerkHolder Cover/Panel:UnityEngine.RectTransform AssignCaptainDialog/Panel/Panel AssignCaptainDialog/Panel/Tittle:Text AssignCaptainDialog/Panel/Warning");   // PerkDB's panel, the window's cover, a dialog the menus close
+            canvas.Find("PerkHolder").tag = "PerkHolder";
+            canvas.Find("AssignCaptainDialog").gameObject.AddComponent<AssignCaptainDialog>();
+            GameObject.FindGameObjectWithTag("EscMenu").transform.Find("Panel").gameObject.SetActive(false);   // the esc menu and the tutorial
+            canvas.Find("Tutorial/Panel").gameObject.SetActive(false);                                          // window are closed in play
+            // the character window: its title and counters, the skill trees, the knowledge and stats pages
+            Transform window = MenuTests.Make(canvas, "Character/MainPanel/Title:Text Character/MainPanel/LevelText:Text Character/MainPanel/XPText:Text " +
+                "Character/MainPanel/SkillPointsText:Text Character/SkillsPanel/ResetPointsText:Text Character/StatsPanel/LabelXp:Text Character/StatsPanel/LabelStats:Text " +
+                "Character/StatsPanel/LabelRep:Text Character/KnowledgePanel/FleetCommander/Effect:Text " + string.Join(" ",
+                new[] { "TechLevel", "SpacePilot", "Explorer", "Geology", "FleetCommander" }.Select(k => "Character/KnowledgePanel/" + k + "/Points/Text:Text Character/KnowledgePanel/" + k + "/Progress")) + " " +
+                string.Join(" ", Enumerable.Range(0, 5).Select(i => "Character/SkillsPanel/Panel" + i + "/Tittle:Text Character/SkillsPanel/Panel" + i + "/Passive/Text:Text"))).transform.Find("Character");
+            var screen = window.GetComponent<CharacterScreen>();
+            screen.perksPanelRef = Resources.Load<GameObject>("UI/PerksPanel");               // the shipped panel
+            screen.enabled = true;
+            Scene1.Frames(1);
+            PerkDB.AcquirePerk(200);                                                           // two perks earned in game
+            PerkDB.AcquirePerk(324);
+
+            ss.GetComponent<PlayerControl>().CallOpenCharacter();                              // the character key
+            Assert.True(screen.mainPanel.activeSelf && screen.skillsPanel.activeSelf);        // its skills page
+            Scene1.Frames(10);                                                                 // kept up to date while open
+            Assert.Equal(Lang.Get(5, 41) + ": <b>" + PChar.Char.level + "</b>", window.Find("MainPanel/LevelText").GetComponent<Text>().text);
+            screen.Open(3);                                                                    // its perks tab
+            Assert.False(screen.skillsPanel.activeSelf);
+            Assert.True(screen.perksPanel.activeSelf);
+            Assert.False(screen.perksPanel.transform.Find("BtnClose").gameObject.activeSelf);   // the window closes it, not its own button
+            Transform list = screen.perksPanel.transform.Find("Panel");
+            Assert.Equal(new[] { 200, 324 }, Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i))
+                .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<PerkControl>().perk.id));
             Assert.Empty(PlayerLoop.exceptions);
         }
         finally { LoadPerksBehindTheCheck(false); }
