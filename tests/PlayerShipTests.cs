@@ -181,8 +181,8 @@ public static class Scene1
         s.Find("SecondaryCamera").tag = "SecondaryCamera";
         s.Find("SecondaryCamera").gameObject.AddComponent<Camera>().gameObject.AddComponent<MinimapControl>();
 
-        // the player's ship: Weapons first (PlayerControl reads child 0), its model and weapon slots
-        var player = MenuTests.Make(new GameObject("Player") { tag = "Player", layer = 8 }.transform, "Weapons:UnityEngine.AudioSource ShipModel WeaponSlots");
+        // the player's ship: Weapons first (PlayerControl reads child 0), its weapon slots, its model third (SpaceShip.HideShip/ShowShip read child 2)
+        var player = MenuTests.Make(new GameObject("Player") { tag = "Player", layer = 8 }.transform, "Weapons:UnityEngine.AudioSource WeaponSlots ShipModel");
         player.transform.SetParent(s);
         player.AddComponent<Rigidbody>(); player.AddComponent<AudioSource>(); player.AddComponent<CapsuleCollider>();
         player.AddComponent<CargoSystem>();
