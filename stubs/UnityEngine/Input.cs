@@ -1,4 +1,5 @@
-// Stand-in for Unity's input, screen and device settings: no key is ever pressed, axes are 0, the mouse stays at 0;
+// Stand-in for Unity's input, screen and device settings: no key is pressed but the one a caller presses for a frame
+// (`pressed`, released when the frame ends), axes are 0, the mouse stays at 0;
 // Screen, Cursor and QualitySettings keep the values the scripts set.
 namespace UnityEngine
 {
@@ -29,7 +30,8 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
         public static bool anyKeyDown => false;
         public static bool GetKey(KeyCode k) => false;
-        public static bool GetKeyDown(KeyCode k) => false;
+        public static KeyCode pressed;
+        public static bool GetKeyDown(KeyCode k) => k != KeyCode.None && k == pressed;
         public static bool GetKeyUp(KeyCode k) => false;
         public static bool GetMouseButtonDown(int b) => false;
         public static bool GetMouseButtonUp(int b) => false;

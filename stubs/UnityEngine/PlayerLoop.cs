@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's frame loop, driven by the host and the tests:
 //   PlayerLoop.RunFrame()        one frame: Start for new scripts, FixedUpdate (every Time.fixedDeltaTime of game time),
-//                                Update, due Invokes and coroutines, LateUpdate, due Destroys,
+//                                Update, due Invokes and coroutines, LateUpdate, OnGUI, due Destroys,
 //                                then a requested scene load. Time advances by PlayerLoop.frameStep (scaled by Time.timeScale).
 //   PlayerLoop.Run(maxFrames)    frames until Application.Quit() was called (Application.quitRequested) or the limit.
 //   PlayerLoop.Reset()           destroys every object, clears invokes/coroutines/asset cache, resets time, scene, quit flag, Random.
@@ -145,6 +145,8 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines();
             foreach (MonoBehaviour b in all) if (Live(b) && b.started) Send(b, "LateUpdate");
+            foreach (MonoBehaviour b in all) if (Live(b) && b.started) Send(b, "OnGUI");
+            Input.pressed = KeyCode.None;
             foreach (var d in destroys.Where(d => d.Value <= Time.now).ToList()) { destroys.Remove(d); if (!d.Key.destroyed) d.Key.DestroyNow(); }
             inFrame = false;
             SceneManagement.SceneManager.LoadPending();

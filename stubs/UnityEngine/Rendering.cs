@@ -186,6 +186,7 @@ namespace UnityEngine
 
     public static partial class GUI
     {
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static string lastLabel;                                  // what the last Label drew
+        public static void Label(Rect position, string text, GUIStyle style) { lastLabel = text; }
     }
 }
