@@ -105,6 +105,7 @@ public class QuitAndDeathTests : GameTest
         EscMenu();
         GameData.data.permadeath = permadeath;
         string[] saves = SlotFiles();
+        Directory.SetCurrentDirectory(Path.GetTempPath());              // the game's folder: the RIP panel's screenshot goes there
         ship.currHP = ship.baseHP;                                      // a sound ship, as GameLauncher starts it
         Transform death = GameObject.FindGameObjectWithTag("EscMenu").transform.Find("DeathPanel");
         GameObject hud = GameObject.FindGameObjectWithTag("PlayerUI");
