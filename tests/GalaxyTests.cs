@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The galaxy a new game creates (GameData.CreateGalaxy / CreateInitialSector -> GameDataInfo.CreateFullQuadrant -> TSector, Station).
+// Faction wars between the galaxy's sectors (GameDataInfo.UpdatesAsync's steps).
 // GoToSector / MovePlayerToStation start with GetGameData, which reads the in-game player ship (scene Scene_1): not headless.
 public class GalaxyTests : GameTest
 {
@@ -59,6 +60,33 @@ public class GalaxyTests : GameTest
         Assert.False(d.fixedSize);
         Assert.Equal(6, d.galaxy.size);
         Assert.NotNull(d.GetExistingQuadrant(0, 7));                             // a quadrant added on the border
+    }
+
+    // Faction wars, the steps the world thread (GameDataInfo.UpdatesAsync) takes: a station's faction presses a hostile sector
+    // (AddPressureToAttackSector -> FactionData.AddAttackPressure), past 100 its attack power sends a fleet (TSector.AddAttack),
+    // and the battle ends after twenty minutes (AttackOnSector.UpdateBattle).
+    [Fact]
+    public void AFactionPressesAHostileSectorAttacksItAndTheBattleEnds()
+    {
+        GameDataInfo d = NewGalaxy(10);
+        int f = d.stationList.First(st => st.factionIndex > 0).factionIndex;
+        TSector target = d.sectors.First(s => s.level >= 10 && FactionDB.GetRel(f, s.factionControl) <= (int)SectorFeature.Low);
+        for (int i = 0; i < 11; i++) d.AddPressureToAttackSector(f, target, 10);   // eleven station updates press the same sector
+        Assert.Equal(110, d.factionsData[f].attackPressure.Single(p => p.sector == target).intensity);
+        GameData.timePlayed = 1000f;
+        int power = 500 + target.level * 10;                                     // the attack power the faction's stations built
+        target.AddAttack(f, target.level, power);
+        AttackOnSector attack = target.attackers.Single();
+        Assert.True(target.IsBeingAttackedBy(f));                                // no more pressure on it from this faction
+        Assert.Equal(f + " " + target.level + " " + power, attack.factionIndex + " " + attack.level + " " + attack.currStrength);
+        Assert.True(Vector2.Distance(Vector2.zero, attack.currPos.AsVector2) >= 400);   // the fleet comes in away from the sector's centre
+        target.AddAttack(f, target.level, power);                                // the same faction again: the same fleet grows
+        Assert.Equal(2 * power, target.attackers.Single().currStrength);
+        GameData.timePlayed = 1000f + 899f;
+        Assert.False(attack.UpdateBattle());                                     // under twenty minutes (its start varies by up to 5)
+        GameData.timePlayed = 1000f + 1501f;
+        Assert.True(attack.UpdateBattle());
+        GameData.timePlayed = 0f;
     }
 
     // The galaxy map (G): its sector tiles with their labels, the jump gate lines, the player's note and stored cargo on their sectors.
