@@ -46,7 +46,9 @@ public static class Scene1
     public static SpaceShip Start(int shipID, int startQuestCode = 0, int gameMode = 0)
     {
         NewGameTests.NoSaves();
-        MenuTests.Menu().NewGame(new NewGameSetup { charName = "Ann", shipID = shipID, startQuestCode = startQuestCode, galaxySize = 10, gameMode = gameMode });
+        MenuControl menu = MenuTests.Menu();
+        GameData.rand = new System.Random(7);                         // GameData.Awake leaves it unseeded: the galaxy is the same on every run
+        menu.NewGame(new NewGameSetup { charName = "Ann", shipID = shipID, startQuestCode = startQuestCode, galaxySize = 10, gameMode = gameMode });
         GameData.data.baseRand = new System.Random(7);
         GameManager gm = GameManager.instance;
         gm.enabled = false;                                           // its frame work (music, autosave, ships arriving) is the sector's, not these jobs'
