@@ -99,8 +99,6 @@ public class PerkTests : GameTest
             MenuTests.Make(canvas, "PerkHolder Cover/Panel:UnityEngine.RectTransform AssignCaptainDialog/Panel/Panel AssignCaptainDialog/Panel/Tittle:Text AssignCaptainDialog/Panel/Warning");   // PerkDB's panel, the window's cover, a dialog the menus close
             canvas.Find("PerkHolder").tag = "PerkHolder";
             canvas.Find("AssignCaptainDialog").gameObject.AddComponent<AssignCaptainDialog>();
-            GameObject.FindGameObjectWithTag("EscMenu").transform.Find("Panel").gameObject.SetActive(false);   // the esc menu and the tutorial
-            canvas.Find("Tutorial/Panel").gameObject.SetActive(false);                                          // window are closed in play
             // the character window: its title and counters, the skill trees, the knowledge and stats pages
             Transform window = MenuTests.Make(canvas, "Character/MainPanel/Title:Text Character/MainPanel/LevelText:Text Character/MainPanel/XPText:Text " +
                 "Character/MainPanel/SkillPointsText:Text Character/SkillsPanel/ResetPointsText:Text Character/StatsPanel/LabelXp:Text Character/StatsPanel/LabelStats:Text " +

@@ -81,6 +81,7 @@ public static class Scene1
         var esc = s.Find("EscMenu").gameObject.AddComponent<MenuControl>();
         esc.menuMode = 2;
         esc.enabled = false;                                          // the closed esc menu
+        s.Find("EscMenu/Panel").gameObject.SetActive(false);
 
         Transform canvas = MenuTests.Make(s, "MainCanvas/Bars").transform.Find("MainCanvas");   // child 0: the ships' bars
         canvas.tag = "MainCanvas";
@@ -106,7 +107,7 @@ public static class Scene1
         canvas.Find("PlayerUI").gameObject.AddComponent<PlayerUIControl>().heatSlotObject = heatSlot;
         canvas.Find("AimControl").gameObject.AddComponent<AimControl>();
         canvas.Find("MinimapTemp").gameObject.AddComponent<WaypointMasterControl>();
-        foreach (string closed in new[] { "Tutorial", "Tooltip", "Tooltip2", "Dialog", "InputControl" })
+        foreach (string closed in new[] { "Tutorial", "Tutorial/Panel", "Tooltip", "Tooltip2", "Dialog", "InputControl" })
             canvas.Find(closed).gameObject.SetActive(false);
         canvas.Find("Tutorial").gameObject.AddComponent<TutorialControl>();
         canvas.Find("Tooltip").gameObject.AddComponent<Tooltip>();

@@ -15,11 +15,9 @@ public class QuitAndDeathTests : GameTest
     {
         GameManager.instance.inGame = true;                             // as the scene's GameLauncher sets it
         CraftingTests.OpenInventory();                                  // the dialogs the menu closes
-        GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("Tutorial").gameObject.SetActive(true);   // the tutorial window wakes closed
         GameObject esc = GameObject.FindGameObjectWithTag("EscMenu");
         MenuTests.Make(esc.transform, "Panel/BtnLoad:Button Panel/BtnSave:Button QuitConfirmation DeathPanel/BtnLoad DeathPanel/RIPText DeathPanel/Space " +
             "DeathPanel/Title:Text DeathPanel/RIPPanel/TextName:Text DeathPanel/RIPPanel/TextLevel:Text DeathPanel/RIPPanel/ImageShip:Image DeathPanel/RIPPanel/TextStats:Text");
-        esc.transform.Find("Panel").gameObject.SetActive(false);
         esc.transform.Find("DeathPanel").gameObject.SetActive(false);
         var menu = esc.GetComponent<MenuControl>();
         var closed = new GameObject("Closed");                          // the options, help and credits panels: closed
