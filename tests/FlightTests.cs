@@ -4,27 +4,10 @@ using UnityEngine.UI;
 using Xunit;
 
 // Flying the player's ship: the energy panel's arrows move the weapon, shield and thruster levels (PlayerControl.ChangeEnergyFocus);
-// the ship screen's key button binds the selected equipment's hotkey (ShipInfo.ChangeItemKey, EquipInputControl).
+// the ship screen's key button binds the selected equipment's hotkey (ShipInfo.ChangeItemKey, EquipInputControl); a text's
+// <key=N> shows the key bound to action N (Lang.ReplaceInputKeys).
 public class FlightTests : GameTest
 {
-    // the ship screen's equipment tab, as PlayerShipTests opens it
-    static ShipInfo ShipScreen(Inventory inv)
-    {
-        MenuTests.Make(inv.transform, "ShipInfo:Image ShipInfo/BtnClose ShipDataScreen/Text:Text ShipInfo/ShipView/HelpText ShipInfo/Equipments/TextDelay:Text " +
-            "ShipInfo/Equipments/BtnRemove/Text:Text ShipInfo/Equipments/BtnRemoveAll/Text:Text ShipInfo/Equipments/BtnChangeDelay ShipInfo/Equipments/BtnChangeKey " +
-            "ShipInfo/Equipments/BtnUpgrade ShipInfo/Equipments/BtnSetup ShipInfo/Equipments/BtnSetControl ShipInfo/Equipments/BtnSetControlAll " +
-            "ShipInfo/Equipments/Selection/BtnWeapons/Selection ShipInfo/Equipments/Selection/BtnEquipment/Selection ShipInfo/Equipments/Selection/BtnCrew/Selection");
-        inv.transform.Find("ShipInfo/Equipments/Selection/BtnCrew/Image").gameObject.AddComponent<ColorLerpAnimated>();
-        var info = inv.GetComponent<ShipInfo>();
-        info.equipmentSlot = MenuTests.Make(new GameObject("EquipmentSlot").transform, "Button/SelectImage Button/EquipName:UnityEngine.RectTransform:Text Button/Image:Image Button/ButtonName:Text");
-        Object.DontDestroyOnLoad(info.equipmentSlot);
-        info.equipmentSlot.transform.Find("Button").gameObject.AddComponent<Button>();
-        info.equipmentSlot.AddComponent<EquipmentSlot>();
-        info.Open(0);
-        info.SwitchGearMode(1);
-        return info;
-    }
-
     [Fact]
     public void TheKeyButtonBindsThePressedKeyToTheEquipmentAndCancelKeepsTheOldOne()
     {
@@ -36,7 +19,7 @@ public class FlightTests : GameTest
         MenuTests.Make(canvas, "InputControl/Panel/Text:Text");                     // the key prompt: its panel shows on demand
         canvas.Find("InputControl").gameObject.SetActive(true);
         var input = canvas.Find("InputControl").GetComponent<EquipInputControl>();
-        ShipInfo info = ShipScreen(CraftingTests.OpenInventory());
+        ShipInfo info = Scene1.ShipScreen(CraftingTests.OpenInventory());
         EquipmentSlot slot = info.transform.Find("ShipInfo/Equipments/ScrollView/Panel").Cast<Transform>().Select(t => t.GetComponent<EquipmentSlot>())
             .First(e => e.gameObject.activeSelf && e.itemType == 2 && ss.shipData.equipments[e.itemIndex].equipmentID == 13);
         InstalledEquipment barrier = ss.shipData.equipments[slot.itemIndex];
@@ -53,13 +36,18 @@ public class FlightTests : GameTest
         Assert.Equal(old, barrier.buttonCode);
 
         info.ChangeItemKey();
-        typeof(EquipInputControl).GetMethod("ReturnKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(input, new object[] { KeyCode.Alpha5 });                        // what its Update does with a pressed key
+        Input.pressed = KeyCode.Alpha5;
+        Scene1.Frames(1);                                                           // the prompt takes the pressed key
         Assert.Equal(KeyCode.Alpha5, barrier.buttonCode);
         Assert.Equal(KeyCode.Alpha5, ss.activeEquips.Single(a => a.id == 13).key);  // the key now works the projector
         Assert.Equal("5", slot.transform.Find("Button/ButtonName").GetComponent<Text>().text);
         Assert.False(canvas.Find("InputControl/Panel").gameObject.activeSelf);
         Assert.False(ss.GetComponent<PlayerControl>().blockKeyboard);
+
+        var keyboard = Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetFirstMapInCategory(Rewired.ControllerType.Keyboard, 0, 0);
+        keyboard.buttonMaps.Add(new Rewired.ActionElementMap { actionId = (int)Key.Character, keyCode = KeyCode.Alpha6 });   // the options' key-binding window
+        try { Assert.Equal("Press 6 to open", Lang.ReplaceInputKeys("Press <key=8> to open")); }      // a text shows the bound key
+        finally { keyboard.buttonMaps.Clear(); }
         Assert.Empty(PlayerLoop.exceptions);
     }
 

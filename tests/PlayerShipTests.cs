@@ -32,6 +32,24 @@ public static class Scene1
         return go;
     }
 
+    // the ship screen (ShipInfo) opened on its equipment tab, with the parts of its window that it reaches
+    public static ShipInfo ShipScreen(Inventory inv)
+    {
+        MenuTests.Make(inv.transform, "ShipInfo:Image ShipInfo/BtnClose ShipDataScreen/Text:Text ShipInfo/ShipView/HelpText ShipInfo/Equipments/TextDelay:Text " +
+            "ShipInfo/Equipments/BtnRemove/Text:Text ShipInfo/Equipments/BtnRemoveAll/Text:Text ShipInfo/Equipments/BtnChangeDelay ShipInfo/Equipments/BtnChangeKey " +
+            "ShipInfo/Equipments/BtnUpgrade ShipInfo/Equipments/BtnSetup ShipInfo/Equipments/BtnSetControl ShipInfo/Equipments/BtnSetControlAll " +
+            "ShipInfo/Equipments/Selection/BtnWeapons/Selection ShipInfo/Equipments/Selection/BtnEquipment/Selection ShipInfo/Equipments/Selection/BtnCrew/Selection");
+        inv.transform.Find("ShipInfo/Equipments/Selection/BtnCrew/Image").gameObject.AddComponent<ColorLerpAnimated>();
+        var info = inv.GetComponent<ShipInfo>();
+        info.equipmentSlot = MenuTests.Make(new GameObject("EquipmentSlot").transform, "Button/SelectImage Button/EquipName:UnityEngine.RectTransform:Text Button/Image:Image Button/ButtonName:Text");
+        Object.DontDestroyOnLoad(info.equipmentSlot);                               // a prefab: active, so a copy wakes before ShipInfo parents it
+        info.equipmentSlot.transform.Find("Button").gameObject.AddComponent<Button>();
+        info.equipmentSlot.AddComponent<EquipmentSlot>();
+        info.Open(0);                                                               // the ship screen
+        info.SwitchGearMode(1);                                                     // its equipment tab
+        return info;
+    }
+
     // the station the player is docked at, as StartDockingStation leaves it (its lobby and offers)
     public static DockingUI Dock(Station station)
     {
@@ -234,18 +252,7 @@ public class PlayerShipTests : GameTest
     {
         SpaceShip ss = Scene1.Start(1);
         Inventory inv = CraftingTests.OpenInventory();
-        MenuTests.Make(inv.transform, "ShipInfo:Image ShipInfo/BtnClose ShipDataScreen/Text:Text ShipInfo/ShipView/HelpText ShipInfo/Equipments/TextDelay:Text " +
-            "ShipInfo/Equipments/BtnRemove/Text:Text ShipInfo/Equipments/BtnRemoveAll/Text:Text ShipInfo/Equipments/BtnChangeDelay ShipInfo/Equipments/BtnChangeKey " +
-            "ShipInfo/Equipments/BtnUpgrade ShipInfo/Equipments/BtnSetup ShipInfo/Equipments/BtnSetControl ShipInfo/Equipments/BtnSetControlAll " +
-            "ShipInfo/Equipments/Selection/BtnWeapons/Selection ShipInfo/Equipments/Selection/BtnEquipment/Selection ShipInfo/Equipments/Selection/BtnCrew/Selection");
-        inv.transform.Find("ShipInfo/Equipments/Selection/BtnCrew/Image").gameObject.AddComponent<ColorLerpAnimated>();
-        var info = inv.GetComponent<ShipInfo>();
-        info.equipmentSlot = MenuTests.Make(new GameObject("EquipmentSlot").transform, "Button/SelectImage Button/EquipName:UnityEngine.RectTransform:Text Button/Image:Image Button/ButtonName:Text");
-        Object.DontDestroyOnLoad(info.equipmentSlot);                               // a prefab: active, so a copy wakes before ShipInfo parents it
-        info.equipmentSlot.transform.Find("Button").gameObject.AddComponent<Button>();
-        info.equipmentSlot.AddComponent<EquipmentSlot>();
-        info.Open(0);                                                               // the ship screen
-        info.SwitchGearMode(1);                                                     // its equipment tab
+        ShipInfo info = Scene1.ShipScreen(inv);
         EquipmentSlot slot = inv.transform.Find("ShipInfo/Equipments/ScrollView/Panel").Cast<Transform>()
             .Select(t => t.GetComponent<EquipmentSlot>()).First(e => e.gameObject.activeSelf && e.itemType == 2);
         slot.SlotClick();

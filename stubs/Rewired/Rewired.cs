@@ -1,5 +1,6 @@
-// Stand-in for the Rewired input plug-in: no device is connected, no button is ever pressed, axes are 0,
-// and no controller map is loaded, so no action has a bound key.
+// Stand-in for the Rewired input plug-in: no device is connected, no button is ever pressed, axes are 0.
+// Each player has one keyboard map, empty at start (the game's bindings live in its scene's input manager, not here):
+// a key bound in it (what the key-binding window would do) is what GetFirstButtonMapWithAction finds.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,12 +21,14 @@ namespace Rewired
 
     public partial class ActionElementMap
     {
+        public int actionId { get; set; }
         public KeyCode keyCode { get; set; }
     }
 
     public partial class ControllerMap
     {
-        public ActionElementMap GetFirstButtonMapWithAction(int actionId) => null;
+        public readonly List<ActionElementMap> buttonMaps = new List<ActionElementMap>();
+        public ActionElementMap GetFirstButtonMapWithAction(int actionId) => buttonMaps.Find(m => m.actionId == actionId);
     }
 
     public partial class Player
@@ -47,7 +50,8 @@ namespace Rewired
 
         public partial class MapHelper
         {
-            public ControllerMap GetFirstMapInCategory(ControllerType controllerType, int controllerId, int categoryId) => null;
+            readonly ControllerMap keyboard = new ControllerMap();
+            public ControllerMap GetFirstMapInCategory(ControllerType controllerType, int controllerId, int categoryId) => controllerType == ControllerType.Keyboard ? keyboard : null;
         }
     }
 
