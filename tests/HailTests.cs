@@ -15,11 +15,7 @@ public class HailTests : GameTest
         Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
         MenuTests.Make(canvas, "Dialog/Panel/ActionsPanel Dialog/Panel/NPCName:Text Dialog/Panel/MainText:Text Dialog/Panel/BtnClose/Text:Text");
         var dialog = canvas.Find("Dialog").GetComponent<NPCDialog>();
-        var prefabs = new GameObject("Prefabs");                                    // a prefab asset: it never wakes, its copies do
-        prefabs.SetActive(false);
-        Object.DontDestroyOnLoad(prefabs);
-        dialog.baseDialogAction = MenuTests.Make(new GameObject("DialogAction").transform, "Button/Text:Text");
-        dialog.baseDialogAction.transform.SetParent(prefabs.transform);
+        dialog.baseDialogAction = CraftingTests.Prefab("DialogAction", "Button/Text:Text");
         dialog.baseDialogAction.AddComponent<DialogAction>();
         canvas.Find("Dialog").gameObject.SetActive(true);                           // its Start closes the panel
         Scene1.Frames(1);

@@ -33,11 +33,7 @@ public class TowingTests : GameTest
         typeof(GameManager).GetField("currSector", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm, start);   // as PrepareNormalGame sets it
         CraftingTests.OpenInventory();
         PChar.Char.showTutorial = false;
-        var prefabs = new GameObject("Prefabs");                                    // a prefab asset: it never wakes, its copies do
-        prefabs.SetActive(false);
-        Object.DontDestroyOnLoad(prefabs);
-        var buff = new GameObject("Towing");
-        buff.transform.SetParent(prefabs.transform);
+        GameObject buff = CraftingTests.Prefab("Towing", "");
         buff.AddComponent<BuffControl>(); buff.AddComponent<BuffTowing>().towingForce = 10; buff.AddComponent<BuffDistanceLimit>();
         GameObject small = Derelict(1, 30), big = Derelict(61, -30);
         ss.stats.warpTowageCapacity = ShipDB.GetModel(1).spaceOcupied;              // the ship's towage: the shuttle's size
