@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,8 +36,6 @@ public class HangarTests : GameTest
         Inventory inv = CraftingTests.OpenInventory();
         MenuTests.Make(inv.transform, "InventoryUI/BtnLoad:UnityEngine.RectTransform");   // sized for what is stored at the station
         Workshop();
-        typeof(GameManager).GetField("spaceshipsGroup", BindingFlags.NonPublic | BindingFlags.Instance)   // as SetupGame finds it (ships forget a hidden player)
-            .SetValue(GameManager.instance, GameObject.FindGameObjectWithTag("TempObjects").transform.Find("Spaceships"));
         Scene1.Dock(station);
         SpaceShipData shuttle = GameData.data.spaceShipData;
         ss.cs.StoreItem(4, 2, 1, 1, 0f, station.id);                           // a yacht in the station's hangar

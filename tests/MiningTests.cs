@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -9,14 +8,11 @@ using Xunit;
 // a debris field scanned (DebrisFieldControl.StartScavenging, the Scavenge key) drops its loot when the scan ends (FinishScavenging).
 public class MiningTests : GameTest
 {
-    // the scene's GameManager as its SetupGame leaves it for the sector: its loot system (with the scavenge table it names) and the current sector
+    // the scene's GameManager as its SetupGame leaves it for the sector: its loot system (with the scavenge table it names); the current sector
     static TSector Sector()
     {
-        GameManager gm = GameManager.instance;
-        gm.gameObject.AddComponent<LootSystem>().scavengeLootTable = new[] { ItemDB.GetItem(23) };
-        TSector sector = GameData.data.GetCurrentSector();
-        typeof(GameManager).GetField("currSector", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm, sector);   // as PrepareNormalGame sets it
-        return sector;
+        GameManager.instance.gameObject.AddComponent<LootSystem>().scavengeLootTable = new[] { ItemDB.GetItem(23) };
+        return GameData.data.GetCurrentSector();
     }
 
     [Fact]

@@ -211,7 +211,9 @@ public static class Scene1
         player.AddComponent<SpaceShip>();
         foreach (MonoBehaviour m in scene.GetComponentsInChildren<MonoBehaviour>(true)) Serialized(m);
         scene.SetActive(true);
-        gm.Player = player;                                           // as its SetupGame finds it (the sector's contents are not spawned here)
+        gm.Player = player;                                           // as its SetupGame finds them (the sector's contents are not spawned here)
+        foreach (var f in new[] { ("currSector", (object)GameData.data.GetCurrentSector()), ("spaceshipsGroup", s.Find("TempObjects/Spaceships")) })
+            typeof(GameManager).GetField(f.Item1, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(gm, f.Item2);
         Frames(2);
         return player.GetComponent<SpaceShip>();
     }

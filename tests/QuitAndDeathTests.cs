@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -68,7 +67,6 @@ public class QuitAndDeathTests : GameTest
         GameData.data.permadeath = true;
         Directory.CreateDirectory(Application.dataPath);                // the game's folder, where saving keeps its general.dat
         Transform ships = GameObject.FindGameObjectWithTag("TempObjects").transform.Find("Spaceships");
-        typeof(GameManager).GetField("spaceshipsGroup", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameManager.instance, ships);   // as SetupGame finds it
         var enemy = new GameObject("Enemy");                            // an NPC ship that has the player as its target
         enemy.SetActive(false);
         enemy.AddComponent<AIControl>().target = player.transform;

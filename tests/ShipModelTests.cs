@@ -158,7 +158,6 @@ public class ShipModelTests : GameTest
     {
         Scene1.Start(2);
         GameManager gm = GameManager.instance;
-        Set(gm, "currSector", GameData.data.GetCurrentSector());                // as PrepareNormalGame sets it
         gm.PrepareCutScene(1);                                                   // the special quest's event: CutScene_1
         Assert.Equal("CutScene_1", SceneManager.GetActiveScene().name);
         SpaceShipData d = GameData.data.spaceShipData;

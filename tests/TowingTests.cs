@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -28,9 +27,7 @@ public class TowingTests : GameTest
     public void ADerelictWithinTheTowageFollowsTheWarpAndOneAboveItIsRefused()
     {
         SpaceShip ss = Scene1.Start(1);
-        GameManager gm = GameManager.instance;
         TSector start = GameData.data.GetCurrentSector();
-        typeof(GameManager).GetField("currSector", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm, start);   // as PrepareNormalGame sets it
         CraftingTests.OpenInventory();
         PChar.Char.showTutorial = false;
         GameObject buff = CraftingTests.Prefab("Towing", "");
