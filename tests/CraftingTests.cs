@@ -76,7 +76,7 @@ public class CraftingTests : GameTest
         Transform inv = canvas.Find("Inventory");
         MenuTests.Make(inv, "InventoryUI/Selection/BtnCargo/ItemCount:Text InventoryUI/Selection/BtnCargo/Selection InventoryUI/Selection/BtnPassengers/ItemCount:Text " +
             "InventoryUI/Selection/BtnPassengers/Selection InventoryUI/Selection/BtnFleet/ItemCount:Text InventoryUI/Selection/BtnFleet/Selection " +
-            "InventoryUI/BtnEquip/Text:Text InventoryUI/BtnLoad/Text:Text InventoryUI/BtnLoadX/Text:Text InventoryUI/BtnLoadAll/Text:Text InventoryUI/BtnStashMaterials/Text:Text " +
+            "InventoryUI/BtnEquip/Text:Text InventoryUI/BtnLoad:UnityEngine.RectTransform InventoryUI/BtnLoad/Text:Text InventoryUI/BtnLoadX/Text:Text InventoryUI/BtnLoadAll/Text:Text InventoryUI/BtnStashMaterials/Text:Text " +
             "InventoryUI/BtnDestroy/Text:Text InventoryUI/BtnDestroyAll/Text:Text InventoryUI/BtnAddToFleet/Text:Text InventoryUI/BtnRename/Text:Text InventoryUI/BtnUpgrade/Text:Text " +
             "InventoryUI/BtnScrap/Text:Text InventoryUI/BtnJettison/Text:Text InventoryUI/BtnJettisonX/Text:Text InventoryUI/BtnLoad/Image:UnityEngine.RectTransform InventoryUI/BtnLoadAll/Image:UnityEngine.RectTransform InventoryUI/ScrollView/Panel:UnityEngine.RectTransform InventoryUI/SellPanel/ButtonSell:Button InventoryUI/SellPanel/ButtonSellX:Button InventoryUI/SellPanel/ButtonSellAll:Button " +
             "InventoryUI/SellPanel/TextSellAll:Text InventoryUI/SellPanel/PriceSellAll:Text InventoryUI/SellPanel/PriceSell:Text InventoryUI/FreeSpace:Text InventoryUI/Credits:Text ConfirmPanel/MainText:Text " +

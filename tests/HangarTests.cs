@@ -34,7 +34,6 @@ public class HangarTests : GameTest
         SpaceShip ss = Scene1.Start(1);
         Station station = StationSystem.GetStation(GameData.data.GetCurrentSector().stationIDs[0]);
         Inventory inv = CraftingTests.OpenInventory();
-        MenuTests.Make(inv.transform, "InventoryUI/BtnLoad:UnityEngine.RectTransform");   // sized for what is stored at the station
         Workshop();
         Scene1.Dock(station);
         SpaceShipData shuttle = GameData.data.spaceShipData;
