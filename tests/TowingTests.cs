@@ -2,25 +2,23 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Towing: a towing buff put on a derelict (BuffTowing.Begin) takes it along for the next warp when the ship's towage holds
-// it and refuses it above that; the warp (GameData.GetGameData -> CommitTowedObjects) moves it out of the old sector.
+// Towing: the towing beam (equipment 35) switched on at the targeted derelict puts its buff (Buffs/Towing Beam: BuffTowing,
+// BuffDistanceLimit) on it; the derelict is taken along for the next warp when the ship's towage (the beam's effect) holds it and
+// refused above that; the warp (GameData.GetGameData -> CommitTowedObjects) moves it out of the old sector.
 public class TowingTests : GameTest
 {
-    // The data ships no towing equipment: its buff (Buffs/<refName>: BuffControl, BuffTowing, BuffDistanceLimit) stands here
-    class TowingBeam : AE_BuffBased
-    {
-        public GameObject buff;
-        public override GameObject GetBaseBuffGO { get { return buff; } }
-        protected override bool showBuffIcon { get { return false; } }
-    }
-
     static GameObject Derelict(int modelID, int x)   // a drifting ship of the sector, spawned as GameManager spawns it
     {
         var d = new DriftingObject(x, 0, 4, modelID, 1) { hidden = true };        // not shown on the scanner (its arrows are the minimap's)
         GameManager.instance.AddDriftingObject(d);
-        GameObject go = GameManager.instance.SpawnDriftingObject(d);
-        go.AddComponent<Entity>();                                                   // what a buff attaches to
-        return go;
+        return GameManager.instance.SpawnDriftingObject(d);
+    }
+
+    static void Press(PlayerControl pc, Transform target)   // the beam's key, with this target picked
+    {
+        pc.target = target;
+        Input.pressed = KeyCode.Alpha4;
+        Scene1.Frames(1);
     }
 
     [Fact]
@@ -30,19 +28,21 @@ public class TowingTests : GameTest
         TSector start = GameData.data.GetCurrentSector();
         CraftingTests.OpenInventory();
         PChar.Char.showTutorial = false;
-        GameObject buff = CraftingTests.Prefab("Towing", "");
-        buff.AddComponent<BuffControl>(); buff.AddComponent<BuffTowing>().towingForce = 10; buff.AddComponent<BuffDistanceLimit>();
+        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(35), 1, KeyCode.Alpha4);   // as the inventory installs the towing beam
+        ss.changeActiveEquipment = true;
+        var pc = ss.GetComponent<PlayerControl>();
+        pc.CalculateShip(true);
         GameObject small = Derelict(1, 30), big = Derelict(61, -30);
-        ss.stats.warpTowageCapacity = ShipDB.GetModel(1).spaceOcupied;              // the ship's towage: the shuttle's size
-        Assert.True(ShipDB.GetModel(61).spaceOcupied > ss.stats.warpTowageCapacity);
-        var beam = new TowingBeam { buff = buff, ss = ss, isPlayer = true, targetIsSelf = false };
+        Scene1.Frames(1);                                                           // each derelict's Collectible.Start makes it an Entity
+        Assert.InRange(ss.stats.warpTowageCapacity, ShipDB.GetModel(1).spaceOcupied, ShipDB.GetModel(61).spaceOcupied - 1);   // the beam's towage
 
-        beam.ActivateDeactivate(false, big.transform);
+        Press(pc, big.transform);
         DriftingObject left = big.GetComponent<DriftingObjectControl>().driftObj;
-        Assert.Null(big.GetComponentInChildren<BuffTowing>().towObj);               // refused: too big to warp with
-        Assert.False(GameData.data.ExistTempTowedObject(left));
-        beam.ActivateDeactivate(false, null);                                      // off
-        beam.ActivateDeactivate(false, small.transform);
+        Assert.NotNull(big.GetComponentInChildren<BuffDistanceLimit>());            // the beam holds it
+        Assert.False(GameData.data.ExistTempTowedObject(left));                    // refused: too big to warp with
+        Assert.Equal(0, ss.towWarpCooldown);
+        Press(pc, big.transform);                                                   // off
+        Press(pc, small.transform);
         DriftingObject towed = small.GetComponent<DriftingObjectControl>().driftObj;
         Assert.True(GameData.data.ExistTempTowedObject(towed));
         Assert.Equal(5 + 6 * (int)ShipDB.GetModel(1).shipClass, ss.towWarpCooldown);   // the warp waits for it
