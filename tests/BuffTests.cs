@@ -59,6 +59,36 @@ public class BuffTests : GameTest
         Assert.Empty(PlayerLoop.exceptions);
     }
 
+    static float EnergyGained(SpaceShip ss)   // over 14 frames, below the shuttle's cap (the player's ship updates its energy every frame)
+    {
+        ss.stats.currEnergy = 1;
+        Scene1.Frames(14);
+        return ss.stats.currEnergy - 1;
+    }
+
+    [Fact]
+    public void TheCloakingDeviceCloaksTheShipAndDrainsItsEnergyUntilTheShipFires()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        CraftingTests.OpenInventory();
+        PChar.Char.showTutorial = false;
+        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(36), 1, KeyCode.Alpha3);   // as the inventory installs the cloaking device
+        ss.changeActiveEquipment = true;
+        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        var cloak = Assert.IsType<AE_CloakingDevice>(ss.activeEquips.Single(ae => ae.id == 36));
+        Scene1.Frames(12);                                             // the ship's energy updates begin 0.2 s after it wakes
+
+        Input.pressed = KeyCode.Alpha3;                                // its key
+        Scene1.Frames(1);
+        Assert.True(cloak.active && ss.IsCloaked);
+        float cloaked = EnergyGained(ss);
+        Input.pressed = ss.weapons[0].key;                             // the ship fires
+        Scene1.Frames(1);
+        Assert.False(cloak.active || ss.IsCloaked);
+        Assert.Equal(EnergyGained(ss) - 3 * 14 / 60f, cloaked, 3);     // it drained 3 a second
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
     [Fact]
     public void TheRefineryTurnsOreAboardIntoMetalWhileItIsOn()
     {

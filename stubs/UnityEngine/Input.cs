@@ -29,7 +29,7 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition => Vector3.zero;
         public static bool anyKeyDown => false;
-        public static bool GetKey(KeyCode k) => false;
+        public static bool GetKey(KeyCode k) => k != KeyCode.None && k == pressed;   // held for the frame it is pressed
         public static KeyCode pressed;
         public static bool GetKeyDown(KeyCode k) => k != KeyCode.None && k == pressed;
         public static bool GetKeyUp(KeyCode k) => false;
