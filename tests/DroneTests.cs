@@ -69,6 +69,35 @@ public class DroneTests : GameTest
     }
 
     [Fact]
+    public void TheAttackDroneBayLaunchesADroneThatArmsItsLaserAndGoesForAHostileShip()
+    {
+        Combat.World();
+        SpaceShipData data = Combat.Data(new int[0], 37, 14);       // attack drone bay, reactor
+        data.cargo.Add(new CargoItem(3, 23, 1, 1));
+        SpaceShip ss = Combat.NPC(1, data), hostile = Combat.NPC(3, Combat.Data(new int[0], 14));
+        hostile.transform.position = new Vector3(0, 0, 150);
+        Drone drone = ss.attackDrones.Single();
+
+        ss.GetComponent<AIControl>().target = hostile.transform;
+        ss.activeEquips.Single().ActivateDeactivate(false);         // as the AI launches its attack drones at its target
+        Assert.True(drone.gameObject.activeSelf && !drone.inHangar);
+        Assert.Equal(hostile.transform, drone.target);
+        PlayerLoop.Run(2);
+        Weapon laser = drone.transform.Find("Weapons").GetChild(0).GetComponent<Weapon>();
+        Assert.Same(Drone.GetDroneWeapon(DroneType.Attack, 1), laser.wRef);   // the Drone Laser of its kind
+        Vector3 toHostile = (hostile.transform.position - drone.transform.position).normalized;
+        Assert.True(Vector3.Dot(drone.GetComponent<Rigidbody>().velocity.normalized, toHostile) > 0.99f);   // flying at it
+
+        float distance = 4 + 3.5f * hostile.transform.localScale.x + 2 * hostile.transform.localScale.x;
+        drone.transform.position = hostile.transform.position - Vector3.forward * distance;   // physics isn't rebuilt: where its flight ends
+        var before = PlayerLoop.sceneObjects.ToList();
+        PlayerLoop.RunFrame();
+        ProjectileControl shot = PlayerLoop.sceneObjects.Except(before).Select(g => g.GetComponent<ProjectileControl>()).Single(p => p != null);
+        Assert.Equal(hostile.transform, shot.target);               // it fires at the hostile ship
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
     public void WithoutDronePartsTheDroneStaysInTheHangar()
     {
         SpaceShip ss = DroneCarrier(0);
