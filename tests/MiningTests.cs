@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,6 +14,21 @@ public class MiningTests : GameTest
     {
         GameManager.instance.gameObject.AddComponent<LootSystem>().scavengeLootTable = new[] { ItemDB.GetItem(23) };
         return GameData.data.GetCurrentSector();
+    }
+
+    // a debris field where the player is, as GameManager.SpawnDebrisField places it (the scene's debris field prefab); the player's arrival discovers it
+    static DebrisFieldControl Field(TSector sector, Vector3 at)
+    {
+        var field = new DebrisField(new Coordenates((int)at.x, (int)at.z), sector.level, sector) { type = 0 };
+        var fieldGO = MenuTests.Make(new GameObject("DebrisField").transform, "Objects Effects:UnityEngine.ParticleSystem Effects/Sparks");
+        fieldGO.SetActive(false);
+        fieldGO.transform.SetParent(GameObject.FindGameObjectWithTag("TempObjects").transform.Find("DebrisFields"));
+        fieldGO.transform.position = at;
+        var dfc = fieldGO.AddComponent<DebrisFieldControl>();
+        dfc.debrisField = field; dfc.discoveryXP = 50; field.debrisFieldControl = dfc;
+        fieldGO.SetActive(true);
+        Scene1.Frames(10);
+        return dfc;
     }
 
     [Fact]
@@ -78,23 +94,13 @@ public class MiningTests : GameTest
         SpaceShip ss = Scene1.Start(1);
         TSector sector = Sector();
         Random.InitState(5);
-        Transform temp = GameObject.FindGameObjectWithTag("TempObjects").transform;
         Vector3 start = ss.transform.position;
         PChar.Char.showTutorial = false;                                            // tutorials off (the options' toggle): the field's would pause the game
         CraftingTests.OpenInventory();                                              // the inventory set up (the ship's upkeep reads it every 5 s)
-
-        // as GameManager.SpawnDebrisField places it (the scene's debris field prefab)
-        var field = new DebrisField(new Coordenates((int)start.x, (int)start.z), sector.level, sector) { type = 0 };
-        var fieldGO = MenuTests.Make(new GameObject("DebrisField").transform, "Objects Effects:UnityEngine.ParticleSystem Effects/Sparks");
-        fieldGO.SetActive(false);
-        fieldGO.transform.SetParent(temp.Find("DebrisFields"));
-        fieldGO.transform.position = start;
-        var dfc = fieldGO.AddComponent<DebrisFieldControl>();
-        dfc.debrisField = field; dfc.discoveryXP = 50; field.debrisFieldControl = dfc;
-        fieldGO.SetActive(true);
-        Scene1.Frames(10);
+        DebrisFieldControl dfc = Field(sector, start);
+        DebrisField field = dfc.debrisField;
         Assert.True(field.discovered);
-        Transform collectibles = temp.Find("Collectibles");
+        Transform collectibles = GameObject.FindGameObjectWithTag("TempObjects").transform.Find("Collectibles");
         Text warning = GameObject.FindGameObjectWithTag("InfoPanel").transform.Find("Warning").GetComponent<Text>();
 
         dfc.StartScavenging();                                                      // the Scavenge key, inside the field
@@ -114,6 +120,32 @@ public class MiningTests : GameTest
         Collectible biofuel = collectibles.GetComponentsInChildren<Collectible>().Single(c => c.itemID == 18);
         Assert.InRange(biofuel.qnt, 2 + field.level / 10, 3 + field.level / 7);      // what a field of its level holds
         Assert.True(PChar.Char.level > level || PChar.Char.currXP > xp);
+        Assert.Empty(PlayerLoop.exceptions);
+    }
+
+    [Fact]
+    public void ScavengersWitGivesAGearChargeOnAScanUpToTen()
+    {
+        SpaceShip ss = Scene1.Start(1);
+        TSector sector = Sector();
+        PChar.Char.showTutorial = false;
+        CraftingTests.OpenInventory();
+        ss.shipData.enhancements = new List<int> { Enumerable.Range(0, ShipBonusDB.count)   // as the ship enhancement screen installs it
+            .First(i => ShipBonusDB.Get(i) is SB_PassiveBuff b && b.passiveBuffID == CraftAttribute.ScavengersWit) };
+        ss.changePassiveBuffs = true;
+        ss.GetComponent<PlayerControl>().CalculateShip();
+        GameData.data.scavengersWitRand = new System.Random(18);                    // its next two rolls are within its 20%
+        ss.shipData.gearChargeCount = 9;
+
+        for (int scan = 0; scan < 2; scan++)                                        // the second finds it at its cap
+        {
+            DebrisFieldControl dfc = Field(sector, ss.transform.position);
+            dfc.StartScavenging();
+            Scene1.Frames(5 * 60 + 10);
+            Assert.True(dfc.debrisField.scavenged);
+            Assert.Equal(10, ss.shipData.gearChargeCount);
+        }
+        Assert.NotNull(ss.GetPassiveBuff(CraftAttribute.ScavengersWit).GetCurrBuffGO);   // Buffs/ScavengersWit
         Assert.Empty(PlayerLoop.exceptions);
     }
 }
