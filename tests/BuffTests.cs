@@ -72,9 +72,7 @@ public class BuffTests : GameTest
         SpaceShip ss = Scene1.Start(1);
         CraftingTests.OpenInventory();
         PChar.Char.showTutorial = false;
-        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(36), 1, KeyCode.Alpha3);   // as the inventory installs the cloaking device
-        ss.changeActiveEquipment = true;
-        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        Scene1.Install(ss, 36, KeyCode.Alpha3);                        // the cloaking device
         var cloak = Assert.IsType<AE_CloakingDevice>(ss.activeEquips.Single(ae => ae.id == 36));
         Scene1.Frames(12);                                             // the ship's energy updates begin 0.2 s after it wakes
 

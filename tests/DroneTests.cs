@@ -44,9 +44,7 @@ public class DroneTests : GameTest
     {
         SpaceShip ss = Scene1.Start(1);
         GameManager.instance.repairDroneBaseObj = new[] { Resources.Load<GameObject>("Drones/RepairDrone") };
-        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(22), 1, KeyCode.None);   // as the inventory installs the repair drone bay
-        ss.changeActiveEquipment = true;
-        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        Scene1.Install(ss, 22, KeyCode.None);                       // the repair drone bay
         ss.cs.cargo.Add(new CargoItem(3, 23, 1, 1));                // a drone part aboard
         ss.currHP = ss.baseHP / 2;                                  // a damaged hull (the launcher, not run here, sets the HP)
         ActiveEquipment bay = ss.activeEquips.Single(ae => ae.id == 22);

@@ -12,9 +12,7 @@ public class FlightTests : GameTest
     public void TheKeyButtonBindsThePressedKeyToTheEquipmentAndCancelKeepsTheOldOne()
     {
         SpaceShip ss = Scene1.Start(1);
-        ss.shipData.equipments.Add(new InstalledEquipment(13, 1, 1));               // a barrier projector, worked by its key
-        ss.changeActiveEquipment = true;
-        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        Scene1.Install(ss, 13, KeyCode.None);                                       // a barrier projector, worked by its key
         Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
         MenuTests.Make(canvas, "InputControl/Panel/Text:Text");                     // the key prompt: its panel shows on demand
         canvas.Find("InputControl").gameObject.SetActive(true);

@@ -50,6 +50,14 @@ public static class Scene1
         return info;
     }
 
+    // the equipment installed on the player's ship as the inventory installs it, the ship recalculated with its active equipment
+    public static void Install(SpaceShip ss, int equipmentID, KeyCode key)
+    {
+        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(equipmentID), 1, key);
+        ss.changeActiveEquipment = true;
+        ss.GetComponent<PlayerControl>().CalculateShip(true);
+    }
+
     // the station the player is docked at, as StartDockingStation leaves it (its lobby and offers)
     public static DockingUI Dock(Station station)
     {

@@ -28,10 +28,8 @@ public class TowingTests : GameTest
         TSector start = GameData.data.GetCurrentSector();
         CraftingTests.OpenInventory();
         PChar.Char.showTutorial = false;
-        GameData.data.InstallEquipment(EquipmentDB.GetEquipment(35), 1, KeyCode.Alpha4);   // as the inventory installs the towing beam
-        ss.changeActiveEquipment = true;
+        Scene1.Install(ss, 35, KeyCode.Alpha4);                                     // the towing beam
         var pc = ss.GetComponent<PlayerControl>();
-        pc.CalculateShip(true);
         GameObject small = Derelict(1, 30), big = Derelict(61, -30);
         Scene1.Frames(1);                                                           // each derelict's Collectible.Start makes it an Entity
         Assert.InRange(ss.stats.warpTowageCapacity, ShipDB.GetModel(1).spaceOcupied, ShipDB.GetModel(61).spaceOcupied - 1);   // the beam's towage
