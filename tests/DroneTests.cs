@@ -88,9 +88,7 @@ public class DroneTests : GameTest
 
         float distance = 4 + 3.5f * hostile.transform.localScale.x + 2 * hostile.transform.localScale.x;
         drone.transform.position = hostile.transform.position - Vector3.forward * distance;   // physics isn't rebuilt: where its flight ends
-        var before = PlayerLoop.sceneObjects.ToList();
-        PlayerLoop.RunFrame();
-        ProjectileControl shot = PlayerLoop.sceneObjects.Except(before).Select(g => g.GetComponent<ProjectileControl>()).Single(p => p != null);
+        ProjectileControl shot = Combat.Shots(PlayerLoop.RunFrame).Single();
         Assert.Equal(hostile.transform, shot.target);               // it fires at the hostile ship
         Assert.Empty(PlayerLoop.exceptions);
     }

@@ -51,9 +51,7 @@ public class FlightTests : GameTest
 
     static ProjectileControl Fire(Weapon gun)   // as PlayerControl fires a weapon while its key is held
     {
-        var before = PlayerLoop.sceneObjects.ToList();
-        gun.Fire(null, true);
-        return PlayerLoop.sceneObjects.Except(before).Select(g => g.GetComponent<ProjectileControl>()).FirstOrDefault(p => p != null);
+        return Combat.Shots(() => gun.Fire(null, true)).FirstOrDefault();
     }
 
     [Fact]
