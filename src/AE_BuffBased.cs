@@ -73,7 +73,7 @@ public class AE_BuffBased : ActiveEquipment
         if (currBuffGO == null || currBuffGO.transform.parent != target)
         {
             if (currBuffGO != null)
-                UnityEngine.Object.Destroy(currBuffGO);
+                UnityEngine.Object.DestroyImmediate(currBuffGO);     // its OnDestroy runs now, before this equipment is active again
             if (!InstantiateBuffGO(target))
                 return;
         }

@@ -44,6 +44,8 @@ public class TowingTests : GameTest
         DriftingObject towed = small.GetComponent<DriftingObjectControl>().driftObj;
         Assert.True(GameData.data.ExistTempTowedObject(towed));
         Assert.Equal(5 + 6 * (int)ShipDB.GetModel(1).shipClass, ss.towWarpCooldown);   // the warp waits for it
+        Scene1.Frames(1);
+        Assert.True(ss.activeEquips.OfType<AE_BuffBased>().Single().active);      // the old derelict's buff, gone, leaves the beam on
 
         Scene1.Frames((int)(Mathf.Max(ss.warpCooldown, ss.towWarpCooldown) * 60f) + 30);
         TSector next = GameData.data.sectors.Where(s => s != start).OrderBy(s => Vector2.Distance(s.posV2, start.posV2)).First();
@@ -58,6 +60,7 @@ public class TowingTests : GameTest
         Assert.Contains(GameData.data.towedObjects, t => t.driftingObject == towed);   // placed in the new sector when it is set up
         Assert.DoesNotContain(towed, start.driftingObjects);
         Assert.Contains(left, start.driftingObjects);                               // the big one stays
+        Assert.Empty(GameData.data.tmpTowedObjects);                                // the beam's end took it off the pending list
         Assert.Empty(PlayerLoop.exceptions);
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object: name, Unity's null rules for destroyed objects, Instantiate (clones a GameObject
 // hierarchy with its components, or a ScriptableObject, copying the serialized fields and remapping references that
-// point inside the clone), Destroy, DontDestroyOnLoad.
+// point inside the clone), Destroy, DestroyImmediate (OnDestroy runs at once), DontDestroyOnLoad.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -147,6 +147,7 @@ namespace UnityEngine
         // --- destroy ---
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) PlayerLoop.destroys.Add(new KeyValuePair<Object, double>(obj, Time.now + t)); }
+        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).m_go : null);
