@@ -51,11 +51,9 @@ public class ShipCrew
         // Calculate skill efficiency
         if (isValidSSType)
         {
-            if (members.Count > 0 && CrewDB.GetCrewMember(members[0].crewMemberID) == null)
+            if (members.Count > 0 && members.Exists(m => CrewDB.GetCrewMember(m.crewMemberID) == null))
             {
-                // The first member is invalid: remove it and any other invalid members.
-                members.RemoveAt(0);
-
+                // A member is invalid: remove the invalid members.
                 for (int i = 0; i < members.Count; i++)
                 {
                     if (CrewDB.GetCrewMember(members[i].crewMemberID) == null)
@@ -860,6 +858,7 @@ public class CrewDB
             level = predef[i].aiChar.level;
 
             tmp = GetCrewMember (predef [i].id);
+            if (tmp != null && tmp.id != predef [i].id) tmp = null;
 
             if (tmp == null)
             {
