@@ -186,7 +186,7 @@ public class AggroStruct
             character = null;
         }
 
-        value = amount;
+        value = amount * newModifier;
         addModifier = newModifier;
 	}
 
