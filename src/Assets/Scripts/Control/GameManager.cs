@@ -1162,6 +1162,9 @@ public class GameManager: MonoBehaviour {
 	public void DiscoverStation(int id) {
 		DockingControl dc;
 		for (int i = 0; i < stationsGroup.childCount; i++) {
+			if (!stationsGroup.GetChild(i).Find("DockingControl")) {
+				continue;
+			}
 			dc = stationsGroup.GetChild(i).Find("DockingControl").GetComponent<DockingControl>();
 			if (dc.station.id == id) {
 				dc.Discover(false);
