@@ -221,7 +221,7 @@ public class AsteroidField {
 		}
 	}
 
-	public Vector2 posV3 {
+	public Vector3 posV3 {
 		get { return new Vector3(centerX, 0, centerY); }
 	}
 
@@ -345,7 +345,9 @@ public class AsteroidData {
 		this.Validate();
 		string t = "", perText;
 		int itemId = 0;
-		int total = 10;
+		int total = 0;
+		for(int n = 0; n < 6; n++)
+			total += lootData[n];
 
 		if(asteroidAnalyzer >= 2) {
 			t += "\n" + ColorSys.gray + Lang.Get (0, 202) + ":</color>";
