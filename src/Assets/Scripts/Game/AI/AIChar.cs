@@ -647,7 +647,7 @@ public class PlayerFleetMember : AIMercenaryCharacter
     {
         if (crewMemberID < 0)
         {
-            return base.CommanderName(fontSize);
+            return base.CommanderName(fontSize, colored);
         }
         else
         {
