@@ -194,7 +194,7 @@ public class DockingControl : MonoBehaviour
 
         if (entityTrans.CompareTag("Player") && !dockingUI.dockingPanel.activeSelf)
         {
-            if (GameData.data.gameMode == (int)GameMode.Tournament || (aisc.ss != null && !aisc.ss.ffSys.TargetIsEnemy(playerSS.ffSys)))
+            if (GameData.data.gameMode == (int)GameMode.Tournament || aisc == null || (aisc.ss != null && !aisc.ss.ffSys.TargetIsEnemy(playerSS.ffSys)))
             {
                 infoPanelControl.ShowText(1, "", "");
                 dockingUI.station = station;
