@@ -17,7 +17,7 @@ public class WarpIn : MonoBehaviour {
 		if (GetComponent<AIControl>())
 			GetComponent<AIControl>().enabled = false;
 
-		transform.Translate (-transform.forward * 100);
+		transform.Translate (-transform.forward * 100, Space.World);
 
 
 		if (warpInTime < 0)
