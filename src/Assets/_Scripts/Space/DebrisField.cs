@@ -25,7 +25,7 @@ public class DebrisField
         }
     }
 
-    public Vector2 posV3
+    public Vector3 posV3
     {
         get
         {
