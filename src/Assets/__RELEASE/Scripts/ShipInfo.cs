@@ -755,6 +755,7 @@ public class ShipInfo : MonoBehaviour
         DeselectItems();
 
         reselectOnReload = false;
+        selectedIsBuiltInEquipment = false;
 
         gearMode = mode;
 
