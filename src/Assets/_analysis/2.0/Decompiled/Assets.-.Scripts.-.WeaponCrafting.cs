@@ -782,7 +782,7 @@ public class WeaponCrafting : MonoBehaviour
 			currWeapon.damage *= Mathf.Pow(mod.damageModMulti, qnt);
 			currWeapon.aoe += mod.aoeMod * qnt;
 			if (mod.critMod != 0f)
-				currWeapon.critChance *= mod.critMod * qnt;
+				currWeapon.critChance *= Mathf.Pow(mod.critMod, qnt);
 			currWeapon.armorPen += mod.armorPen * qnt;
 			if (mod.massKiller)
 				currWeapon.massKiller = mod.massKiller;
