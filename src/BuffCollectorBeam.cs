@@ -198,8 +198,8 @@ public class BuffCollectorBeam : BuffBase
 				col = objects[i].collectible;
 				if (col != null)
 				{
-					if ((col.itemType == CargoItemType.Crew && freeCargoCrew < col.spaceRequired) ||
-						(col.itemType != CargoItemType.Crew && freeCargo < col.spaceRequired))
+					if ((col.itemType == CargoItemType.Crew && freeCargoCrew < 0) ||
+						(col.itemType != CargoItemType.Crew && freeCargo < 0))
 					{
 						objects[i].Stop();
 					} else
