@@ -298,7 +298,8 @@ public class FleetMemberSlot : MonoBehaviour
         fleetControl.behaviorControl.ShowData();
         ButtonEnter(1);
         fleetControl.MouseEnter();
-        aiMercControl.HoldFire((int)AutoAttack.HoldFireMode.refill);
+        if (aiMercControl != null)
+            aiMercControl.HoldFire((int)AutoAttack.HoldFireMode.refill);
     }
     
     public void OpenConfigureBehavior()
