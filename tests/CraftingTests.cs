@@ -258,6 +258,15 @@ public class CraftingTests : GameTest
         Assert.Equal(1, ss.cs.CheckCargoItemQuantity(1, count, -1));
         Assert.Equal(0, ss.cs.CheckCargoItemQuantity(3, 9, -1) + ss.cs.CheckCargoItemQuantity(3, 43, -1));
         Assert.True(ss.cs.credits < 5000f);
+
+        Transform dialog = InputDialog.inst.transform.Find("Panel");             // renamed after an amount dialog was left empty
+        InputDialog.inst.Open(4);
+        dialog.Find("NumberInput").GetComponent<InputField>().text = "";
+        InputDialog.inst.Close();
+        InputDialog.inst.Open(10, count);                                        // the inventory's rename button, for the new weapon
+        dialog.Find("TextInput").GetComponent<InputField>().text = "Mine";
+        InputDialog.inst.Execute();
+        Assert.Equal("Mine", made.name);
         Assert.Empty(PlayerLoop.exceptions);
     }
 }

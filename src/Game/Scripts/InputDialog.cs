@@ -67,11 +67,11 @@ public class InputDialog : MonoBehaviour {
 
     public void Execute() {
 
-        if (numberInput.text == "") {
+        if (mode < 10 && numberInput.text == "") {
             return;
         }
 
-        int num = int.Parse(numberInput.text);
+        int num = mode < 10 ? int.Parse(numberInput.text) : 1;
         if (num < 1) {
             return;
         }
