@@ -849,6 +849,8 @@ public class AIControl : MonoBehaviour
         float wRange;
         float turretMinRangeBonus = GameDefinitions.shipClassDef[ss.shipClass - 1].weaponRangeBonus;
         float currBonus = turretMinRangeBonus;
+        canRepair = ss.repairDrones.Count > 0;
+        canDealDmg = false;
         TWeapon weap;
         for (int i = 0; i < ss.shipData.weapons.Count; i++)
         {
