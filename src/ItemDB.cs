@@ -40,7 +40,8 @@ public class ItemDB
 
     public static void LoadDatabaseForce()
     {
-        ValidateDatabase();
+        if (items == null) items = new List<Item>();
+        databaseLoaded = true;
         Item[] itemResources = Resources.LoadAll<Item>("Items");
         foreach (Item item in itemResources)
         {
@@ -110,13 +111,12 @@ public class ItemDB
 
         int listMax = list.Length - 1;
         int listIndex = Random.Range(0, listMax + 1);
-        int tempIndex;
+        int tempIndex = listIndex;
 
         //LOOP LIMIT
         for (int i = 0; i < 100; i++)
         {
             chosen = list[listIndex];
-            tempIndex = listIndex;
             if (chosen.rarity == desiredRarity && chosen.itemLevel >= min && chosen.itemLevel <= max) break;
 
             listIndex++;
