@@ -67,7 +67,10 @@ public class PerkDB
 	{
 		get
 		{
-			Validate();
+			if (!Validate())
+			{
+				return 0;
+			}
 			return perks.Count;
 		}
 	}
@@ -289,7 +292,10 @@ public class PerkDB
 
 	public static Perk Get(int id)
 	{
-		Validate();
+		if (!Validate())
+		{
+			return null;
+		}
 		for (int j = 0; j < perks.Count; j++)
 		{
 			if (perks[j].id == id)
@@ -302,7 +308,10 @@ public class PerkDB
 
 	public static Perk GetByIndex(int ind)
 	{
-		Validate();
+		if (!Validate())
+		{
+			return null;
+		}
 		if (ind < perks.Count)
 		{
 			return perks[ind];

@@ -18,6 +18,8 @@ public class PerkTests : GameTest
         Assert.False(PerkDB.Open());
         Assert.False(PerkDB.OpenCrewMembers(null));
         Assert.Null(PerkDB.GetAllPerks());                          // nothing loaded, so nothing to unlock
+        Assert.Null(PerkDB.Get(1));                                 // and a quest's perk reward is refused, not thrown
+        Assert.False(PerkDB.Unlock(1));
         Assert.Equal(0, holder.transform.childCount);               // no perks panel was built
     }
 
