@@ -403,6 +403,8 @@ public class SetupControl : MonoBehaviour {
 
     int antialiasing = PlayerPrefs.GetInt("antialiasing", 1);
     ppp.antialiasing.enabled = antialiasing > 0;
+    antialiasingSettings.method = antialiasing > 1 ? AntialiasingModel.Method.Taa : AntialiasingModel.Method.Fxaa;
+    ppp.antialiasing.settings = antialiasingSettings;
 
     GameManager.AdjustProjectileLights(PlayerPrefs.GetInt("projectileLights", 1) == 1);
 
