@@ -1013,7 +1013,7 @@ public class CargoSystem : MonoBehaviour
 			int totalMercCut = 0;
 			int mercCharCut = 0;
 
-			for (int i = 0; i < pc.mercenaries.Count; i++)
+			for (int i = 0; pc != null && i < pc.mercenaries.Count; i++)
 			{
 				if ( pc.mercenaries[i] == null ) { continue; }
 
