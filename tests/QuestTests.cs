@@ -206,4 +206,28 @@ public class QuestTests : GameTest
         Assert.True(PChar.Char.HasQuest(100));
         Assert.Empty(PlayerLoop.exceptions);
     }
+
+    [Fact]
+    public void AQuestOutOfTimeFailsOrLosesItsRewardsByItsOwnTimeoutAction()
+    {
+        QuestControl control = QuestScreen();
+        foreach (int action in new[] { 0, 1 })                                  // fail when out of time; lose the rewards
+        {
+            Quest q = QuestDB.VerifyGeneratedData(QuestDB.GetQuestForStation(150, 1, 0, 1f, 1, -1, new System.Random(1)), -1, null);
+            q.status = 1;
+            q.timeoutAction = action;
+            q.deliveryTime = 60f;
+            q.deadline = GameData.timePlayed + 60f * action;                    // the first is out of time now, the second in a minute
+            PChar.Char.AddQuest(q);
+        }
+        PChar.Char.activeQuests.Sort((a, b) => a.timeoutAction - b.timeoutAction);
+        control.VerifyQuestTimeout(null);
+        Quest left = PChar.Char.activeQuests.Single();                          // the first failed
+        Assert.Equal(1, left.timeoutAction);
+        Assert.NotEmpty(left.rewards);                                          // the second still has its time
+        GameData.timePlayed += 61f;
+        control.VerifyQuestTimeout(null);
+        Assert.Empty(PChar.Char.activeQuests.Single().rewards);                 // now out of time: kept, without rewards
+        Assert.Empty(PlayerLoop.exceptions);
+    }
 }

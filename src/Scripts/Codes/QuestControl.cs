@@ -1165,6 +1165,8 @@ public class QuestControl : MonoBehaviour {
                         PChar.Char.AbandonQuest(activeQuests[i].id);
                         InfoPanelControl.inst.ShowWarning(Lang.Get(6, 108), 4, false); //Quest failed!
                         reload = true;
+                        i--;
+                        continue;
                     }
                     if (activeQuests[i].timeoutAction == 1) {
                         Quest q = activeQuests[i];
@@ -1215,7 +1217,7 @@ public class QuestControl : MonoBehaviour {
             for (int i = 0; i < activeQuests[q].objectives.Length; i++) {
                 QuestObjective qObj = activeQuests[q].objectives[i];
                 if (qObj.type == QuestObjectiveType.GoToCoordenates || qObj.type == QuestObjectiveType.GoToSector) {
-                    if (QuestDB.IsQuestCompleted(activeQuests[q], playerTrans) && quest.status < 2) {
+                    if (QuestDB.IsQuestCompleted(activeQuests[q], playerTrans) && activeQuests[q].status < 2) {
                         if (!OpenQuestDialog(activeQuests[q], 2, false)) {
                             Quest qr = activeQuests[q];
                             qr.status = 2;
