@@ -53,7 +53,7 @@ public class EnergyManagement
         {
             return 0f;
         }
-        return (1f + (this.level[type] * 0.33f)) * this.generalPosMod;
+        return 1f + ((this.level[type] * 0.33f) * this.generalPosMod);
     }
 
     public string GetEnergyString(int type)
