@@ -1047,7 +1047,7 @@ public class PlayerControl : MonoBehaviour
 		}
 		
 		////// Find nearest enemy / ally target without currTarget;
-		if( objects.Length > 1 )
+		if( objects.Length > 0 )
 		{
 			float	dist;
 			float	distClosest = 9999;
