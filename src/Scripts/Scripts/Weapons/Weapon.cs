@@ -581,6 +581,10 @@ public class Weapon : MonoBehaviour
         projControl.impact = impact;
         projControl.speed = projSpeed;
 
+        if (proximityDmgMod != 0)
+        {
+            projControl.SetProximityDamageModifier(proximityDmgMod, range);
+        }
         if (wRef.timedFuse)
         {
             projControl.timeToDestroy = GetDistanceToAimPoint() / projSpeed;
@@ -706,23 +710,25 @@ public class Weapon : MonoBehaviour
             ss.stats.currEnergy -= wRef.energyCost * ss.energyMmt.energyMod(0);
         }
 
-        if (weaponSlotIndex >= ss.weaponSlotHeat.Length)
+        int slot = weaponSlotIndex;
+        if (slot >= ss.weaponSlotHeat.Length || slot < 0)
         {
             Debug.Log("ERROR!");
+            slot = 0;
         }
 
         if (wRef.energyCost == 0)
         {
-            ss.weaponSlotHeat[weaponSlotIndex] += heatGen + ss.weaponSlotHeat[weaponSlotIndex] * 0.04f; // 4% of each shot's heat is added over heat
+            ss.weaponSlotHeat[slot] += heatGen + ss.weaponSlotHeat[slot] * 0.04f; // 4% of each shot's heat is added over heat
         }
         else
         {
-            ss.weaponSlotHeat[weaponSlotIndex] += heatGen * ss.energyMmt.valueMod(0) + ss.weaponSlotHeat[weaponSlotIndex] * 0.04f; // 4% of each shot's heat is added over heat
+            ss.weaponSlotHeat[slot] += heatGen * ss.energyMmt.valueMod(0) + ss.weaponSlotHeat[slot] * 0.04f; // 4% of each shot's heat is added over heat
         }
 
-        if (ss.weaponSlotHeat[weaponSlotIndex] > ss.slotHeatCap[weaponSlotIndex] + 1)
+        if (ss.weaponSlotHeat[slot] > ss.slotHeatCap[slot] + 1)
         {
-            ss.weaponSlotHeat[weaponSlotIndex] = ss.slotHeatCap[weaponSlotIndex] + 1;
+            ss.weaponSlotHeat[slot] = ss.slotHeatCap[slot] + 1;
         }
 
         return true;
@@ -867,12 +873,12 @@ public class Weapon : MonoBehaviour
 
             CalculateChargedFireBaseDamageBoost(wRef, mods); // Will do, if only if this turret has Charge Time modifier.
 
+            spinalMounted = wt.spinalMount;
+
             if (chargeTime > 0) // Will do, only if this turret has Charge Time modifier.
             {
                 fluxDamageMod = WeaponStatsModifier.GetModifiedFluxDamageMod(spinalMounted?mods.fluxDamageMod:wRef.fluxDamageMod, wRef.space);
             }
-
-            spinalMounted = wt.spinalMount;
 
             proximityDmgMod = proximityDmgMod + mods.proximityDmgMod;
 
