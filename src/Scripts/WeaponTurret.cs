@@ -315,7 +315,7 @@ public class WeaponTurret : MonoBehaviour
 
         GetWeaponMods();
 
-        AssignedCrewMember gunner = ss.crew.GetGunner(turretIndex);
+        AssignedCrewMember gunner = ss.crew != null ? ss.crew.GetGunner(turretIndex) : null;
         if (gunner != null)
         {
             CrewMember cm = CrewDB.GetCrewMember(gunner.crewMemberID);
@@ -638,7 +638,7 @@ public class WeaponTurret : MonoBehaviour
                 notAttackCount -= Time.deltaTime;
                 if (notAttackCount <= 0) // patience wears down in combat
                 {
-                    NotAttackingTime--;
+                    notAttackingTime--;
                     notAttackCount = 1;
                 }
 
