@@ -582,7 +582,7 @@ public class SpaceShip : Entity
         for (sbyte i = 0; i < weaponSlotsGO.childCount; i++)
         {
             float spaceUsed = shipData.GetSpaceUsedOnWeaponSlot(i);
-            float maxSpace = rawModelData.GetWeaponSlotSpace(i);
+            float maxSpace = rawModelData != null ? rawModelData.GetWeaponSlotSpace(i) : stats.modelData.GetWeaponSlotSpace(i);
 
             if (maxSpace != 0 && maxSpace < spaceUsed + spaceNeeded)
                 continue;
@@ -1651,7 +1651,7 @@ public class SpaceShip : Entity
 
     public void InstantiateTrails()
     {
-        if (trailObjs != null && trailObjs[0] != null)
+        if (trailObjs != null && trailObjs.Length > 0 && trailObjs[0] != null)
         {
             for (int a = 0; a < trailObjs.Length; a++)
             {
