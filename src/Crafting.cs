@@ -41,6 +41,7 @@ public class Crafting
 
     public static void LoadDatabaseForce()
     {
+        databaseLoaded = true;
         ValidateDatabase();
 
         //load weapon components
