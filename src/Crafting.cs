@@ -45,34 +45,32 @@ public class Crafting
         ValidateDatabase();
 
         //load weapon components
-        WeaponComponent[] X = Resources.LoadAll<WeaponComponent>("Crafting/WeaponComponents");
-        for (int i = 0; i < X.Length; i++)
+        WeaponComponent[] components = Resources.LoadAll<WeaponComponent>("Crafting/WeaponComponents");
+        for (int i = 0; i < components.Length; i++)
         {
-            if (!weaponComponents.Contains(X[i]))
+            if (!weaponComponents.Contains(components[i]))
             {
-                X[i].id = i;
+                components[i].id = i;
 
-                X[i].componentName = Lang.Get(9, X[i].id * 2);
-                X[i].description = Lang.Get(9, X[i].id * 2 + 1);
+                components[i].componentName = Lang.Get(9, components[i].id * 2);
+                components[i].description = Lang.Get(9, components[i].id * 2 + 1);
 
-                WeaponComponent X2 = (WeaponComponent)Object.Instantiate(X[i]);
-                weaponComponents.Add(X2);
+                weaponComponents.Add(Object.Instantiate(components[i]));
             }
         }
 
         //load weapon modifiers
-        WeaponModifier[] X3 = Resources.LoadAll<WeaponModifier>("Crafting/WeaponModifiers");
-        for (int i = 0; i < X3.Length; i++)
+        WeaponModifier[] modifiers = Resources.LoadAll<WeaponModifier>("Crafting/WeaponModifiers");
+        for (int i = 0; i < modifiers.Length; i++)
         {
-            if (!weaponModifiers.Contains(X3[i]))
+            if (!weaponModifiers.Contains(modifiers[i]))
             {
-                X3[i].id = i;
+                modifiers[i].id = i;
 
-                X3[i].modifierName = Lang.Get(10, X3[i].id * 2);
-                X3[i].description = Lang.Get(10, X3[i].id * 2 + 1);
+                modifiers[i].modifierName = Lang.Get(10, modifiers[i].id * 2);
+                modifiers[i].description = Lang.Get(10, modifiers[i].id * 2 + 1);
 
-                WeaponModifier X4 = (WeaponModifier)Object.Instantiate(X3[i]);
-                weaponModifiers.Add(X4);
+                weaponModifiers.Add(Object.Instantiate(modifiers[i]));
             }
         }
     }
