@@ -1106,7 +1106,7 @@ public class PlayerControl : MonoBehaviour
     bool FindTarget( bool enemiesOnly )
     {
 		int			layerMask	= 8704;
-		Transform 	trankets;
+		Transform 	candidate;
 		Transform 	transClose;
         Collider[]	objects		= Physics.OverlapSphere( tf.position, 160f + ss.shipClass * 40, layerMask );
 
@@ -1129,16 +1129,16 @@ public class PlayerControl : MonoBehaviour
                 {
                     return keepCurrTarget;
                 }
-                trankets = objects[ i ].transform;
-				if( trankets.CompareTag( "Collider" ) )
+                candidate = objects[ i ].transform;
+				if( candidate.CompareTag( "Collider" ) )
 				{
-					trankets = ( trankets.GetComponent<ColliderControl>().ownerEntity ).transform;
+					candidate = ( candidate.GetComponent<ColliderControl>().ownerEntity ).transform;
 				}
-				if( trankets != tf )
+				if( candidate != tf )
                 {
-					if( trankets != target && enemiesOnly == ss.ffSys.TargetIsEnemy( trankets.GetComponent<Entity>().ffSys ) )
+					if( candidate != target && enemiesOnly == ss.ffSys.TargetIsEnemy( candidate.GetComponent<Entity>().ffSys ) )
 					{
-	                    transClose = trankets;
+	                    transClose = candidate;
 					}
                 }
                 i++;
