@@ -22,30 +22,30 @@ public class ShipDB {
 	public static void LoadDatabaseForce() {
 		ValidateDatabase();
 		shipModels.Clear();
-		int num = 1;
-		GameObject gameObject = Resources.Load("Ship Models/ShipModel" + num.ToString("00")) as GameObject;
-		while (gameObject != null) {
-			ShipModelData data = gameObject.GetComponent<ShipModel>().data;
-			data.id = num;
+		int modelNumber = 1;
+		GameObject model = Resources.Load("Ship Models/ShipModel" + modelNumber.ToString("00")) as GameObject;
+		while (model != null) {
+			ShipModelData data = model.GetComponent<ShipModel>().data;
+			data.id = modelNumber;
 			if (data != null) {
-				for (sbyte b = 0; b < data.weaponSlotsGO.childCount; b = (sbyte)(b + 1)) {
-					WeaponTurret component = data.weaponSlotsGO.GetChild(b).GetComponent<WeaponTurret>();
-					if (component != null) {
-						component.turretIndex = b;
+				for (sbyte slot = 0; slot < data.weaponSlotsGO.childCount; slot++) {
+					WeaponTurret turret = data.weaponSlotsGO.GetChild(slot).GetComponent<WeaponTurret>();
+					if (turret != null) {
+						turret.turretIndex = slot;
 					}
 				}
 				shipModels.Add(data);
 			} else {
 				Debug.Log("Error loading ship model");
 			}
-			num++;
-			gameObject = (Resources.Load("Ship Models/ShipModel" + num.ToString("00")) as GameObject);
+			modelNumber++;
+			model = Resources.Load("Ship Models/ShipModel" + modelNumber.ToString("00")) as GameObject;
 		}
 		SortList();
 	}
 	public static void SortList() {
 		ValidateDatabase();
-		ShipModelData value = new ShipModelData();
+		ShipModelData value;
 		for (int i = 0; i < shipModels.Count - 1; i++) {
 			for (int j = i + 1; j < shipModels.Count; j++) {
 				if (shipModels[i].shipClass > shipModels[j].shipClass) {
