@@ -51,7 +51,7 @@ public class ShipCrew
         // Calculate skill efficiency
         if (isValidSSType)
         {
-            if (members.Count > 0 && members.Exists(m => CrewDB.GetCrewMember(m.crewMemberID) == null))
+            if (members.Exists(m => CrewDB.GetCrewMember(m.crewMemberID) == null))
             {
                 // A member is invalid: remove the invalid members.
                 for (int i = 0; i < members.Count; i++)

@@ -40,8 +40,8 @@ public class ItemDB
 
     public static void LoadDatabaseForce()
     {
-        if (items == null) items = new List<Item>();
         databaseLoaded = true;
+        ValidateDatabase();
         Item[] itemResources = Resources.LoadAll<Item>("Items");
         foreach (Item item in itemResources)
         {
