@@ -109,7 +109,7 @@ public class MenuControl : MonoBehaviour
             deathPanel = transform.Find("DeathPanel").gameObject;
             quitConfirmPanel = transform.Find("QuitConfirmation").gameObject;
             quitConfirmPanel.SetActive(false);
-            pc.SetCursor((int)CursorMode.Pixel);
+            pc.SetCursor(0);
 
             if (GameData.data.permadeath || !File.Exists(GameData.fullSaveGamePath))
             {

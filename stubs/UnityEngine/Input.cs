@@ -59,7 +59,7 @@ namespace UnityEngine
     }
 
     // Pixel is not a Unity value: the scripts pass it to PlayerControl.SetCursor(int) as the plain arrow cursor (index 0)
-    public enum CursorMode { Auto = 0, ForceSoftware = 1, Pixel = 0 }
+    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
     public static partial class Cursor
     {
