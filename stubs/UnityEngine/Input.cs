@@ -58,7 +58,6 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool full) { cur.width = w; cur.height = h; fullScreen = full; }
     }
 
-    // Pixel is not a Unity value: the scripts pass it to PlayerControl.SetCursor(int) as the plain arrow cursor (index 0)
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
     public static partial class Cursor
